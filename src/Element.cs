@@ -210,19 +210,19 @@ public class Element
                 return "Player " + vInt[0] + " builds " + vInt[2] + " " + game.moduleName[vInt[1]] + " module" + (vInt[2] > 1 ? "s" : string.Empty);
             case 35:
                 if (vInt[0] < 0 || vInt[0] >= game.techCapsules.Count) return "#Invalid TechCapsuleID#";
-                // The sign of techType chooses the name table. Positive values index upgradeName,
+                // The sign of techType chooses the name table. Positive values index upgradeNames,
                 // and zero or negative values are negated to index unitName, so -3 reads
                 // unitName[3].
                 int type = game.techCapsules[vInt[0]].techType;
-                if (type > 0) return "Collect the " + game.upgradeName[type] + " tech capsule";
+                if (type > 0) return "Collect the " + game.upgradeNames[type] + " tech capsule";
                 return "Collect the " + game.unitName[-type] + " tech capsule";
             case 36:
                 player = vInt[0];
                 if (player < 0 || player > game.players) return "#Invalid Player#";
                 // Upgrade IDs 1 to 15 are accepted.
                 if (vInt[1] < 1 || vInt[1] > 15) return "#Invalid UpgradeID#";
-                if (player == 1) return "Upgrade " + game.upgradeName[vInt[1]] + " to level " + vInt[2];
-                return "Player " + vInt[0] + " upgrades " + game.upgradeName[vInt[1]] + " to level " + vInt[2];
+                if (player == 1) return "Upgrade " + game.upgradeNames[vInt[1]] + " to level " + vInt[2];
+                return "Player " + vInt[0] + " upgrades " + game.upgradeNames[vInt[1]] + " to level " + vInt[2];
             case 37:
                 stars = vInt[0];
                 if (stars < 0 || stars >= game.events.Count) return "#Invalid EventID#";

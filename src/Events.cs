@@ -715,7 +715,7 @@ public class Events : MonoBehaviour
                 }
 
                 countAmount = 0;
-                for (int i = 0; i <= game.unitMax; i++)
+                for (int i = 0; i < game.unitMax; i++)
                 {
                     if (game.playerUnitActive[playerTemp, i]) { countAmount += 1; }
                 }
@@ -823,7 +823,7 @@ public class Events : MonoBehaviour
                     return false;
                 }
                 // Module type -1 means any type; 0 is rejected.
-                if (e.vInt[1] < -1 || e.vInt[1] == 0 || e.vInt[1] >= 20)
+                if (e.vInt[1] < -1 || e.vInt[1] == 0 || e.vInt[1] > 20)
                 {
                     AddEventMessage("Trigger Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][1] + "' = '" + e.vInt[1].ToString(), "Not a valid Module Type");
                     return false;
@@ -1073,7 +1073,7 @@ public class Events : MonoBehaviour
             // 210 Change Debris orbit distance over time
             case 210:
 
-                if (e.vInt[0] < 0 || e.vInt[0] > game.maxDebris) 
+                if (e.vInt[0] < 0 || e.vInt[0] >= game.maxDebris) 
 				{	
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid DebrisID");
 				} 
@@ -1128,7 +1128,7 @@ public class Events : MonoBehaviour
             // 213 Set Debris rotation
             case 213:
 
-				if (e.vInt[0] < 0 || e.vInt[0] > game.maxDebris) 
+				if (e.vInt[0] < 0 || e.vInt[0] >= game.maxDebris) 
 				{	
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid DebrisID");
 				} 
@@ -1147,7 +1147,7 @@ public class Events : MonoBehaviour
             // 214 Set Debris rotation speed
             case 214:
 
-				if (e.vInt[0] < 0 || e.vInt[0] > game.maxDebris) 
+				if (e.vInt[0] < 0 || e.vInt[0] >= game.maxDebris) 
 				{	
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid DebrisID");
 				} 
@@ -1165,7 +1165,7 @@ public class Events : MonoBehaviour
             // 215 Set Debris orbit distance
             case 215:
 
-				if (e.vInt[0] < 0 || e.vInt[0] > game.maxDebris) 
+				if (e.vInt[0] < 0 || e.vInt[0] >= game.maxDebris) 
 				{	
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid DebrisID");
 				} 
@@ -1183,7 +1183,7 @@ public class Events : MonoBehaviour
             // 216 Set Debris orbit rotation
             case 216:
 
-				if (e.vInt[0] < 0 || e.vInt[0] > game.maxDebris) 
+				if (e.vInt[0] < 0 || e.vInt[0] >= game.maxDebris) 
 				{	
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid DebrisID");
 				} 
@@ -1203,7 +1203,7 @@ public class Events : MonoBehaviour
             case 217:
 
                 // Module IDs are planetNumber * moduleMax + slot, as built in action 218.
-                if (e.vInt[0] < 0 || e.vInt[0] > game.planetCount * game.moduleMax) 
+                if (e.vInt[0] < 0 || e.vInt[0] >= game.planetCount * game.moduleMax) 
 				{
 					AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName [e.elementID] [0] + "' = '" + e.vInt [0].ToString (), "Not a valid ModuleID");
 				} 
@@ -1324,7 +1324,7 @@ public class Events : MonoBehaviour
             // 219 Set module production
             case 219:
 
-                if (e.vInt[0] < 0 || e.vInt[0] > game.planetCount * game.moduleMax)
+                if (e.vInt[0] < 0 || e.vInt[0] >= game.planetCount * game.moduleMax)
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][0] + "' = '" + e.vInt[0].ToString(), "Not a valid ModuleID");
                 }
@@ -2305,7 +2305,7 @@ public class Events : MonoBehaviour
 
                 // Tech types run from -units to 15, the same encoding 247 reads: positive for an
                 // upgrade, zero or negative for a unit.
-                if (e.vInt[0] > 15 || e.vInt[0] < -game.units )
+                if (e.vInt[0] > 15 || e.vInt[0] <= -game.units )
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][0] + "' = '" + e.vInt[0].ToString(), "Not a valid Tech Type");
                 }
@@ -2422,7 +2422,7 @@ public class Events : MonoBehaviour
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][0] + "' = '" + e.vInt[0].ToString(), "Not a valid Player");
                 }
-                else if (e.vInt[1] < -1 || e.vInt[1] == 0 || e.vInt[1] >= 20)
+                else if (e.vInt[1] < -1 || e.vInt[1] == 0 || e.vInt[1] > 20)
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][1] + "' = '" + e.vInt[1].ToString(), "Not a valid Module Type");
                 }
@@ -2568,11 +2568,11 @@ public class Events : MonoBehaviour
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][0] + "' = '" + e.vString[0].ToString(), "Text cannot be blank");
                 }
-                if (e.vString[1] == string.Empty)
+                else if (e.vString[1] == string.Empty)
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][1] + "' = '" + e.vString[1].ToString(), "Text cannot be blank");
                 }
-                if (e.vString[2] == string.Empty)
+                else if (e.vString[2] == string.Empty)
                 {
                     AddEventMessage("Action Error", e.elementName + ": variable '" + game.elementVarName[e.elementID][2] + "' = '" + e.vString[2].ToString(), "Text cannot be blank");
                 }

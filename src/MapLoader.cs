@@ -107,8 +107,8 @@ public class MapLoader : MonoBehaviour{
 			int unitType = int.Parse(node.Attributes["Unit"].Value);
 			game.moduleBuildUnits[index1, index2] = unitType;
 		}
-		game.unitBuildable = new bool[game.players, game.units];
-		for(int i = 0; i < game.players; i++){
+		game.unitBuildable = new bool[game.players + 1, game.units];
+		for(int i = 0; i <= game.players; i++){
 			for(int j = 0; j < game.units; j++){
 				game.unitBuildable[i, j] = false;
 			}
@@ -679,7 +679,7 @@ public class MapLoader : MonoBehaviour{
 			game.modules[moduleID].stunTime = float.Parse(node.Attributes["StunTime"].Value);
 			game.modules[moduleID].UpdateColor();
 		}
-		for(int p = 0; p < game.players; p++){
+		for(int p = 0; p <= game.players; p++){
 			for(int i = 0; i < game.unitMax; i++){
 				if(game.playerUnitActive[p, i]){
 					if(game.playerUnits[p, i].refineryID != -1 && game.playerUnits[p, i].unitType == 0){

@@ -117,7 +117,7 @@ public class MapSaver : MonoBehaviour
 		dataNode.AppendChild(node);
 		// Only true entries are written, so a missing Player/Unit pair means that unit is not
 		// buildable.
-		for (int p = 0; p < game.players; p++)
+		for (int p = 0; p <= game.players; p++)
 		{
 			for (int u = 0; u < game.units; u++)
 			{
@@ -224,8 +224,7 @@ public class MapSaver : MonoBehaviour
 		node = doc.CreateElement(ns, "Players", ns);
 		dataNode.AppendChild(node);
 		// Per-player arrays are read for indices 0 through players inclusive, so each must hold
-		// players + 1 entries; with players = 4, five entries are read. The UnitsBuildable loop
-		// above stops at players - 1.
+		// players + 1 entries; with players = 4, five entries are read.
 		for (int p = 0; p <= game.players; p++)
 		{
             XmlElement newNode = doc.CreateElement("Player");

@@ -783,6 +783,7 @@ public class MenuEditor : MonoBehaviour
 							}
 
 
+							gridLevel[levelX[levelToModify], levelY[levelToModify]] = -1;
 							levelX[levelToModify] = mX;
 							levelY[levelToModify] = mY;
 							GenerateDataFile();

@@ -1361,7 +1361,7 @@ public class MenuSharedMaps : MonoBehaviour
             highscoreContainer.GetComponent<RectTransform>().sizeDelta = new Vector2(0, scores * 10.1f);
 
             // Setup scroll bar
-            float outerHeight = levelListMask.GetComponent<RectTransform>().sizeDelta.y;
+            float outerHeight = highscoreMask.GetComponent<RectTransform>().sizeDelta.y;
             float innerHeight = highscoreContainer.GetComponent<RectTransform>().sizeDelta.y;
 
             highscoreScrollBar.size = Mathf.Clamp(outerHeight / innerHeight, 0, 1);

@@ -649,7 +649,7 @@ public partial class PanelEditor : MonoBehaviour {
 		
 		bool error = false;
 		
-		float distanceStar = Vector2.Distance( this.game.stars[dTemp.starNumber].centerPoint2, this.game.planets[dTemp.orbitObjectID].centerPoint2);
+		float distanceStar = Vector2.Distance( this.game.stars[dTemp.starNumber].centerPoint2, dTemp.orbitType == 1 ? dTemp.centerPoint2 : this.game.planets[dTemp.orbitObjectID].centerPoint2);
 		float sizeObject = dTemp.transform.localScale.x / 2;
 		float sizeStar = this.game.stars[dTemp.starNumber].systemSize;
 		
@@ -829,7 +829,7 @@ public partial class PanelEditor : MonoBehaviour {
 			
 			while (level > 0) {
 				
-				int debriIndex = Random.Range( 0, debriList.Count - 1);
+				int debriIndex = Random.Range( 0, debriList.Count);
 				
 				this.game.debris[debriList[debriIndex]].DestroyDebri();
 				debriList.RemoveAt( debriIndex);

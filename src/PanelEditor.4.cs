@@ -404,6 +404,8 @@ public partial class PanelEditor : MonoBehaviour
 			}
 			foreach (TechCapsule techCapsule in game.techCapsules)
 			{
+				if (techCapsule.starNumber != this.i)
+					continue;
 				techCapsule.transform.position += offset3;
 				techCapsule.centerPoint += offset3;
 				techCapsule.centerPoint2 += offset2;

@@ -473,7 +473,7 @@ public partial class PanelEditor : MonoBehaviour
         // Research storage slider works in steps of 25.
         playerBaseResearchStorage.value = game.playerResearchStorageStart[playerSelect] / 25;
         playerResearch.value = game.playerResearch[playerSelect];
-        playerResearch.maxValue = game.playerResearchStorage[playerSelect] * (1 + game.upgradeLevel[7, playerSelect] * game.upgradeBenefit[9]);
+        playerResearch.maxValue = game.playerResearchStorage[playerSelect] * (1 + game.upgradeLevel[9, playerSelect] * game.upgradeBenefit[9]);
         playerBaseCommand.value = game.playerSupplyMaxStart[playerSelect];
         playerRelayModules.value = game.playerBuildPriority[playerSelect, 1];
         playerRefineryModules.value = game.playerBuildPriority[playerSelect, 2];

@@ -352,7 +352,7 @@ public partial class PanelEditor : MonoBehaviour
         {
             if (game.planets[g].destroyed)
                 game.planets[g].gameObject.SetActive(false);
-            if (game.selectionType == 2 && game.selectionList.Contains(g))
+            if (game.selectionType == 2 && game.selectionList.Contains(g) && game.planets[g].destroyed)
             {
                 game.selectionList.Remove(g);
                 Destroy(game.planets[g].selectionBox.gameObject);
@@ -412,7 +412,7 @@ public partial class PanelEditor : MonoBehaviour
                 game.pDebriPosition[p] = game.debris[i].transform.position;
                 game.pDebriDriftX[p] = game.debris[i].driftX;
                 game.pDebriDriftY[p] = game.debris[i].driftY;
-                game.pDebriMetal[p] = game.debris[i].metal;
+                game.pDebriMetal[p] = (float)game.debris[i].metal;
                 game.pDebriTime[p] = game.debris[i].time;
                 game.pDebriRing[p] = game.debris[i].ring;
                 game.pDebriColor[p] = game.debris[i].color;
@@ -631,12 +631,14 @@ public partial class PanelEditor : MonoBehaviour
         int m = i + d;
         int minIndex = game.planets[game.modules[i].planetNumber].moduleIndexStart, maxIndex = minIndex + game.planets[game.modules[i].planetNumber].modules - 1;
 
-        while (m != i && d != 0)
+        while (d != 0)
         {
             if (m < minIndex)
                 m = maxIndex;
             if (m > maxIndex)
                 m = minIndex;
+            if (m == i)
+                break;
 
             if (!game.moduleActive[m])
             {
@@ -653,6 +655,9 @@ public partial class PanelEditor : MonoBehaviour
                 PlanetPoint planet = game.planets[module.planetNumber];
                 planet.module[p0] = planet.module[p1];
                 planet.module[p1] = null;
+                planet.moduleType[p0] = planet.moduleType[p1];
+                planet.moduleType[p1] = 0;
+                module.moduleNumber = p0;
                 planet.moduleConnectorLeft[p0] = planet.moduleConnectorLeft[p1];
                 planet.moduleConnectorRight[p0] = planet.moduleConnectorRight[p1];
                 planet.moduleConnectorCenter[p0] = planet.moduleConnectorCenter[p1];
@@ -733,6 +738,8 @@ public partial class PanelEditor : MonoBehaviour
             u.starNumber = module.starNumber;
             u.refineryID = i;
             u.StartUnit();
+            if (u.unitID == -1)
+                break;
             module.harvesters.Add(u.unitID);
         }
         i = temp;
@@ -752,7 +759,8 @@ public partial class PanelEditor : MonoBehaviour
             u.starNumber = module.starNumber;
             u.refineryID = i;
             u.StartUnit();
-            module.harvesters.Add(u.unitID);
+            if (u.unitID != -1)
+                module.harvesters.Add(u.unitID);
         }
         else
             AddMessage("This refinery already has the maximum number of harvesters");

@@ -760,7 +760,7 @@ public partial class PanelEditor : MonoBehaviour
         // techType, so -2 shows as 17.
         for (var k = 1; k <= 15; k++)
         {
-            list.Add(game.upgradeName[k] + " Upgrade");
+            list.Add(game.upgradeNames[k] + " Upgrade");
         }
         for (var k = 0; k < game.units; k++)
         {
@@ -776,7 +776,7 @@ public partial class PanelEditor : MonoBehaviour
         var element = game.techCapsules[i];
         element.collected = techCollected.isOn;
         // Reverses the display mapping: option 3 stores 4, and option 17 stores -2.
-        element.techType = (techTechType.value <= 15) ? techTechType.value + 1 : -(techTechType.value - 15);
+        element.techType = (techTechType.value < 15) ? techTechType.value + 1 : -(techTechType.value - 15);
         UpdateTechDisplay();
     }
 

@@ -83,7 +83,7 @@ public class TechCapsule : MonoBehaviour {
         // negative names a unit.
         if (techType > 0)
         {
-            name = game.upgradeName[techType] + " Tech Upgrade";
+            name = game.upgradeNames[techType] + " Tech Upgrade";
         }
         else
         {

@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Unity's part, built in code: the Menu and Level scenes and the prefabs they instantiate. Objects
+/// get the real components; one reflection pass then fills every unset public field of an engine
+/// type as a scene's inspector would hold it (a new child object with that component, arrays to
+/// the sizes the code indexes). Art is blank.
+/// </summary>
+public static class Scenes {
+
+	static readonly Assembly game = typeof(GameController).Assembly;
+	static readonly List<MonoBehaviour> scene = new List<MonoBehaviour>();
+	static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+	// Arrays whose length only the scene gives, or longer than the code's default ("Class.field").
+	static readonly Dictionary<string, int> sizes = new Dictionary<string, int> {
+		{ "GameController.prefabIcon", 7 }, { "GameController.prefabPlanet", 7 }, { "GameController.prefabUnit", 11 },
+		{ "GameController.prefabModule", 21 }, { "GameController.prefabDebris", 3 }, { "GameController.prefabProjectile", 11 },
+		{ "GameController.prefabProjectileLaunch", 11 }, { "GameController.prefabProjectileHit", 11 },
+		{ "GameController.prefabExplosion", 6 }, { "GameController.prefabShieldImpact", 5 },
+		{ "MenuCampaign.mapBoxColor", 6 }, { "MenuEditor.mapBoxColor", 6 }, { "MenuSharedMaps.mapBoxColor", 6 },
+		{ "MenuBattleSimulator.playerDifficulty", 7 }, { "MenuBattleSimulator.playerColor", 7 },
+		{ "MenuBattleSimulator.playerTeam", 7 }, { "MenuBattleSimulator.labelplayer", 7 },
+		{ "PanelMainMenu.fileButtons", 0 }, { "PanelMenu.fileButtons", 0 }, { "Music.tracks", 3 },
+		{ "PanelEditor.pages", 110 }, { "PanelEditor.navigationButtons", 110 }, { "PanelEditor.pageNames", 110 },
+		{ "PanelEditor.helpText", 11 }, { "PanelEditor.editorTab", 11 }, { "PanelEditor.editorHelpPage", 11 },
+		{ "PanelEditor.playerLabel", 8 }, { "PanelEditor.playerEdit", 8 }, { "PanelEditor.playerActive", 8 }, { "PanelEditor.playerTeam", 8 },
+		{ "PanelEditor.playerUpgradeLevel", 16 }, { "PanelEditor.playerUpgradeMax", 16 },
+		{ "PanelEditor.playerLabelUnit", 20 }, { "PanelEditor.playerUnit", 20 }, { "PanelEditor.elementVariableLabel", 10 },
+		{ "PanelEditor.varInt", 5 }, { "PanelEditor.varFloat", 5 }, { "PanelEditor.varString", 5 }, { "PanelEditor.varBool", 5 },
+		{ "PanelEditor.varVector2", 5 }, { "PanelEditor.varVector2X", 5 }, { "PanelEditor.varVector2Y", 5 },
+	};
+
+	// Engine-type fields of prefab scripts that the prefab itself holds (the rest stay unset).
+	static readonly HashSet<string> prefabHolds = new HashSet<string> {
+		"Music.sound", "Music.tracks", "PlanetPoint.planetLight", "AlertButton.top", "FileButton.textName", "FileButton.textTime",
+		"LevelButton.textName", "ElementButton.text", "ElementButton.foreground", "Unit.thruster",
+	};
+
+	// Object names the code looks for.
+	static readonly Dictionary<string, string> names = new Dictionary<string, string> {
+		{ "MenuEditor.levelListContainer", "ContentContainer" }, { "MenuSharedMaps.levelListContainer", "ContentContainer" },
+	};
+
+	/// <summary>Invariant numbers, the two scenes registered, the prefabs made anew.</summary>
+	public static void Register(){
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		prefabs.Clear();
+		EngineHost.RegisterScene("Menu", BuildMenu);
+		EngineHost.RegisterScene("Level", BuildLevel);
+	}
+
+	static void BuildMenu(){
+		scene.Clear();
+		Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+		Make("EventSystem", null, typeof(EventSystem));
+		Make("Steam", null, typeof(SteamManager), typeof(SteamScript));
+		GameObject canvas = Make("Canvas", null, typeof(RectTransform));
+		Make("MenuMain", canvas, typeof(MenuMain), typeof(PanelMainMenu));
+		Make("MenuCampaign", canvas, typeof(MenuCampaign));
+		Make("MenuSharedMaps", canvas, typeof(MenuSharedMaps));
+		Make("MenuBattleSimulator", canvas, typeof(MenuBattleSimulator));
+		Make("MenuEditor", canvas, typeof(MenuEditor));
+		WireScene();
+	}
+
+	static void BuildLevel(){
+		scene.Clear();
+		Make("Main Camera", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
+		Make("EventSystem", null, typeof(EventSystem));
+		Make("GameController", null, typeof(GameController), typeof(MapLoader), typeof(MapSaver), typeof(MapRestarter), typeof(MapGenerator),
+			typeof(MapFinalizer), typeof(GameAI), typeof(Events), typeof(CodeProfiler)).tag = "GameController";
+		GameObject canvas = Make("Canvas", null, typeof(RectTransform));
+		foreach (Type t in new[] { typeof(PanelMenu), typeof(PanelEditor), typeof(PanelModule), typeof(PanelSolarModule), typeof(PanelUnit), typeof(PanelAutobuild), typeof(PanelUpgrade) }) {
+			Make(t.Name, canvas, t);
+		}
+		WireScene();
+	}
+
+	/// <summary>A new object with the given components; own scripts join the scene being built.</summary>
+	public static GameObject Make(string name, GameObject parent, params Type[] types){
+		GameObject g = new GameObject(name);
+		if (parent != null) {
+			g.transform.SetParent(parent.transform);
+		}
+		foreach (Type t in types) {
+			Component c = g.AddComponent(t);
+			if (c is MonoBehaviour b && t.Assembly == game && !parent.IsPrefab()) {
+				scene.Add(b);
+			}
+		}
+		return g;
+	}
+
+	static bool IsPrefab(this GameObject g){
+		return g != null && g.transform.root.gameObject.name.StartsWith("prefab:");
+	}
+
+	static void WireScene(){
+		foreach (MonoBehaviour b in scene.ToArray()) {
+			Wire(b, false);
+		}
+	}
+
+	/// <summary>Fills the unset public fields of one script, as its inspector would.</summary>
+	static void Wire(MonoBehaviour c, bool prefab){
+		Type type = c.GetType();
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+			string key = type.Name + "." + f.Name;
+			Type t = f.FieldType;
+			if (t.IsArray && t.GetArrayRank() == 1) {
+				Array a = (Array)f.GetValue(c);
+				if (sizes.TryGetValue(key, out int n) && (a == null || a.Length != n)) {
+					Array b = Array.CreateInstance(t.GetElementType(), n);
+					if (a != null) {
+						Array.Copy(a, b, Math.Min(a.Length, n));
+					}
+					f.SetValue(c, a = b);
+				}
+				if (a == null || !typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType())) {
+					continue;
+				}
+				for (int i = 0; i < a.Length; i++) {
+					if ((UnityEngine.Object)a.GetValue(i) == null) {
+						a.SetValue(Fill(c, key, t.GetElementType(), i, prefab), i);
+					}
+				}
+			}
+			else if (typeof(UnityEngine.Object).IsAssignableFrom(t) && (UnityEngine.Object)f.GetValue(c) == null) {
+				f.SetValue(c, Fill(c, key, t, -1, prefab));
+			}
+		}
+	}
+
+	static UnityEngine.Object Fill(MonoBehaviour owner, string key, Type t, int index, bool prefab){
+		string field = key.Substring(key.IndexOf('.') + 1);
+		string name = names.TryGetValue(key, out string n) ? n : field + (index >= 0 ? index.ToString() : "");
+		if (field.ToLower().Contains("prefab") || field.StartsWith("effect") || field == "mapBoxColor") {
+			GameObject p = Prefab(key, index);
+			return t == typeof(GameObject) ? (UnityEngine.Object)p : p.GetComponent(t);
+		}
+		if (t.Assembly == game) {
+			GameObject root = owner.transform.root.gameObject;
+			foreach (MonoBehaviour b in prefab ? root.GetComponentsInChildren<MonoBehaviour>() : scene.ToArray()) {
+				if (t.IsInstanceOfType(b)) {
+					return b;
+				}
+			}
+			return null;
+		}
+		if (prefab && !prefabHolds.Contains(key)) {
+			return null;
+		}
+		if (t == typeof(AudioClip)) {
+			return new AudioClip();
+		}
+		// Each control sits on its own object under a holder, so its parent is its own (a button's
+		// label, a swatch group) and hiding it hides nothing else.
+		GameObject holder = Make(name + " holder", owner.gameObject, typeof(RectTransform));
+		if (t == typeof(GameObject)) {
+			return Make(name, holder, typeof(RectTransform), typeof(Image));
+		}
+		if (t == typeof(Transform) || t == typeof(RectTransform)) {
+			return Make(name, holder, typeof(RectTransform)).transform;
+		}
+		GameObject g = Make(name, holder, typeof(RectTransform), t == typeof(Renderer) ? typeof(MeshRenderer) : t);
+		if (t == typeof(Button) || t == typeof(Toggle) || t == typeof(Dropdown)) {
+			g.AddComponent<Image>();
+			Make(name + " label", g, typeof(Text));
+		}
+		if (t == typeof(InputField)) {
+			g.GetComponent<InputField>().textComponent = Make(name + " text", g, typeof(Text)).GetComponent<Text>();
+		}
+		return g.GetComponent(t);
+	}
+
+	/// <summary>A prefab, made once and kept outside the scenes, as an asset is.</summary>
+	static GameObject Prefab(string key, int index){
+		string id = key + (index >= 0 ? "[" + index + "]" : "");
+		if (prefabs.TryGetValue(id, out GameObject p) && p != null) {
+			return p;
+		}
+		p = new GameObject("prefab:" + id);
+		EngineHost.MarkAsPrefab(p);
+		Prefabs.Build(p, key.Substring(key.IndexOf('.') + 1), index);
+		foreach (MonoBehaviour b in p.GetComponentsInChildren<MonoBehaviour>()) {
+			if (b.GetType().Assembly == game) {
+				Wire(b, true);
+			}
+		}
+		prefabs[id] = p;
+		return p;
+	}
+
+	/// <summary>The first script of that type in the scene last built (for the tests).</summary>
+	public static T Get<T>() where T : MonoBehaviour {
+		foreach (MonoBehaviour b in scene) {
+			if (b is T t && t != null) {
+				return t;
+			}
+		}
+		return null;
+	}
+}
