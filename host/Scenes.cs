@@ -165,7 +165,7 @@ public static class Scenes {
 		// label, a swatch group) and hiding it hides nothing else.
 		GameObject holder = Make(name + " holder", owner.gameObject, typeof(RectTransform));
 		if (t == typeof(GameObject)) {
-			return Make(name, holder, typeof(RectTransform), typeof(Image));
+			return Make(name, holder, typeof(RectTransform), typeof(Image), typeof(MeshRenderer));
 		}
 		if (t == typeof(Transform) || t == typeof(RectTransform)) {
 			return Make(name, holder, typeof(RectTransform)).transform;
