@@ -126,8 +126,8 @@ public class Projectile : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// True when the live target comes within its size of this frame's step: half the selection
-	/// box of a module or unit, the star radius for a star module.
+	/// True when the live target comes within its size of this frame's step (half the selection
+	/// box of a module or unit, the star radius for a star module); the shot is then moved there.
 	/// </summary>
 	bool TargetInPath(Vector2 step) {
 
@@ -161,7 +161,14 @@ public class Projectile : MonoBehaviour {
 		float stepSquared = step.x * step.x + step.y * step.y;
 		float t = stepSquared > 0 ? Mathf.Clamp((offset.x * step.x + offset.y * step.y) / stepSquared, 0f, 1f) : 0f;
 
-		return Vector2.Distance(offset, step * t) <= radius;
+		if (Vector2.Distance(offset, step * t) > radius) {
+			return false;
+		}
+
+		// The shot stops where it meets the target: the centre of its splash.
+		transform.position += new Vector3(step.x * t, step.y * t, 0);
+		UpdateCenterPoint();
+		return true;
 
 	}
 
