@@ -11,6 +11,7 @@ public class WorldTests {
 	// the top player, at star 2 (planets 3, 4; modules 45 relay, 46 refinery, 47 factory).
 	static GameController Campaign(int level){
 		Harness.Start();
+		Random.InitState(level);
 		Harness.Frames(2);
 		MenuCampaign mc = Harness.Get<MenuCampaign>();
 		mc.levelShown = level;
@@ -139,6 +140,30 @@ public class WorldTests {
 	}
 
 	[Fact]
+	public void SavingOverASaveAsksFirstAndABlankNameSavesNothing(){
+		GameController g = Campaign(1);
+		PanelMenu menu = Harness.Get<PanelMenu>();
+		string path = FileManager.BuildLevelFilePath(FileManager.GetFolderDataSaves(), "A");
+		menu.ShowMenu();
+		menu.saveGameName.text = "?!";
+		menu.SaveGame(false);
+		Assert.Empty(System.IO.Directory.GetFiles(FileManager.GetFolderDataSaves()));
+		menu.saveGameName.text = "A";
+		menu.SaveGame(false);
+		System.DateTime first = System.IO.File.GetLastWriteTimeUtc(path);
+		menu.ShowMenu();
+		System.Threading.Thread.Sleep(20);
+		menu.SaveGame(false);
+		Assert.Equal("Save", menu.verificationType);
+		Assert.True(menu.verificationPanel.activeSelf);
+		Assert.Equal(first, System.IO.File.GetLastWriteTimeUtc(path));
+		menu.SetVerification("Yes");
+		Assert.NotEqual(first, System.IO.File.GetLastWriteTimeUtc(path));
+		Assert.False(g.panelMenuShown);
+		NoExceptions();
+	}
+
+	[Fact]
 	public void TheTopPlayersFinishedModulePicksAUnitToBuild(){
 		// Slip S6: unitBuildable held players 0..players-1 only.
 		GameController g = Campaign(1);
@@ -158,6 +183,7 @@ public class WorldTests {
 	[Fact]
 	public void ABattleSimulatorMapRestarts(){
 		Harness.Start();
+		Random.InitState(7);
 		Harness.Frames(2);
 		GameController g = BattleSim();
 		Assert.Equal(0, g.level);
@@ -320,7 +346,7 @@ public class WorldTests {
 			Assert.False(g.moduleActive[m]);
 		}
 		Assert.False(g.playerUnitActive[1, cracker.unitID]);
-		Assert.Equal(0, g.starPlanets[2] - 1);
+		Assert.Equal(1, g.starPlanets[2]);
 		Harness.Frames(30, 0.1f);
 		NoExceptions();
 	}
