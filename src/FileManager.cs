@@ -33,7 +33,7 @@ public class FileManager : MonoBehaviour {
 	public static string fileSharedProgress = "Progress.xml";//File with player progress for shared courses
 
 	public static string GetFolderRoot(){
-		string path = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments)+"/",folderRoot);
+		string path = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile)+"/",folderRoot);
 		// Every nested getter goes through here, so the root is created before any subfolder.
 		CreateDirectoryIfMissing(path);
 		return path;

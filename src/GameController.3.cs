@@ -315,7 +315,8 @@ public partial class GameController {
 					float r = n == 1 ? 0 : Mathf.Max(formationSpacing, formationSpacing * n / (2 * Mathf.PI));
 					point = GetValidUnitPlacement(target + new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * r, 0, starNumber);
 				}else{
-					point = GetValidUnitPlacement(target, formationSpacing * Mathf.Sqrt(n), starNumber);
+					// A lone ship goes to the point itself.
+					point = GetValidUnitPlacement(target, formationSpacing * Mathf.Sqrt(n - 1), starNumber);
 				}
 				kind.Value[i].SetTarget(1, point, starNumber);
 			}
