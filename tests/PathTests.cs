@@ -109,7 +109,7 @@ public class PathTests {
 		}, 120));
 		Assert.True(lane && viaStar1);
 		Assert.False(u.inStarLane);
-		Assert.True(Vector2.Distance(u.centerPoint2, target) < 12);
+		Assert.True(Vector2.Distance(u.centerPoint2, target) < 4);
 		Assert.Contains(0, g.starPlayerUnits[2, 1]);
 		Assert.Empty(g.starPlayerUnits[0, 1]);
 		Assert.Equal(0, EngineHost.ExceptionCount);
@@ -140,7 +140,11 @@ public class PathTests {
 		foreach (int i in refinery.harvesters) {
 			h = g.playerUnits[1, i];
 		}
+		Assert.True(RunUntil(() => h.targetType == 5, 10));
+		Debris rock = g.debris[h.targetID];
+		double rockMetal = rock.metal;
 		Assert.True(RunUntil(() => h.metal >= h.metalStorage, 40));
+		Assert.Equal(rockMetal - h.metal, rock.metal, 2);
 		Assert.Equal(4, h.targetType);
 		float metal = 0, before = 0;
 		Assert.True(RunUntil(() => {
