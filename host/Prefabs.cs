@@ -102,12 +102,15 @@ public static class Prefabs {
 				module.moduleType = i;
 				module.moduleLevel = (i - 1) / 5;
 				module.healthBarDistance = 1;
+				// No production until built: completion picks the unit.
+				module.buildUnit = -1;
 				return;
 			}
 			SolarModule solar = p.AddComponent<SolarModule>();
 			solar.moduleType = i;
 			solar.moduleLevel = 3;
 			solar.colorShade = 1;
+			solar.buildUnit = -1;
 			solar.Component1 = Scenes.Make("Component1", p, typeof(MeshRenderer));
 			solar.Component2 = Scenes.Make("Component2", solar.Component1, typeof(MeshRenderer));
 			Scenes.Make("Muzzle", solar.Component2, typeof(RectTransform));

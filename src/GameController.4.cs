@@ -170,19 +170,20 @@ public partial class GameController {
 			}
 			return;
 		}
+		// A last click of 0 is none: clicks in the level's first half second are single.
 		float now = Time.timeSinceLevelLoad;
 		bool doubleClick = false;
 		if (t == 4) {
 			Unit u = playerUnits[pickPlayer, pickID];
-			doubleClick = now - u.selectionLastClick < u.selectionDoubleClickTime;
+			doubleClick = u.selectionLastClick > 0 && now - u.selectionLastClick < u.selectionDoubleClickTime;
 			u.selectionLastClick = now;
 		}
 		else if (t == 3) {
-			doubleClick = now - modules[pickID].selectionLastClick < modules[pickID].selectionDoubleClickTime;
+			doubleClick = modules[pickID].selectionLastClick > 0 && now - modules[pickID].selectionLastClick < modules[pickID].selectionDoubleClickTime;
 			modules[pickID].selectionLastClick = now;
 		}
 		else if (t == 1) {
-			doubleClick = now - stars[pickID].selectionLastClick < stars[pickID].selectionDoubleClickTime;
+			doubleClick = stars[pickID].selectionLastClick > 0 && now - stars[pickID].selectionLastClick < stars[pickID].selectionDoubleClickTime;
 			stars[pickID].selectionLastClick = now;
 		}
 
