@@ -115,6 +115,12 @@ public class InputTests {
 		foreach (Unit u in new[] { a, b, c }) {
 			Assert.True(Vector2.Distance(u.centerPoint2, point) < 20, u.centerPoint2.ToString());
 		}
+
+		Unit enemy = Ship(g, 1, 1100, 600);
+		Assert.Equal(2, enemy.player);
+		Click(1, enemy.centerPoint2);
+		Assert.True(a.targetType == 3 && a.targetID == enemy.unitID && a.targetPlayer == 2 && a.targetSpecific);
+		Assert.Contains(g.canvasUnitIcons.GetComponentsInChildren<MoveCursor>(), m => m.image.color == Color.red);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
@@ -198,16 +204,17 @@ public class InputTests {
 		Assert.True(panel.gameObject.activeSelf);
 		panel.ToggleAutobuild();
 		Assert.True(g.autobuildActive);
+		// Only factories wanted; with the map's even priorities the missing turret would come first.
 		for (int i = 1; i <= 5; i++) {
-			panel.sliders[i].value = i == 5 ? 1 : 0;
+			panel.sliders[i].value = i == 3 ? 1 : 0;
 			panel.UpdateSettings(i);
 		}
-		Assert.Equal(1, g.playerBuildPriority[1, 5]);
-		Assert.Equal(0, g.playerBuildPriority[1, 3]);
+		Assert.Equal(1, g.playerBuildPriority[1, 3]);
+		Assert.Equal(0, g.playerBuildPriority[1, 5]);
 
 		Harness.Frames(12, 0.5f);
-		int turrets = Enumerable.Range(0, g.planetCount * g.moduleMax).Count(m => g.moduleActive[m] && g.modules[m].player == 1 && g.modules[m].moduleType == 5);
-		Assert.True(turrets >= 1);
+		int[] types = Enumerable.Range(0, g.planetCount * g.moduleMax).Where(m => g.moduleActive[m] && g.modules[m].player == 1).Select(m => g.modules[m].moduleType).ToArray();
+		Assert.Equal(new[] { 1, 2, 3, 3, 4 }, types.OrderBy(t => t));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
