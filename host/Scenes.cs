@@ -82,6 +82,10 @@ public static class Scenes {
 			Make(t.Name, canvas, t);
 		}
 		WireScene();
+		// The autobuild sliders hold build priorities (the maps' default 50).
+		foreach (Slider s in Get<PanelAutobuild>().sliders) {
+			s.maxValue = 100;
+		}
 	}
 
 	/// <summary>A new object with the given components; own scripts join the scene being built.</summary>

@@ -202,14 +202,15 @@ public class InputTests {
 		PanelAutobuild panel = Harness.Get<PanelAutobuild>();
 		Harness.Get<PanelMenu>().ShowAutobuild();
 		Assert.True(panel.gameObject.activeSelf);
+		Assert.Equal(50, panel.sliders[3].value);
 		panel.ToggleAutobuild();
 		Assert.True(g.autobuildActive);
 		// Only factories wanted; with the map's even priorities the missing turret would come first.
 		for (int i = 1; i <= 5; i++) {
-			panel.sliders[i].value = i == 3 ? 1 : 0;
+			panel.sliders[i].value = i == 3 ? 100 : 0;
 			panel.UpdateSettings(i);
 		}
-		Assert.Equal(1, g.playerBuildPriority[1, 3]);
+		Assert.Equal(100, g.playerBuildPriority[1, 3]);
 		Assert.Equal(0, g.playerBuildPriority[1, 5]);
 
 		Harness.Frames(12, 0.5f);
