@@ -43,6 +43,24 @@ public static class Scenes {
 		"LevelButton.textName", "ElementButton.text", "ElementButton.foreground", "Unit.thruster",
 	};
 
+	// Slider ranges a scene's inspector holds ("Class.field": min, max); the rest keep 0..1.
+	static readonly Dictionary<string, Vector2> ranges = new Dictionary<string, Vector2> {
+		{ "MenuBattleSimulator.stars", new Vector2(2, 40) }, { "MenuBattleSimulator.systemSize", new Vector2(100, 300) },
+		{ "MenuBattleSimulator.planets", new Vector2(0, 8) }, { "MenuBattleSimulator.mapSize", new Vector2(4, 40) },
+		{ "MenuBattleSimulator.lanes", new Vector2(0, 10) }, { "MenuBattleSimulator.enemies", new Vector2(1, 5) },
+		{ "MenuBattleSimulator.metalStart", new Vector2(0, 20) }, { "MenuBattleSimulator.metalStorage", new Vector2(1, 20) },
+		{ "MenuBattleSimulator.researchStart", new Vector2(0, 20) }, { "MenuBattleSimulator.researchStorage", new Vector2(1, 40) },
+		{ "MenuBattleSimulator.command", new Vector2(1, 40) }, { "MenuBattleSimulator.upgradeModules", new Vector2(1, 4) },
+		{ "MenuBattleSimulator.upgradeEconomy", new Vector2(0, 10) }, { "MenuBattleSimulator.upgradeMilitary", new Vector2(0, 10) },
+		{ "MenuEditor.mapWidth", new Vector2(1000, 10000) }, { "MenuEditor.mapHeight", new Vector2(1000, 10000) },
+	};
+
+	// Dropdown options a scene holds ("Class.field").
+	static readonly Dictionary<string, string[]> options = new Dictionary<string, string[]> {
+		{ "MenuBattleSimulator.playerTeam", new[] { "Team 1", "Team 2", "Team 3", "Team 4", "Team 5", "Team 6" } },
+		{ "MenuBattleSimulator.playerDifficulty", new[] { "Easiest", "Easy", "Normal", "Hard", "Harder", "Hardest" } },
+	};
+
 	// Object names the code looks for.
 	static readonly Dictionary<string, string> names = new Dictionary<string, string> {
 		{ "MenuEditor.levelListContainer", "ContentContainer" }, { "MenuSharedMaps.levelListContainer", "ContentContainer" },
@@ -174,6 +192,13 @@ public static class Scenes {
 		if (t == typeof(Button) || t == typeof(Toggle) || t == typeof(Dropdown)) {
 			g.AddComponent<Image>();
 			Make(name + " label", g, typeof(Text));
+		}
+		if (t == typeof(Slider) && ranges.TryGetValue(key, out Vector2 r)) {
+			g.GetComponent<Slider>().maxValue = r.y;
+			g.GetComponent<Slider>().minValue = r.x;
+		}
+		if (t == typeof(Dropdown) && options.TryGetValue(key, out string[] o)) {
+			g.GetComponent<Dropdown>().AddOptions(new List<string>(o));
 		}
 		if (t == typeof(InputField)) {
 			g.GetComponent<InputField>().textComponent = Make(name + " text", g, typeof(Text)).GetComponent<Text>();

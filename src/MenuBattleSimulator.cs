@@ -69,6 +69,7 @@ public class MenuBattleSimulator : MonoBehaviour {
 		LoadSettings();
 
 		//Color Picker
+		colorPicker.SetActive(true);
 		Transform[] existing = colorPicker.GetComponentsInChildren<Transform>();
 		// Index 0 is the picker's own transform, so starting at 2 keeps the first two and removes
 		// swatches left from an earlier call.

@@ -21,6 +21,8 @@ public static class Harness {
 		SteamAPI.SteamId = 76561190000000042;
 		Home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Home);
+		// MyDocuments, where FileManager keeps BFO2, is HOME/Documents when that folder exists.
+		Directory.CreateDirectory(Path.Combine(Home, "Documents"));
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Scenes.Register();
 		EngineHost.LoadScene("Menu");
