@@ -142,7 +142,7 @@ public static class Scenes {
 	static UnityEngine.Object Fill(MonoBehaviour owner, string key, Type t, int index, bool prefab){
 		string field = key.Substring(key.IndexOf('.') + 1);
 		string name = names.TryGetValue(key, out string n) ? n : field + (index >= 0 ? index.ToString() : "");
-		if (field.ToLower().Contains("prefab") || field.StartsWith("effect") || field == "mapBoxColor") {
+		if (field.ToLower().Contains("prefab") || (field.StartsWith("effect") && t == typeof(GameObject)) || field == "mapBoxColor") {
 			GameObject p = Prefab(key, index);
 			return t == typeof(GameObject) ? (UnityEngine.Object)p : p.GetComponent(t);
 		}
