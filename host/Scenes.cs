@@ -178,6 +178,7 @@ public static class Scenes {
 		if (t == typeof(InputField)) {
 			g.GetComponent<InputField>().textComponent = Make(name + " text", g, typeof(Text)).GetComponent<Text>();
 		}
+		SetControl(key, g);
 		return g.GetComponent(t);
 	}
 
@@ -207,5 +208,32 @@ public static class Scenes {
 			}
 		}
 		return null;
+	}
+
+	// Slider ranges and dropdown options a scene's inspector gives ("Class.field").
+	static readonly Dictionary<string, Vector2> ranges = new Dictionary<string, Vector2> {
+		{ "MenuBattleSimulator.stars", new Vector2(2, 30) }, { "MenuBattleSimulator.systemSize", new Vector2(100, 300) },
+		{ "MenuBattleSimulator.planets", new Vector2(1, 6) }, { "MenuBattleSimulator.mapSize", new Vector2(4, 20) },
+		{ "MenuBattleSimulator.lanes", new Vector2(0, 10) }, { "MenuBattleSimulator.enemies", new Vector2(1, 5) },
+		{ "MenuBattleSimulator.metalStart", new Vector2(0, 10) }, { "MenuBattleSimulator.metalStorage", new Vector2(1, 10) },
+		{ "MenuBattleSimulator.researchStart", new Vector2(0, 10) }, { "MenuBattleSimulator.researchStorage", new Vector2(1, 20) },
+		{ "MenuBattleSimulator.command", new Vector2(1, 20) }, { "MenuBattleSimulator.upgradeModules", new Vector2(1, 5) },
+		{ "MenuBattleSimulator.upgradeEconomy", new Vector2(0, 10) }, { "MenuBattleSimulator.upgradeMilitary", new Vector2(0, 10) },
+		{ "MenuEditor.mapWidth", new Vector2(1000, 5000) }, { "MenuEditor.mapHeight", new Vector2(1000, 5000) },
+	};
+	static readonly Dictionary<string, string[]> options = new Dictionary<string, string[]> {
+		{ "MenuBattleSimulator.playerTeam", new[] { "1", "2", "3", "4", "5", "6" } },
+		{ "MenuBattleSimulator.playerDifficulty", new[] { "Easiest", "Easy", "Normal", "Hard", "Harder", "Hardest" } },
+		{ "MenuSharedMaps.levelMyRatingText", new[] { "", "1", "2", "3", "4", "5" } },
+	};
+
+	static void SetControl(string key, GameObject g){
+		if (ranges.TryGetValue(key, out Vector2 r)) {
+			g.GetComponent<Slider>().maxValue = r.y;
+			g.GetComponent<Slider>().minValue = r.x;
+		}
+		if (options.TryGetValue(key, out string[] o)) {
+			g.GetComponent<Dropdown>().AddOptions(new List<string>(o));
+		}
 	}
 }

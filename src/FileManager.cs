@@ -3,7 +3,7 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Every path sits under MyDocuments/BFO2. Folder getters create missing folders on each call; file
+/// Every path sits under UserProfile/BFO2. Folder getters create missing folders on each call; file
 /// getters create only the parent folder, never the file.
 /// </summary>
 public class FileManager : MonoBehaviour {
@@ -33,7 +33,7 @@ public class FileManager : MonoBehaviour {
 	public static string fileSharedProgress = "Progress.xml";//File with player progress for shared courses
 
 	public static string GetFolderRoot(){
-		string path = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments)+"/",folderRoot);
+		string path = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile)+"/",folderRoot);
 		// Every nested getter goes through here, so the root is created before any subfolder.
 		CreateDirectoryIfMissing(path);
 		return path;

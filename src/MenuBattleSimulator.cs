@@ -68,7 +68,8 @@ public class MenuBattleSimulator : MonoBehaviour {
 		persistData.LoadSettings();
 		LoadSettings();
 
-		//Color Picker
+		//Color Picker (shown while it is rebuilt: LoadSettings hid it, and hidden children are not found)
+		colorPicker.SetActive(true);
 		Transform[] existing = colorPicker.GetComponentsInChildren<Transform>();
 		// Index 0 is the picker's own transform, so starting at 2 keeps the first two and removes
 		// swatches left from an earlier call.

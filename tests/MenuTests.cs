@@ -105,4 +105,64 @@ public class MenuTests {
 		Assert.Equal(3, game.starCount);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
+
+	[Fact]
+	public void CompletingLevelOneRecordsItAndOpensLevelTwo(){
+		Harness.Start();
+		Harness.Frames(2);
+		MenuCampaign mc = Harness.Get<MenuCampaign>();
+		mc.levelShown = 1;
+		mc.LoadFile();
+		Harness.Frames(2);
+		GameController game = Harness.Get<GameController>();
+		// The enemy joins the player's team: "all enemies destroyed" holds, and the level is won.
+		game.playerTeam[2] = game.playerTeam[1];
+		Harness.Frames(3);
+		Assert.True(game.gameOver);
+		string progress = File.ReadAllText(FileManager.GetFileProgress());
+		Assert.Contains("<Level ID=\"1\"", progress);
+		Assert.Contains("Complete=\"True\"", progress);
+		Assert.Contains("<Tech ID=", progress);
+
+		game.panelMenu.QuitGame(true);
+		Harness.Frames(2);
+		mc = Harness.Get<MenuCampaign>();
+		Assert.Equal(3, mc.gridColor[mc.levelX[1], mc.levelY[1]]);
+		Assert.Equal(2, mc.gridColor[mc.levelX[2], mc.levelY[2]]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheBattleSimulatorStoresRandomizesResetsAndStarts(){
+		Harness.Start();
+		Harness.Frames(2);
+		Harness.Get<MenuMain>().ShowMenu(2);
+		MenuBattleSimulator bs = Harness.Get<MenuBattleSimulator>();
+		bs.stars.value = 12;
+		bs.enemies.value = 2;
+		bs.playerTeam[3].value = 1;
+		bs.playerDifficulty[3].value = 5;
+		bs.SetSettings();
+		PersistData pd = Harness.Persist;
+		Assert.Equal(12, pd.stars);
+		Assert.Equal(2, pd.playerTeam[3]);
+		Assert.Equal(2f, pd.playerDifficulty[3]);
+		Assert.Contains("<Stars>12</Stars>", File.ReadAllText(FileManager.GetFileSettings()));
+
+		bs.Randomize("Resources");
+		Assert.Contains("<MetalStart>" + pd.metalStart + "</MetalStart>", File.ReadAllText(FileManager.GetFileSettings()));
+		bs.Randomize("Map");
+		bs.ResetDefault("Map");
+		Assert.Equal(8, pd.stars);
+		Assert.Equal(8f, bs.stars.value);
+		Assert.Equal(2, pd.enemies);
+
+		bs.GenerateMap();
+		Harness.Frames(2);
+		GameController game = Harness.Get<GameController>();
+		Assert.Equal(3, game.playerCount);
+		Assert.Equal(2, game.playerTeam[3]);
+		Assert.Equal(8, game.starCount);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
 }
