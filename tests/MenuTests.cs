@@ -165,4 +165,162 @@ public class MenuTests {
 		Assert.Equal(8, game.starCount);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
+
+	// The editor menu with the two campaign levels as its maps "Alpha" and "Beta" (cells 0,0 and 0,1
+	// in the order the folder lists them).
+	static MenuEditor OpenEditor(){
+		Harness.Start();
+		File.WriteAllText(FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), "Alpha"), ResourceLevel(1));
+		File.WriteAllText(FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), "Beta"), ResourceLevel(2));
+		Harness.Frames(2);
+		Harness.Get<MenuMain>().ShowMenu(3);
+		Harness.Frames(1);
+		return Harness.Get<MenuEditor>();
+	}
+
+	// The mouse moved onto a cell of the editor's grid, then a left click there.
+	static void ClickCell(MenuEditor me, int x, int y){
+		Input.mousePosition = Camera.main.WorldToScreenPoint(me.gridColorA[x, y].transform.position);
+		Harness.Frames(1);
+		Input.SetMouseButton(0, true);
+		Harness.Frames(1);
+		Input.SetMouseButton(0, false);
+	}
+
+	[Fact]
+	public void TheEditorMakesGeneratedAndBlankMapsAndRefusesBadNames(){
+		MenuEditor me = OpenEditor();
+		ClickCell(me, 3, 2);
+		Assert.True(me.newMapPanel.activeSelf);
+		me.CreateNewMap();
+		Assert.Equal("Warning", me.verificationType);
+		me.mapName.text = "Beta";
+		me.CreateNewMap();
+		Harness.Frames(1);
+		Assert.Equal("Warning", me.verificationType);
+		Assert.NotNull(Harness.Get<MenuEditor>());
+
+		me.mapName.text = "Nebula";
+		me.mapRandomlyGenerate.isOn = true;
+		me.mapWidth.value = 2000;
+		me.CreateNewMap();
+		Harness.Frames(2);
+		GameController game = Harness.Get<GameController>();
+		Assert.True(game.editMode);
+		Assert.Equal(2000f, game.sizeX);
+		Assert.True(game.starCount >= 2);
+		game.panelMenu.SaveGame(true);
+		game.panelMenu.QuitGame(true);
+		Harness.Frames(2);
+		me = Harness.Get<MenuEditor>();
+		int nebula = me.levelName.IndexOf("Nebula");
+		Assert.Equal(nebula, me.gridLevel[3, 2]);
+		Assert.Equal(4, me.gridColor[3, 2]);
+
+		ClickCell(me, 4, 2);
+		me.mapName.text = "Void";
+		me.mapRandomlyGenerate.isOn = false;
+		me.CreateNewMap();
+		Harness.Frames(2);
+		game = Harness.Get<GameController>();
+		Assert.True(game.editMode);
+		Assert.Equal(0, game.starCount);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheEditorPlaysAndEditsAMap(){
+		MenuEditor me = OpenEditor();
+		int beta = me.levelName.IndexOf("Beta");
+		ClickCell(me, me.levelX[beta], me.levelY[beta]);
+		Assert.Equal("Beta", me.levelNameText.text);
+		me.LoadFile(false);
+		Harness.Frames(2);
+		GameController game = Harness.Get<GameController>();
+		Assert.False(game.editMode);
+		Assert.Equal(4, game.starCount);
+		game.panelMenu.QuitGame(true);
+		Harness.Frames(2);
+
+		me = Harness.Get<MenuEditor>();
+		ClickCell(me, me.levelX[beta], me.levelY[beta]);
+		me.LoadFile(true);
+		Harness.Frames(2);
+		Assert.True(Harness.Get<GameController>().editMode);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheEditorMovesCopiesRenamesFinalizesAndDeletesMaps(){
+		MenuEditor me = OpenEditor();
+		string folder = FileManager.GetFolderEditorLevels();
+		int alpha = me.levelName.IndexOf("Alpha"), beta = me.levelName.IndexOf("Beta");
+		int ax = me.levelX[alpha], ay = me.levelY[alpha], bx = me.levelX[beta], by = me.levelY[beta];
+		ClickCell(me, ax, ay);
+		// A move to a taken cell is refused.
+		me.MoveMap();
+		ClickCell(me, bx, by);
+		Assert.Equal(alpha, me.gridLevel[ax, ay]);
+		Assert.Equal("Move", me.mode);
+		ClickCell(me, 2, 3);
+		Assert.Equal(-1, me.gridLevel[ax, ay]);
+		Assert.Equal(alpha, me.gridLevel[2, 3]);
+		Assert.Equal(4, me.gridColor[2, 3]);
+
+		// The copy goes to the clicked cell and leaves the first free cell (Alpha's old one) free (S18).
+		ClickCell(me, 2, 3);
+		me.CopyMap();
+		ClickCell(me, 5, 2);
+		Assert.Equal("Alpha 1", me.levelName[me.gridLevel[5, 2]]);
+		Assert.True(File.Exists(FileManager.BuildLevelFilePath(folder, "Alpha 1")));
+		Assert.Equal(-1, me.gridLevel[ax, ay]);
+		ClickCell(me, bx, by);
+		me.MoveMap();
+		ClickCell(me, ax, ay);
+		Assert.Equal(beta, me.gridLevel[ax, ay]);
+
+		// Rename: a name in use is refused, a new one moves the file.
+		ClickCell(me, ax, ay);
+		me.RenameMap(false);
+		me.verificationInput.text = "Alpha";
+		me.SetVerification("Yes");
+		Assert.Equal("A map with that name already exists", me.verificationText.text);
+		me.verificationInput.text = "Gamma";
+		me.SetVerification("Yes");
+		Assert.Equal("Gamma", me.levelNameText.text);
+		Assert.True(File.Exists(FileManager.BuildLevelFilePath(folder, "Gamma")));
+		Assert.False(File.Exists(FileManager.BuildLevelFilePath(folder, "Beta")));
+
+		me.FinalizeMap(false);
+		me.SetVerification("Yes");
+		Assert.Equal(3, me.gridColor[ax, ay]);
+		Assert.Contains("Name=\"Gamma\" LastUpdate", File.ReadAllText(FileManager.GetFileEditorData()));
+		Assert.Contains("Finalized=\"True\"", File.ReadAllText(FileManager.GetFileEditorData()));
+
+		ClickCell(me, 2, 3);
+		me.DeleteMap(false);
+		me.SetVerification("Cancel");
+		Assert.True(File.Exists(FileManager.BuildLevelFilePath(folder, "Alpha")));
+		me.DeleteMap(false);
+		me.SetVerification("Yes");
+		Assert.False(File.Exists(FileManager.BuildLevelFilePath(folder, "Alpha")));
+		Assert.Equal(0, me.gridColor[2, 3]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheEditorListSearchFindsAMapAndShowsIt(){
+		MenuEditor me = OpenEditor();
+		me.levelListSearch.text = "ET";
+		me.UpdateLevelList();
+		Harness.Frames(1);
+		LevelButton[] rows = me.levelListContainer.GetComponentsInChildren<LevelButton>();
+		Assert.Equal(new[] { "Beta" }, System.Array.ConvertAll(rows, r => r.textName.text));
+		rows[0].ClickButton();
+		Harness.Frames(30);
+		int beta = me.levelName.IndexOf("Beta");
+		Assert.Equal(me.gridColorA[me.levelX[beta], me.levelY[beta]].transform.localPosition.x, me.cameraX);
+		Assert.Equal(me.minZoom, me.zoom);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
 }
