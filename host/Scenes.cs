@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -75,12 +76,13 @@ public static class Scenes {
 		scene.Clear();
 		Make("Main Camera", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
 		Make("EventSystem", null, typeof(EventSystem));
-		Make("GameController", null, typeof(GameController), typeof(MapLoader), typeof(MapSaver), typeof(MapRestarter), typeof(MapGenerator),
-			typeof(MapFinalizer), typeof(GameAI), typeof(Events), typeof(CodeProfiler)).tag = "GameController";
+		// The panels start before GameController, which opens the editor that PanelEditor.Start hides.
 		GameObject canvas = Make("Canvas", null, typeof(RectTransform));
 		foreach (Type t in new[] { typeof(PanelMenu), typeof(PanelEditor), typeof(PanelModule), typeof(PanelSolarModule), typeof(PanelUnit), typeof(PanelAutobuild), typeof(PanelUpgrade) }) {
 			Make(t.Name, canvas, t);
 		}
+		Make("GameController", null, typeof(GameController), typeof(MapLoader), typeof(MapSaver), typeof(MapRestarter), typeof(MapGenerator),
+			typeof(MapFinalizer), typeof(GameAI), typeof(Events), typeof(CodeProfiler)).tag = "GameController";
 		WireScene();
 	}
 
@@ -107,6 +109,7 @@ public static class Scenes {
 		foreach (MonoBehaviour b in scene.ToArray()) {
 			Wire(b, false);
 		}
+		Settle();
 	}
 
 	/// <summary>Fills the unset public fields of one script, as its inspector would.</summary>
@@ -207,5 +210,56 @@ public static class Scenes {
 			}
 		}
 		return null;
+	}
+
+	// Dropdown options and slider ranges a scene's inspector gives ("Class.field"; arrays: every entry).
+	static readonly string[] playerOptions = { "Neutral", "Player", "AI 1", "AI 2", "AI 3", "AI 4", "AI 5", "AI 6" };
+	static readonly Dictionary<string, string[]> options = new Dictionary<string, string[]> {
+		{ "PanelEditor.starPlayer", playerOptions }, { "PanelEditor.starOwnershipPlayer", playerOptions }, { "PanelEditor.unitPlayer", playerOptions },
+		{ "PanelEditor.planetBonusType", new[] { "None", "Command", "Metal", "Build Speed", "Research", "Attack Speed", "Health" } },
+		{ "PanelEditor.unitBehavior", new[] { "Aggressive", "On the Move", "Defensive" } },
+		{ "PanelEditor.unitFormation", new[] { "None", "Line", "Circle" } },
+		{ "PanelEditor.playerTeam", new[] { "Team 1", "Team 2", "Team 3", "Team 4", "Team 5", "Team 6", "Team 7" } },
+		{ "PanelEditor.gameBackground", new[] { "Background 1", "Background 2", "Background 3" } },
+	};
+	static readonly Dictionary<string, float[]> ranges = new Dictionary<string, float[]> {
+		{ "PanelEditor.gameWidth", new[] { 500f, 10000 } }, { "PanelEditor.gameHeight", new[] { 500f, 10000 } },
+		{ "PanelEditor.settingSystemSize", new[] { 50f, 500 } }, { "PanelEditor.settingPlanets", new[] { 0f, 10 } },
+		{ "PanelEditor.starRadius", new[] { 5f, 100 } }, { "PanelEditor.starSystemSize", new[] { 50f, 1000 } }, { "PanelEditor.starOwnershipLevelMax", new[] { 1f, 1000 } },
+		{ "PanelEditor.planetRadius", new[] { 1f, 30 } }, { "PanelEditor.planetRotation", new[] { 0f, 360 } }, { "PanelEditor.planetRotationSpeed", new[] { -1f, 1 } },
+		{ "PanelEditor.moduleLevel", new[] { 1f, 3 } },
+		{ "PanelEditor.unitHealth", new[] { 0f, 100 } }, { "PanelEditor.unitShield", new[] { 0f, 100 } }, { "PanelEditor.unitRotation", new[] { 0f, 360 } },
+		{ "PanelEditor.moonOrbitDistance", new[] { 0f, 100 } }, { "PanelEditor.moonOrbitSpeed", new[] { -0.1f, 0.1f } }, { "PanelEditor.moonRotationSpeed", new[] { -1f, 1 } },
+		{ "PanelEditor.moonMetal", new[] { 0f, 5000000 } },
+		{ "PanelEditor.asteroidOrbitSpeed", new[] { -0.2f, 0.2f } }, { "PanelEditor.asteroidRotationSpeed", new[] { -1f, 1 } }, { "PanelEditor.asteroidMetal", new[] { 0f, 5000 } },
+		{ "PanelEditor.ringOrbitSpeed", new[] { 0f, 0.2f } }, { "PanelEditor.ringRotationSpeed", new[] { 0f, 1 } }, { "PanelEditor.ringThickness", new[] { 0f, 20 } },
+		{ "PanelEditor.debrisVelocityX", new[] { -10f, 10 } }, { "PanelEditor.debrisVelocityY", new[] { -10f, 10 } }, { "PanelEditor.debrisRotationSpeed", new[] { -1f, 1 } },
+		{ "PanelEditor.debrisMetal", new[] { 0f, 5000 } },
+		{ "PanelEditor.playerBaseMetalStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseResearchStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseCommand", new[] { 0f, 500 } },
+		{ "PanelEditor.playerRelayModules", new[] { 0f, 100 } }, { "PanelEditor.playerRefineryModules", new[] { 0f, 100 } }, { "PanelEditor.playerFactoryModules", new[] { 0f, 100 } },
+		{ "PanelEditor.playerResearchModules", new[] { 0f, 100 } }, { "PanelEditor.playerTurretModules", new[] { 0f, 100 } },
+		{ "PanelEditor.playerProcessingFrequency", new[] { 0f, 60 } }, { "PanelEditor.playerAggressiveness", new[] { 0f, 100 } }, { "PanelEditor.playerSystemAttackDistance", new[] { 0f, 20 } },
+		{ "PanelEditor.playerStrengthRatio", new[] { 0f, 5 } }, { "PanelEditor.playerAbilityCheckChance", new[] { 0f, 100 } }, { "PanelEditor.playerAbilityUsageChance", new[] { 0f, 100 } },
+		{ "PanelEditor.playerColorR", new[] { 0f, 255 } }, { "PanelEditor.playerColorG", new[] { 0f, 255 } }, { "PanelEditor.playerColorB", new[] { 0f, 255 } },
+	};
+
+	/// <summary>The options and ranges of the tables above, set on the scene's controls.</summary>
+	static void Settle(){
+		foreach (MonoBehaviour b in scene) {
+			foreach (FieldInfo f in b.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
+				string key = b.GetType().Name + "." + f.Name;
+				object v = f.GetValue(b);
+				foreach (object c in v is Array a ? (IEnumerable<object>)a.Cast<object>() : new[] { v }) {
+					if (c is Dropdown d && options.TryGetValue(key, out string[] o)) {
+						d.ClearOptions();
+						d.AddOptions(new List<string>(o));
+					}
+					if (c is Slider s && ranges.TryGetValue(key, out float[] r)) {
+						s.maxValue = r[1];
+						s.minValue = r[0];
+					}
+				}
+			}
+		}
 	}
 }

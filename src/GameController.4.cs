@@ -595,11 +595,12 @@ public partial class GameController {
 	void RemoveFromSelection(int i) {
 		selectionList.Remove(i);
 		GameObject box = null;
-		if (selectionType == 1) {
+		// A deleted star or planet has left its table already.
+		if (selectionType == 1 && i < starCount) {
 			box = stars[i].selectionBox;
 			stars[i].selectionBox = null;
 		}
-		else if (selectionType == 2) {
+		else if (selectionType == 2 && i < planetCount) {
 			box = planets[i].selectionBox;
 			planets[i].selectionBox = null;
 		}

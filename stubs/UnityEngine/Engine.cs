@@ -171,6 +171,8 @@ namespace UnityEngine {
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.timeSinceLevelLoad += Time.deltaTime;
 			EngineHost.FrameCount++;
+			// What a handler called between frames destroyed (a click of the last frame) is gone now.
+			FlushDestroys();
 			int n = live.Count;
 			for (int i = 0; i < n && i < live.Count; i++) {
 				MonoBehaviour b = live[i];
@@ -186,14 +188,18 @@ namespace UnityEngine {
 				if (b.started && Runs(b)) Call(b, LATE);
 			}
 			PollCoroutines();
+			FlushDestroys();
+			if (pendingScene != null) LoadSceneNow(pendingScene);
+			Input.EndFrame();
+			Compact();
+		}
+
+		static void FlushDestroys(){
 			while (pendingDestroy.Count > 0) {
 				Object[] list = pendingDestroy.ToArray();
 				pendingDestroy.Clear();
 				foreach (Object o in list) DestroyNow(o);
 			}
-			if (pendingScene != null) LoadSceneNow(pendingScene);
-			Input.EndFrame();
-			Compact();
 		}
 
 		static void Compact(){
