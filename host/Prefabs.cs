@@ -100,7 +100,7 @@ public static class Prefabs {
 			if (i <= 15) {
 				Module module = p.AddComponent<Module>();
 				module.moduleType = i;
-				module.moduleLevel = (i - 1) / 5;
+				module.moduleLevel = (i - 1) / 5 + 1;
 				module.healthBarDistance = 1;
 				return;
 			}

@@ -31,6 +31,8 @@ public class EditorTests {
 		PanelEditor e = game.panelEditor;
 		e.settingPlanets.value = 0;
 		e.settingAsteroidBelts.isOn = false;
+		e.settingMoons.isOn = false;
+		e.settingRings.isOn = false;
 		e.settingVerifyActions.isOn = false;
 		e.UpdateGame();
 		return game;
@@ -56,6 +58,26 @@ public class EditorTests {
 		game.panelEditor.AddPlanet();
 		Harness.Frames(1);
 		return game.planetCount - 1;
+	}
+
+	static List<int> Debris(GameController game, int type, int orbitType, int orbitObject){
+		List<int> list = new List<int>();
+		for (int k = 0; k < game.maxDebris; k++) {
+			if (game.debriActive[k] && game.debris[k].debriType == type && game.debris[k].orbitType == orbitType && game.debris[k].orbitObjectID == orbitObject) {
+				list.Add(k);
+			}
+		}
+		return list;
+	}
+
+	// A star owned by the player at (1000, 1000) with one planet 70 east of it.
+	static GameController StarWithPlanet(int owner){
+		GameController game = PlainMap();
+		int s = AddStar(game, 1000, 1000);
+		game.panelEditor.starPlayer.value = owner;
+		game.panelEditor.UpdateStar();
+		AddPlanet(game, 1070, 1000);
+		return game;
 	}
 
 	static void Select(GameController game, int type, int id, int player = 0){
@@ -196,5 +218,254 @@ public class EditorTests {
 		Assert.Equal(-1, game.starLanePaths[a, 0]);
 		Assert.Empty(GameObject.FindGameObjectsWithTag("StarLane"));
 		NoExceptions();
+	}
+
+	[Fact]
+	public void PlanetsMoonsRingsAndBeltsAreEdited(){
+		GameController game = StarWithPlanet(0);
+		PanelEditor e = game.panelEditor;
+		Assert.Equal(1, game.planetCount);
+		AddPlanet(game, 1025, 1000);
+		Assert.Equal(1, game.planetCount);
+		Select(game, 2, 0);
+		Assert.Equal(2, e.editorSection);
+		e.planetType.value = (e.planetType.value + 1) % e.planetType.options.Count;
+		int type = e.planetIndexType[e.planetType.value];
+		e.UpdatePlanet();
+		e.planetName.text = "Terra";
+		e.planetRadius.value = 9;
+		e.UpdatePlanet();
+		e.planetBonusType.value = 2;
+		e.UpdatePlanet();
+		e.planetBonusAmount.value = 3;
+		e.UpdatePlanet();
+		PlanetPoint planet = game.planets[0];
+		Assert.Equal("Terra", planet.planetName);
+		Assert.Equal(type, planet.planetType);
+		Assert.Equal(9, planet.planetRadius);
+		Assert.Equal(9, planet.modules);
+		Assert.Equal(2, planet.bonusType);
+		Assert.Equal(0.3f, planet.bonusMetal, 3);
+
+		CtrlDrag(game, new Vector2(1070, 1000), new Vector2(1000, 1080));
+		Assert.True(Vector2.Distance(new Vector2(1000, 1080), planet.centerPoint2) < 0.01f);
+
+		e.AddMoon();
+		e.AddPlanetAsteroids();
+		Select(game, 1, 0);
+		e.AddStarAsteroids();
+		Assert.Single(Debris(game, 1, 2, 0));
+		int ring = Debris(game, 0, 2, 0).Count;
+		Assert.InRange(ring, 30, 49);
+		Assert.InRange(Debris(game, 0, 1, 0).Count, 50, 99);
+
+		Select(game, 5, Debris(game, 1, 2, 0)[0]);
+		Assert.Equal(5, e.editorSection);
+		e.moonOrbitSpeed.value = 0.05f;
+		e.UpdateMoon();
+		Assert.Equal(0.05f, game.debris[Debris(game, 1, 2, 0)[0]].orbitSpeed);
+
+		Select(game, 5, Debris(game, 0, 2, 0)[0]);
+		Assert.Equal(6, e.editorSection);
+		e.SelectAsteroidRing();
+		Harness.Frames(1);
+		Assert.Equal(7, e.editorSection);
+		e.ringAsteroids.value = ring - 5;
+		e.UpdateRing();
+		Assert.Equal(ring - 5, Debris(game, 0, 2, 0).Count);
+		e.DestroyRing(false);
+		Harness.Frames(1);
+		Assert.Empty(Debris(game, 0, 2, 0));
+
+		Select(game, 2, 0);
+		e.planetDestroyed.isOn = true;
+		e.UpdatePlanet();
+		Assert.True(planet.destroyed);
+		e.DestroyPlanet(false);
+		Harness.Frames(1);
+		Assert.Equal(0, game.planetCount);
+		Assert.Empty(Debris(game, 1, 2, 0));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void ModulesAndStarModulesAreEdited(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Select(game, 2, 0);
+		e.AddModule();
+		PlanetPoint planet = game.planets[0];
+		Assert.True(game.moduleActive[0]);
+		Assert.Equal(1, planet.moduleType[0]);
+
+		Select(game, 3, 0, 1);
+		Assert.Equal(3, e.editorSection);
+		e.moduleType.value = 1;
+		e.UpdateModule();
+		Assert.Equal(2, game.modules[0].moduleType);
+		e.AddHarvester();
+		Assert.Single(game.modules[0].harvesters);
+
+		e.MoveModule(1);
+		Harness.Frames(1);
+		Assert.False(game.moduleActive[0]);
+		Assert.True(game.moduleActive[1]);
+		Assert.Equal(1, game.modules[1].moduleNumber);
+		Assert.Equal(new[] { 0, 2 }, new[] { planet.moduleType[0], planet.moduleType[1] });
+
+		Select(game, 3, 1, 1);
+		e.moduleLevel.value = 2;
+		e.moduleType.value = 2;
+		e.UpdateModule();
+		Assert.Equal(8, game.modules[1].moduleType);
+		Assert.Equal(8, planet.moduleType[1]);
+		e.DestroyModule(false);
+		Harness.Frames(1);
+		Assert.False(game.moduleActive[1]);
+		Assert.Equal(0, planet.moduleType[1]);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void UnitsAreEdited(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Mouse(game, 940, 940);
+		e.AddUnit();
+		Harness.Frames(1);
+		Assert.Equal(1, game.playerUnitCount[1]);
+		Assert.True(game.playerUnitActive[1, 0]);
+		Select(game, 4, 0, 1);
+		Assert.Equal(4, e.editorSection);
+		e.unitType.value = 2;
+		e.UpdateUnit();
+		Harness.Frames(1);
+		Assert.Equal(3, game.playerUnits[1, 0].unitType);
+		e.unitPlayer.value = 2;
+		e.UpdateUnit();
+		Assert.True(game.playerUnitActive[2, 0] || game.selectionPlayer == 2);
+		int p = game.selectionPlayer;
+		Unit unit = null;
+		foreach (int u in game.selectionList) {
+			unit = game.playerUnits[p, u];
+		}
+		Assert.Equal(2, unit.player);
+		e.unitHealth.value = 50;
+		e.UpdateUnit();
+		Assert.Equal(unit.healthMax / 2, unit.health, 3);
+		e.unitBehavior.value = 2;
+		e.UpdateUnit();
+		e.unitFormation.value = 1;
+		e.UpdateUnit();
+		Assert.Equal(2, unit.behavior);
+		Assert.Equal(1, unit.formation);
+
+		CtrlDrag(game, new Vector2(940, 940), new Vector2(960, 1060));
+		Assert.True(Vector2.Distance(new Vector2(960, 1060), unit.centerPoint2) < 1f);
+		e.ClearCommands();
+		Assert.Empty(unit.targetList);
+		Assert.Equal(0, unit.targetType);
+		e.DestroyUnits(false);
+		Harness.Frames(1);
+		Assert.Equal(0, game.playerUnitCount[2]);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void DebrisMinesAndTechCapsulesAreEdited(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Mouse(game, 940, 1060);
+		e.AddDebris();
+		int d = e.i;
+		Harness.Frames(1);
+		Assert.True(game.debriActive[d] && game.debris[d].debriType == 2);
+		Select(game, 5, d);
+		Assert.Equal(8, e.editorSection);
+		e.debrisVelocityX.value = 2;
+		e.UpdateDebris();
+		Assert.Equal(2, game.debris[d].driftX);
+		CtrlDrag(game, game.debris[d].centerPoint2, new Vector2(1060, 940));
+		Assert.True(Vector2.Distance(new Vector2(1060, 940), game.debris[d].centerPoint2) < 1f);
+		e.DestroyDebris(false);
+		Harness.Frames(1);
+		Assert.False(game.debriActive[d]);
+
+		Mouse(game, 940, 940);
+		e.AddMine();
+		Harness.Frames(1);
+		GameObject[] mines = GameObject.FindGameObjectsWithTag("Projectile");
+		Assert.Single(mines);
+		Assert.Equal(10, mines[0].GetComponent<Projectile>().weaponType);
+		Select(game, 1, 0);
+		e.ClearMines(false);
+		Harness.Frames(1);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Projectile"));
+
+		Mouse(game, 1040, 940);
+		e.AddTech();
+		Harness.Frames(1);
+		Assert.Single(game.techCapsules);
+		Select(game, 11, 0);
+		Assert.Equal(10, e.editorSection);
+		e.techTechType.value = 4;
+		e.techCollected.isOn = true;
+		e.UpdateTech();
+		Assert.Equal(5, game.techCapsules[0].techType);
+		Assert.True(game.techCapsules[0].collected);
+		CtrlDrag(game, new Vector2(1040, 940), new Vector2(1050, 1050));
+		Assert.True(Vector2.Distance(new Vector2(1050, 1050), game.techCapsules[0].centerPoint2) < 1f);
+		e.DestroyTech(false);
+		Harness.Frames(1);
+		Assert.Empty(game.techCapsules);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void ThePlayerPageSetsResourcesAISettingsUpgradesColourAndUnits(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		e.SelectPlayer(2);
+		Harness.Frames(1);
+		Assert.Equal(9, e.editorSection);
+		e.playerBaseMetalStorage.value = 10;
+		e.UpdatePlayer();
+		e.playerMetal.value = 100;
+		e.playerBaseCommand.value = 150;
+		e.playerAggressiveness.value = 80;
+		e.playerUpgradeMax[6].text = "5";
+		e.playerUpgradeLevel[6].text = "3";
+		e.playerColorR.value = 255;
+		e.playerUnit[2].isOn = false;
+		e.UpdatePlayer();
+		Assert.Equal(5000, game.playerMetalStorageStart[2]);
+		Assert.Equal(100, game.playerMetal[2]);
+		Assert.Equal(150, game.playerSupplyMaxStart[2]);
+		Assert.Equal(80, game.playerAIAggressiveness[2]);
+		Assert.Equal(5, game.upgradeMaxLevel[6, 2]);
+		Assert.Equal(3, game.upgradeLevel[6, 2]);
+		Assert.Equal(1f, game.color[2].r);
+		Assert.False(game.unitBuildable[2, 2]);
+
+		e.playerUpgradeLevel[6].text = "9";
+		e.playerUpgradeMax[1].text = "7";
+		e.UpdatePlayer();
+		Assert.Equal(3, game.upgradeLevel[6, 2]);
+		Assert.NotEqual(7, game.upgradeMaxLevel[1, 2]);
+		NoExceptions();
+	}
+
+	// Slip S14: the research slider's cap grows with the research storage upgrade (9), not 7.
+	[Fact]
+	public void TheResearchCapFollowsTheResearchStorageUpgrade(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		e.SelectPlayer(1);
+		Harness.Frames(1);
+		e.playerUpgradeMax[9].text = "5";
+		e.playerUpgradeLevel[9].text = "2";
+		e.playerUpgradeLevel[7].text = "0";
+		e.UpdatePlayer();
+		Assert.Equal(game.playerResearchStorage[1] * (1 + 2 * game.upgradeBenefit[9]), e.playerResearch.maxValue, 3);
 	}
 }
