@@ -233,6 +233,7 @@ public static class Scenes {
 		{ "PanelEditor.moonMetal", new[] { 0f, 5000000 } },
 		{ "PanelEditor.asteroidOrbitSpeed", new[] { -0.2f, 0.2f } }, { "PanelEditor.asteroidRotationSpeed", new[] { -1f, 1 } }, { "PanelEditor.asteroidMetal", new[] { 0f, 5000 } },
 		{ "PanelEditor.ringOrbitSpeed", new[] { 0f, 0.2f } }, { "PanelEditor.ringRotationSpeed", new[] { 0f, 1 } }, { "PanelEditor.ringThickness", new[] { 0f, 20 } },
+		{ "PanelEditor.ringAsteroids", new[] { 1f, 1000 } },
 		{ "PanelEditor.debrisVelocityX", new[] { -10f, 10 } }, { "PanelEditor.debrisVelocityY", new[] { -10f, 10 } }, { "PanelEditor.debrisRotationSpeed", new[] { -1f, 1 } },
 		{ "PanelEditor.debrisMetal", new[] { 0f, 5000 } },
 		{ "PanelEditor.playerBaseMetalStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseResearchStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseCommand", new[] { 0f, 500 } },

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -467,5 +468,288 @@ public class EditorTests {
 		e.playerUpgradeLevel[7].text = "0";
 		e.UpdatePlayer();
 		Assert.Equal(game.playerResearchStorage[1] * (1 + 2 * game.upgradeBenefit[9]), e.playerResearch.maxValue, 3);
+	}
+
+	[Fact]
+	public void TheEventsEditorAddsChangesCopiesMovesAndRemoves(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		e.ShowEventEditor();
+		Assert.True(e.panelEvents.activeSelf);
+		int events = game.events.Count;
+		e.AddEvent();
+		Assert.Equal(events + 1, game.events.Count);
+		Assert.Equal(events, e.currentEvent);
+		e.eventName.text = "Ambush";
+		e.UpdateEvent();
+		Event ev = game.events[events];
+		Assert.Equal("Ambush", ev.eventName);
+
+		// One element of every kind the tables hold, added and then given its type in the list.
+		int kinds = 0;
+		foreach (string type in new[] { "Trigger", "Action" }) {
+			for (int id = 0; id < game.elementName.Length; id++) {
+				if (game.elementType[id] != type) {
+					continue;
+				}
+				e.AddElement(type);
+				e.elementDropdown.value = e.elementDropdown.options.FindIndex(o => o.text == game.elementName[id]);
+				e.ChangeElementType();
+				Assert.Equal(game.elementName[id], ev.elements[kinds].elementName);
+				kinds++;
+			}
+		}
+		Assert.Equal(kinds, ev.elements.Count);
+		Assert.Equal(kinds, e.buttons.Length);
+
+		// Each kind of field is read back into the element.
+		foreach (string kind in new[] { "I", "F", "S", "V", "B" }) {
+			int k = ev.elements.FindIndex(el => game.elementVarType[el.elementID].Contains(kind));
+			int slot = game.elementVarIndex[ev.elements[k].elementID][game.elementVarType[ev.elements[k].elementID].IndexOf(kind)];
+			e.SelectElement(k);
+			e.varInt[slot].text = "7";
+			e.varFloat[slot].text = "2.5";
+			e.varString[slot].text = "Hello";
+			e.varVector2X[slot].text = "3";
+			e.varVector2Y[slot].text = "4";
+			e.varBool[slot].isOn = !ev.elements[k].vBool[slot];
+			bool flipped = e.varBool[slot].isOn;
+			e.UpdateElement();
+			Element el = ev.elements[k];
+			Assert.True(kind == "I" ? el.vInt[slot] == 7 : kind == "F" ? el.vFloat[slot] == 2.5f : kind == "S" ? el.vString[slot] == "Hello"
+				: kind == "V" ? el.vVector2[slot] == new Vector2(3, 4) : el.vBool[slot] == flipped, kind);
+		}
+
+		e.SelectElement(1);
+		Element second = ev.elements[1];
+		e.MoveElement(-1);
+		Assert.Same(second, ev.elements[0]);
+		Assert.Equal(0, e.currentElement);
+		e.CopyElement();
+		Assert.Equal(kinds + 1, ev.elements.Count);
+		Assert.Equal(second.elementID, ev.elements[kinds].elementID);
+		e.RemoveElement(false);
+		Assert.Equal(kinds, ev.elements.Count);
+
+		e.CopyEvent();
+		Assert.Equal(events + 2, game.events.Count);
+		Assert.Equal("Ambush", game.events[events + 1].eventName);
+		Assert.Equal(kinds, game.events[events + 1].elements.Count);
+		e.RemoveEvent(false);
+		Assert.Equal(events + 1, game.events.Count);
+
+		e.UpdateEventEditor(0);
+		e.RemoveEvent(false);
+		Assert.Equal(events + 1, game.events.Count);
+		e.UpdateEventEditor(1);
+		ev.complete = true;
+		e.ResetEvents(false);
+		Assert.False(ev.complete);
+		e.ResetObjectives(false);
+		Assert.Equal(new[] { 43, 202 }, game.events[0].elements.ConvertAll(el => el.elementID).ToArray());
+		Harness.Frames(1);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void ASavedMapOpensAgainWithEverythingInPlace(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		AddStar(game, 400, 400);
+		Select(game, 2, 0);
+		e.AddModule();
+		e.AddMoon();
+		Mouse(game, 940, 940);
+		e.AddUnit();
+		Mouse(game, 1040, 940);
+		e.AddTech();
+		e.ShowEventEditor();
+		e.AddEvent();
+		e.eventName.text = "Ambush";
+		e.UpdateEvent();
+		e.AddElement("Action");
+		Harness.Frames(1);
+		game.panelMenu.SaveGame(false);
+		Assert.True(File.Exists(FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), "Test Map")));
+
+		PersistData persist = Harness.Persist;
+		persist.level = -1;
+		persist.saveName = "Test Map";
+		persist.levelType = "Editor";
+		persist.levelEdit = true;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Level");
+		Harness.Frames(2);
+		GameController again = Harness.Get<GameController>();
+		Assert.NotSame(game, again);
+		Assert.True(again.editMode && again.panelEditor.gameObject.activeSelf);
+		Assert.Equal(2, again.starCount);
+		Assert.Equal(1, again.planetCount);
+		Assert.Equal(1, again.stars[0].player);
+		Assert.True(again.moduleActive[0]);
+		Assert.Single(Debris(again, 1, 2, 0));
+		Assert.Equal(1, again.playerUnitCount[1]);
+		Assert.Single(again.techCapsules);
+		Assert.Equal("Ambush", again.events[again.events.Count - 1].eventName);
+		Assert.Single(again.events[again.events.Count - 1].elements);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void HelpPagesTurnAndWrap(){
+		GameController game = NewMap(false);
+		PanelEditor e = game.panelEditor;
+		Assert.Equal(game.editorHelp[0][0], e.helpText[0].text);
+		e.SetHelpPage(1);
+		Assert.Equal(game.editorHelp[0][1], e.helpText[0].text);
+		e.SetHelpPage(-1);
+		e.SetHelpPage(-1);
+		Assert.Equal(game.editorHelp[0][game.editorHelp[0].Count - 1], e.helpText[0].text);
+		e.SetHelpPage(1);
+		Assert.Equal(game.editorHelp[0][0], e.helpText[0].text);
+		for (int s = 0; s < 11; s++) {
+			Assert.NotEmpty(game.editorHelp[s]);
+		}
+	}
+
+	[Fact]
+	public void TheVerificationDialogAsksBeforeDeleting(){
+		GameController game = NewMap(false);
+		PanelEditor e = game.panelEditor;
+		AddStar(game, 400, 400);
+		AddStar(game, 1400, 1400);
+		Assert.True(game.editorVerifyActions);
+		e.DestroyStar(false);
+		Assert.True(e.verificationPanel.activeSelf);
+		Assert.Equal("Destroy Star", e.verificationType);
+		e.SetVerification("Cancel");
+		Assert.False(e.verificationPanel.activeSelf);
+		Assert.Equal(2, game.starCount);
+		Select(game, 1, 0);
+		e.DestroyStar(false);
+		Input.SetKey(KeyCode.Return, true);
+		Harness.Frames(1);
+		Input.SetKey(KeyCode.Return, false);
+		Harness.Frames(1);
+		Assert.False(e.verificationPanel.activeSelf);
+		Assert.Equal(1, game.starCount);
+		NoExceptions();
+	}
+
+	// Slip S8: the last tech option (unit 0, the harvester) is stored as tech type 0.
+	[Fact]
+	public void TheLastTechOptionStoresUnitZero(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Mouse(game, 1040, 940);
+		e.AddTech();
+		Select(game, 11, 0);
+		e.techTechType.value = 15;
+		e.UpdateTech();
+		Assert.Equal(0, game.techCapsules[0].techType);
+		Assert.Equal(15, e.techTechType.value);
+	}
+
+	// Slip S9: on a full planet the search for a free slot ends.
+	[Fact]
+	public void MovingAModuleOnAFullPlanetEnds(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Select(game, 2, 0);
+		for (int k = 0; k < game.planets[0].modules; k++) {
+			e.AddModule();
+		}
+		Select(game, 3, 0, 1);
+		Assert.True(Task.Run(() => e.MoveModule(1)).Wait(5000));
+		Assert.Equal("No free module slots are available", e.errorText.text);
+		Assert.Equal(0, game.modules[0].moduleNumber);
+	}
+
+	// Slip S10: at the unit cap no harvester is added, and filling a refinery ends.
+	[Fact]
+	public void HarvestersAtTheUnitCapAreNotAdded(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Select(game, 2, 0);
+		e.AddModule();
+		Select(game, 3, 0, 1);
+		e.moduleType.value = 1;
+		e.UpdateModule();
+		Mouse(game, 940, 940);
+		while (game.playerUnitCount[1] < game.unitMax) {
+			e.AddUnit();
+		}
+		e.AddHarvester();
+		Assert.Empty(game.modules[0].harvesters);
+		Assert.True(Task.Run(() => e.AddAllHarvesters(0)).Wait(5000));
+		Assert.Empty(game.modules[0].harvesters);
+	}
+
+	// Slip S11: moving a star moves only the tech capsules in it.
+	[Fact]
+	public void MovingAStarMovesOnlyItsCapsules(){
+		GameController game = PlainMap();
+		PanelEditor e = game.panelEditor;
+		int a = AddStar(game, 400, 400);
+		AddStar(game, 1400, 1400);
+		Mouse(game, 450, 400);
+		e.AddTech();
+		Mouse(game, 1450, 1400);
+		e.AddTech();
+		Select(game, 1, a);
+		CtrlDrag(game, new Vector2(400, 400), new Vector2(600, 400));
+		Assert.True(Vector2.Distance(new Vector2(650, 400), game.techCapsules[0].centerPoint2) < 0.01f);
+		Assert.True(Vector2.Distance(new Vector2(1450, 1400), game.techCapsules[1].centerPoint2) < 0.01f);
+	}
+
+	// Slip S12: an asteroid orbiting a star is measured from that star, not from a planet.
+	[Fact]
+	public void AnAsteroidOrbitingAStarIsCheckedAgainstTheStar(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Select(game, 1, 0);
+		e.AddStarAsteroids();
+		int d = Debris(game, 0, 1, 0)[0];
+		Select(game, 5, d);
+		Assert.Equal(6, e.editorSection);
+		float orbit = game.debris[d].orbitDistance;
+		e.asteroidOrbitDistance.value = game.stars[0].starRadius + 0.5f;
+		e.UpdateAsteroid();
+		Assert.Equal(orbit, game.debris[d].orbitDistance);
+		Assert.Equal("Asteroid would be too close to the star", e.errorText.text);
+	}
+
+	// Slip S13: leaving edit mode keeps a planet that is not destroyed selected.
+	[Fact]
+	public void LeavingEditModeKeepsASelectedPlanet(){
+		GameController game = StarWithPlanet(1);
+		Select(game, 2, 0);
+		game.panelMenu.ToggleEditMode();
+		Harness.Frames(1);
+		Assert.False(game.editMode);
+		Assert.Contains(0, game.selectionList);
+		Assert.NotNull(game.planets[0].selectionBox);
+		NoExceptions();
+	}
+
+	// Slip S16: thinning a ring can remove the last listed asteroid too.
+	[Fact]
+	public void ThinningARingCanRemoveItsLastAsteroid(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Select(game, 2, 0);
+		e.AddPlanetAsteroids();
+		Select(game, 5, Debris(game, 0, 2, 0)[0]);
+		e.SelectAsteroidRing();
+		Harness.Frames(1);
+		int last = -1;
+		foreach (int k in game.selectionList) {
+			last = k;
+		}
+		Random.InitState(1);
+		e.ringAsteroids.value = 1;
+		e.UpdateRing();
+		Assert.Single(Debris(game, 0, 2, 0));
+		Assert.False(game.debriActive[last]);
+		NoExceptions();
 	}
 }
