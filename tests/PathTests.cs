@@ -90,10 +90,6 @@ public class PathTests {
 		return done();
 	}
 
-	static int Projectiles(){
-		return GameObject.FindGameObjectsWithTag("Projectile").Length;
-	}
-
 	[Fact]
 	public void AShipOrderedToAnotherStarTravelsTheLanesAndArrives(){
 		GameController g = Map(d => Ship(d, 1, 0, 0, 340, 500));
@@ -253,7 +249,7 @@ public class PathTests {
 			Ship(d, 2, 0, 1, 710, 650);
 		});
 		Harness.Frames(100, 0.1f);
-		Assert.Equal(0, Projectiles());
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Projectile"));
 		Assert.Equal(60, g.playerUnits[1, 0].health);
 		Assert.Equal(60, g.playerUnits[2, 0].health);
 		Assert.Equal(0, EngineHost.ExceptionCount);
