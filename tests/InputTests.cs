@@ -41,11 +41,11 @@ public class InputTests {
 		Release(button, Px(world));
 	}
 
-	static void Drag(int button, Vector3 fromWorld, Vector3 toWorld){
-		Press(button, Px(fromWorld));
+	static void Drag(Vector3 fromWorld, Vector3 toWorld){
+		Press(0, Px(fromWorld));
 		Input.mousePosition = Px(toWorld);
 		Harness.Frames(1);
-		Release(button, Px(toWorld));
+		Release(0, Px(toWorld));
 	}
 
 	static void Key(KeyCode key){
@@ -103,7 +103,7 @@ public class InputTests {
 		Assert.Equal(new[] { a.unitID }, g.selectionList);
 		Assert.NotNull(a.selectionBox);
 
-		Drag(0, new Vector3(280, 590, 0), new Vector3(320, 610, 0));
+		Drag(new Vector3(280, 590, 0), new Vector3(320, 610, 0));
 		Assert.Equal(new[] { a.unitID, b.unitID, c.unitID }.OrderBy(i => i), g.selectionList.OrderBy(i => i));
 		Assert.False(g.dragBoxActive);
 
@@ -128,7 +128,7 @@ public class InputTests {
 	public void AControlGroupIsStoredWithCtrlAndRecalledWithItsDigit(){
 		GameController g = Level();
 		Unit a = Ship(g, 1, 290, 600), b = Ship(g, 1, 310, 600);
-		Drag(0, new Vector3(280, 590, 0), new Vector3(320, 610, 0));
+		Drag(new Vector3(280, 590, 0), new Vector3(320, 610, 0));
 		Input.SetKey(KeyCode.LeftControl, true);
 		Key(KeyCode.Alpha1);
 		Input.SetKey(KeyCode.LeftControl, false);
@@ -188,7 +188,7 @@ public class InputTests {
 		GameController g = Level();
 		PanelUnit panel = Harness.Get<PanelUnit>();
 		Unit a = Ship(g, 1, 290, 600), b = Ship(g, 2, 310, 600);
-		Drag(0, new Vector3(280, 590, 0), new Vector3(320, 610, 0));
+		Drag(new Vector3(280, 590, 0), new Vector3(320, 610, 0));
 		panel.SetBehavior(2);
 		panel.SetFormation(1);
 		Assert.True(a.behavior == 2 && b.behavior == 2 && a.formation == 1 && b.formation == 1);
@@ -338,7 +338,7 @@ public class InputTests {
 
 		Unit ready = Ship(g, 8, 300, 560);
 		ready.abilityCooldownRemaining = 0;
-		Drag(0, new Vector3(290, 550, 0), new Vector3(310, 620, 0));
+		Drag(new Vector3(290, 550, 0), new Vector3(310, 620, 0));
 		panel.UseAbility(1);
 		Click(0, new Vector3(300, 620, 0));
 		Assert.Equal(0, cooling.targetType);
