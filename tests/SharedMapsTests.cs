@@ -16,17 +16,19 @@ public class SharedMapsTests : IDisposable {
 
 	static readonly int port = FreePort();
 	Process server;
+	readonly string folder = Path.Combine(Path.GetTempPath(), "level-server-" + Guid.NewGuid().ToString("N"));
 
 	static SharedMapsTests(){
 		Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
 	}
 
 	public SharedMapsTests(){
-		StartServer(Path.Combine(Path.GetTempPath(), "level-server-" + Guid.NewGuid().ToString("N")));
+		StartServer();
 	}
 
 	public void Dispose(){
 		StopServer();
+		Directory.Delete(folder, true);
 	}
 
 	static int FreePort(){
@@ -38,7 +40,7 @@ public class SharedMapsTests : IDisposable {
 	}
 
 	// The server's build output sits beside the tests' (tests/bin/<config>/net10.0).
-	void StartServer(string folder){
+	void StartServer(){
 		DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory);
 		string root = output.Parent.Parent.Parent.Parent.FullName;
 		string dll = Path.Combine(root, "stubs", "LevelServer", "bin", output.Parent.Name, "net10.0", "LevelServer.dll");
