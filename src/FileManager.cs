@@ -3,7 +3,7 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Every path sits under HOME/BFO2. Folder getters create missing folders on each call; file
+/// Every path sits under MyDocuments/BFO2. Folder getters create missing folders on each call; file
 /// getters create only the parent folder, never the file.
 /// </summary>
 public class FileManager : MonoBehaviour {
