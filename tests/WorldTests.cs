@@ -351,41 +351,57 @@ public class WorldTests {
 		NoExceptions();
 	}
 
+	// The first shot in flight of that weapon.
+	static Projectile Shot(int weapon){
+		foreach (GameObject o in GameObject.FindGameObjectsWithTag("Projectile")) {
+			if (o.GetComponent<Projectile>().weaponType == weapon) {
+				return o.GetComponent<Projectile>();
+			}
+		}
+		return null;
+	}
+
 	[Fact]
 	public void ShotsInFlightAreSavedAndLoadedBack(){
 		GameController g = Campaign(1);
 		Unit target = Ship(g, 6, 2, 1, 700, 650);
-		target.behavior = 2;
-		Unit shooter = Ship(g, 5, 1, 1, 765, 650);
-		shooter.behavior = 2;
+		Unit cruiser = Ship(g, 5, 1, 1, 765, 650);
+		Unit disruptor = Ship(g, 8, 1, 1, 765, 640);
+		target.behavior = cruiser.behavior = disruptor.behavior = 2;
+		disruptor.abilityCooldownRemaining = 0;
 		Projectile shot = null;
 		for (int i = 0; i < 200 && shot == null; i++) {
 			Harness.Frames(1, 0.05f);
-			GameObject[] shots = GameObject.FindGameObjectsWithTag("Projectile");
-			shot = shots.Length > 0 ? shots[0].GetComponent<Projectile>() : null;
+			shot = Shot(5);
 		}
+		// The disruptor drops its system bomb, which swells as it flies.
+		g.TargetAbility1(1, disruptor.unitID, new Vector3(700, 540, 0), 1);
+		Harness.Frames(2, 0.05f);
+		Projectile bomb = Shot(9);
+		Assert.True(bomb.particles.startSize > 1);
+
 		g.mapSaver.Save("Shots");
-		float shield = target.shieldHealth;
-		Vector3 at = shot.transform.position;
+		float shield = target.shieldHealth, range = shot.range, size = bomb.particles.startSize;
+		Vector3 shotAt = shot.transform.position, bombAt = bomb.transform.position;
 		g.persistData.saveName = "Shots";
 		g.persistData.levelType = string.Empty;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Level");
 		Harness.Frames(2);
-		GameObject[] loaded = GameObject.FindGameObjectsWithTag("Projectile");
-		Assert.NotEmpty(loaded);
-		Projectile back = null;
-		foreach (GameObject o in loaded) {
-			if (Vector3.Distance(o.transform.position, at) < 0.01f) {
-				back = o.GetComponent<Projectile>();
-			}
-		}
-		Assert.NotNull(back);
-		Assert.Equal(shot.weaponType, back.weaponType);
+		Projectile back = Shot(5), bombBack = Shot(9);
+		Assert.Equal(shotAt, back.transform.position);
 		Assert.Equal(shot.targetType, back.targetType);
 		Assert.Equal(shot.targetID, back.targetID);
 		Assert.Equal(shot.damage, back.damage);
+		Assert.Equal(range, back.range);
 		Assert.Equal(shot.moveX, back.moveX, 0.01f);
 		Assert.Equal(shot.moveY, back.moveY, 0.01f);
+		Assert.Equal(bombAt, bombBack.transform.position);
+		Assert.Equal(0, bombBack.targetType);
+		Assert.Equal(bomb.splashUnits, bombBack.splashUnits);
+		Assert.Equal(bomb.stunDuration, bombBack.stunDuration);
+		Assert.Equal(size, bombBack.particles.startSize);
+
+		// The loaded shot flies on and hits.
 		Unit hit = Harness.Get<GameController>().playerUnits[2, target.unitID];
 		for (int i = 0; i < 100 && back != null; i++) {
 			Harness.Frames(1, 0.05f);
