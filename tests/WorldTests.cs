@@ -266,6 +266,15 @@ public class WorldTests {
 		Assert.True(g.paused);
 		menu.ShowMenu();
 		Assert.False(g.paused);
+
+		// With the setting on, the restarted level starts paused.
+		menu.TogglePauseAtStart();
+		menu.RestartGame(true);
+		Harness.Frames(2);
+		GameController again = Harness.Get<GameController>();
+		Assert.NotSame(g, again);
+		Assert.True(again.paused);
+		Assert.Equal(0f, again.elapsedTime);
 		NoExceptions();
 	}
 
