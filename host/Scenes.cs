@@ -82,6 +82,9 @@ public static class Scenes {
 			Make(t.Name, canvas, t);
 		}
 		WireScene();
+		// Hidden in the scene until the code shows them.
+		Get<Events>().dialogPanel.gameObject.SetActive(false);
+		Get<GameController>().panelGameOver.SetActive(false);
 	}
 
 	/// <summary>A new object with the given components; own scripts join the scene being built.</summary>

@@ -2586,7 +2586,7 @@ public class Events : MonoBehaviour
                     for (int f = 1; f <= 4; f++)
                     {
                         promptButton [f].gameObject.SetActive (e.vString[f] != string.Empty);
-                        promptButton [f].gameObject.GetComponentInChildren<Text> ().text = e.vString [f].Trim ();
+                        promptButton [f].gameObject.GetComponentInChildren<Text> (true).text = e.vString [f].Trim ();
                     }
                 }
 

@@ -77,12 +77,12 @@ namespace UnityEngine {
 			return found.ToArray();
 		}
 
-		internal static T FirstInChildren<T>(GameObject g){
-			if (!g.activeSelf) return default(T);
+		internal static T FirstInChildren<T>(GameObject g, bool includeInactive = false){
+			if (!g.activeSelf && !includeInactive) return default(T);
 			T t = g.GetComponent<T>();
 			if (t != null) return t;
 			foreach (Transform c in g.transformComp.children) {
-				t = FirstInChildren<T>(c.gameObject);
+				t = FirstInChildren<T>(c.gameObject, includeInactive);
 				if (t != null) return t;
 			}
 			return default(T);

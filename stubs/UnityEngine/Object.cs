@@ -128,6 +128,9 @@ namespace UnityEngine {
 			if (!activeInHierarchy) return default(T);
 			return Engine.FirstInChildren<T>(this);
 		}
+		public T GetComponentInChildren<T>(bool includeInactive){
+			return includeInactive ? Engine.FirstInChildren<T>(this, true) : GetComponentInChildren<T>();
+		}
 		public T[] GetComponentsInChildren<T>(){
 			List<T> list = new List<T>();
 			if (activeInHierarchy) Engine.CollectInChildren(this, list);
@@ -150,6 +153,7 @@ namespace UnityEngine {
 		public bool CompareTag(string tag){ return go.CompareTag(tag); }
 		public T GetComponent<T>(){ return go.GetComponent<T>(); }
 		public T GetComponentInChildren<T>(){ return go.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive){ return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(){ return go.GetComponentsInChildren<T>(); }
 	}
 
