@@ -103,6 +103,7 @@ public class EventsTests {
 		}
 		Assert.True(g.gameOver);
 		Assert.Equal("Mission Complete!", g.panelMenu.gameoverText.text);
+		Assert.True(g.panelGameOver.activeSelf);
 		XmlDocument doc = new XmlDocument();
 		doc.Load(FileManager.GetFileProgress());
 		XmlElement node = (XmlElement)doc.SelectSingleNode("/Data/Level[@ID='1']");
@@ -129,6 +130,7 @@ public class EventsTests {
 		Run(E(203));
 		Assert.True(g.gameOver);
 		Assert.Equal("Mission Failed", g.panelMenu.gameoverText.text);
+		Assert.True(g.panelGameOver.activeSelf);
 		Assert.False(File.Exists(FileManager.GetFileProgress()));
 		Clean();
 	}
@@ -462,18 +464,26 @@ public class EventsTests {
 		Run(E(233, new[] { 1, 0, 3 }), E(234, new[] { 1, 0, 2 }));
 		Assert.Equal(3, a.formation);
 		Assert.Equal(2, b.behavior);
+		Assert.False(Holds(16, new[] { 1, 1 }));
 		Run(E(232, new[] { 1, 0 }, v: new[] { new Vector2(300, 400) }));
+		Assert.True(Holds(16, new[] { 1, 2 }));
 		Assert.Equal(1, a.targetType);
 		Assert.True(Vector2.Distance(a.targetList[a.targetList.Count - 1], new Vector2(300, 400)) < 40);
 		Run(E(230, new[] { 1, 2 }, new[] { 20f }, v: new[] { new Vector2(700, 560) }));
 		Assert.True(Vector2.Distance(far.targetList[far.targetList.Count - 1], new Vector2(700, 560)) < 25);
-		Run(E(225, new[] { 1, 2 }, v: new[] { new Vector2(300, 500) }));
-		Assert.True(Vector2.Distance(a.targetList[a.targetList.Count - 1], g.stars[2].centerPoint2) < g.stars[2].systemSize + 11);
 		Run(E(228, new[] { 1, 0 }));
 		Assert.Empty(g.unitGroups[1, 10]);
 		Run(E(220, f: new[] { 30f }, v: new[] { new Vector2(300, 560) }));
 		Assert.False(g.playerUnitActive[1, a.unitID]);
 		Assert.True(g.playerUnitActive[1, far.unitID]);
+
+		Run(E(225, new[] { 1, 2 }, v: new[] { new Vector2(300, 500) }));
+		Assert.True(Vector2.Distance(far.targetList[far.targetList.Count - 1], g.stars[2].centerPoint2) < g.stars[2].systemSize + 11);
+		Assert.False(Holds(17, new[] { 1, 1 }));
+		for (int k = 0; k < 300 && !far.inStarLane; k++) {
+			Harness.Frames(1, 0.1f);
+		}
+		Assert.True(Holds(17, new[] { 1, 1 }));
 		Clean();
 	}
 
