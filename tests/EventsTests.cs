@@ -296,7 +296,7 @@ public class EventsTests {
 	[Fact]
 	public void TriggersPromptAnswerLastsOnePass(){
 		Level();
-		Event asked = Ev(E(259, s: new[] { "Which way?", "Left", "Right", "", "" }));
+		Ev(E(259, s: new[] { "Which way?", "Left", "Right", "", "" }));
 		Harness.Frames(1);
 		Event right = Ev(E(50, new[] { 2 }), E(237, new[] { 1 }, new[] { 1f }));
 		Event left = Ev(E(50, new[] { 1 }), E(237, new[] { 1 }, new[] { 1f }));
@@ -308,7 +308,7 @@ public class EventsTests {
 		Assert.False(left.complete);
 		Assert.False(es.promptPanel.gameObject.activeSelf);
 		Assert.Equal(0, es.promptResult);
-		Assert.Equal(60, g.selectionFrameDelay > 0 ? 60 : 0);
+		Assert.True(g.selectionFrameDelay > 0);
 		Clean();
 	}
 
