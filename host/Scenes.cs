@@ -84,6 +84,9 @@ public static class Scenes {
 		Make("GameController", null, typeof(GameController), typeof(MapLoader), typeof(MapSaver), typeof(MapRestarter), typeof(MapGenerator),
 			typeof(MapFinalizer), typeof(GameAI), typeof(Events), typeof(CodeProfiler)).tag = "GameController";
 		WireScene();
+		// Hidden in the scene until the code shows them.
+		Get<Events>().dialogPanel.gameObject.SetActive(false);
+		Get<GameController>().panelGameOver.SetActive(false);
 	}
 
 	/// <summary>A new object with the given components; own scripts join the scene being built.</summary>
