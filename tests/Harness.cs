@@ -21,8 +21,6 @@ public static class Harness {
 		SteamAPI.SteamId = 76561190000000042;
 		Home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Home);
-		// Without it .NET's MyDocuments is "" and FileManager's files land in /BFO2, shared by all runs.
-		Directory.CreateDirectory(Path.Combine(Home, "Documents"));
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Scenes.Register();
 		EngineHost.LoadScene("Menu");
