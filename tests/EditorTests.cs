@@ -182,6 +182,14 @@ public class EditorTests {
 		Assert.Equal("Alpha", game.stars[a].starName);
 		Assert.Equal(2, game.stars[a].player);
 		Assert.Equal(2, game.stars[a].ownershipPlayer);
+		e.starSystemSize.value = 200;
+		e.UpdateStar();
+		Assert.Equal(200, game.stars[a].systemSize);
+		e.starSystemSize.value = 450;
+		e.UpdateStar();
+		Assert.Equal(200, game.stars[a].systemSize);
+		e.starSystemSize.value = 150;
+		e.UpdateStar();
 
 		int p = AddPlanet(game, 400 + 60, 400);
 		Select(game, 1, a);
@@ -201,23 +209,38 @@ public class EditorTests {
 	[Fact]
 	public void LanesAreAddedAndRemovedByDragging(){
 		GameController game = PlainMap();
-		int a = AddStar(game, 400, 400);
-		int b = AddStar(game, 1400, 400);
+		PanelEditor e = game.panelEditor;
+		e.settingSystemSize.value = 50;
+		e.UpdateGame();
+		// A hub with eleven systems around it, and one system between the hub and the first.
+		int hub = AddStar(game, 1000, 1000);
+		List<Vector2> ring = new List<Vector2>();
+		for (int k = 0; k < 11; k++) {
+			ring.Add(new Vector2(1000 + 700 * Mathf.Cos(k * 2 * Mathf.PI / 11), 1000 + 700 * Mathf.Sin(k * 2 * Mathf.PI / 11)));
+			AddStar(game, ring[k].x, ring[k].y);
+		}
+		int between = AddStar(game, 1350, 1000);
+		Assert.Equal(13, game.starCount);
 		game.ClearUnitSelection();
 		Harness.Frames(1);
-		CtrlDrag(game, new Vector2(400, 400), new Vector2(1400, 400));
-		Assert.Equal(b, game.starLanePaths[a, 0]);
-		Assert.Equal(a, game.starLanePaths[b, 0]);
-		Assert.Single(GameObject.FindGameObjectsWithTag("StarLane"));
 
-		int c = AddStar(game, 900, 400 + 0.5f);
-		Assert.Equal(2, game.starCount);
-		c = AddStar(game, 900, 1400);
-		game.ClearUnitSelection();
-		Harness.Frames(1);
-		CtrlDrag(game, new Vector2(400, 400), new Vector2(1400, 400));
-		Assert.Equal(-1, game.starLanePaths[a, 0]);
-		Assert.Empty(GameObject.FindGameObjectsWithTag("StarLane"));
+		CtrlDrag(game, new Vector2(1000, 1000), ring[0]);
+		Assert.Equal(-1, game.starLanePaths[hub, 0]);
+		Assert.Equal("Placing a star lane here would overlap another star system", e.errorText.text);
+		for (int k = 1; k < 11; k++) {
+			CtrlDrag(game, new Vector2(1000, 1000), ring[k]);
+		}
+		Assert.Equal(10, GameObject.FindGameObjectsWithTag("StarLane").Length);
+		Assert.Equal(2, game.starLanePaths[hub, 0]);
+		Assert.Equal(hub, game.starLanePaths[2, 0]);
+		CtrlDrag(game, new Vector2(1000, 1000), new Vector2(1350, 1000));
+		Assert.Equal(-1, game.starLanePaths[between, 0]);
+		Assert.Contains("cannot have more than 10 star lanes", e.errorText.text);
+
+		CtrlDrag(game, new Vector2(1000, 1000), ring[1]);
+		Assert.Equal(9, GameObject.FindGameObjectsWithTag("StarLane").Length);
+		Assert.Equal(-1, game.starLanePaths[2, 0]);
+		Assert.Equal(-1, game.starLanePaths[hub, 9]);
 		NoExceptions();
 	}
 
@@ -324,6 +347,25 @@ public class EditorTests {
 		Harness.Frames(1);
 		Assert.False(game.moduleActive[1]);
 		Assert.Equal(0, planet.moduleType[1]);
+
+		// The star module: built from the star module panel, then changed on the star page.
+		Select(game, 1, 0, 1);
+		game.BuildSolarModule(16);
+		Select(game, 2, 0);
+		Select(game, 1, 0, 1);
+		Assert.Equal(1, game.stars[0].modules);
+		e.smoduleType.value = 2;
+		e.UpdateStar();
+		Assert.Equal(18, game.stars[0].solarModule.moduleType);
+		e.smoduleHealth.value = 0.5f;
+		e.smoduleBuildUnit.value = 1;
+		e.UpdateStar();
+		SolarModule solar = game.stars[0].solarModule;
+		Assert.Equal(solar.healthMax / 2, solar.health, 3);
+		Assert.Equal(game.moduleBuildUnits[18, 0], solar.buildUnit);
+		e.DestroySolarModule(false);
+		Harness.Frames(1);
+		Assert.Equal(0, game.stars[0].modules);
 		NoExceptions();
 	}
 
