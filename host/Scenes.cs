@@ -222,6 +222,9 @@ public static class Scenes {
 		{ "PanelEditor.playerTeam", new[] { "Team 1", "Team 2", "Team 3", "Team 4", "Team 5", "Team 6", "Team 7" } },
 		{ "PanelEditor.gameBackground", new[] { "Background 1", "Background 2", "Background 3" } },
 	};
+	static readonly Dictionary<string, string[]> texts = new Dictionary<string, string[]> {
+		{ "PanelEditor.pageNames", new[] { "Map", "Star", "Planet", "Module", "Ships", "Moon", "Asteroid", "Ring", "Debris", "Player", "Tech Capsule" } },
+	};
 	static readonly Dictionary<string, float[]> ranges = new Dictionary<string, float[]> {
 		{ "PanelEditor.gameWidth", new[] { 500f, 10000 } }, { "PanelEditor.gameHeight", new[] { 500f, 10000 } },
 		{ "PanelEditor.settingSystemSize", new[] { 50f, 500 } }, { "PanelEditor.settingPlanets", new[] { 0f, 10 } },
@@ -250,6 +253,9 @@ public static class Scenes {
 			foreach (FieldInfo f in b.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
 				string key = b.GetType().Name + "." + f.Name;
 				object v = f.GetValue(b);
+				if (v is string[] t && texts.TryGetValue(key, out string[] x)) {
+					Array.Copy(x, t, Math.Min(x.Length, t.Length));
+				}
 				foreach (object c in v is Array a ? (IEnumerable<object>)a.Cast<object>() : new[] { v }) {
 					if (c is Dropdown d && options.TryGetValue(key, out string[] o)) {
 						d.ClearOptions();

@@ -113,6 +113,7 @@ public class EditorTests {
 		Assert.True(e.gameObject.activeSelf);
 		Assert.NotNull(e.mapBorder);
 		Assert.Equal("Play", game.panelEditButtonText.text);
+		Assert.Equal("Map", e.editorTitle.text);
 
 		game.panelMenu.ToggleEditMode();
 		Assert.True(game.editMode);
@@ -169,6 +170,7 @@ public class EditorTests {
 		int a = AddStar(game, 400, 400);
 		Assert.Equal(1, game.starCount);
 		Assert.Equal(1, e.editorSection);
+		Assert.Equal("Star", e.editorTitle.text);
 		AddStar(game, 50, 1000);
 		AddStar(game, 500, 500);
 		Assert.Equal(1, game.starCount);
@@ -288,6 +290,11 @@ public class EditorTests {
 		e.moonOrbitSpeed.value = 0.05f;
 		e.UpdateMoon();
 		Assert.Equal(0.05f, game.debris[Debris(game, 1, 2, 0)[0]].orbitSpeed);
+		e.DestroyDebris(false);
+		Harness.Frames(1);
+		Assert.Empty(Debris(game, 1, 2, 0));
+		Select(game, 2, 0);
+		e.AddMoon();
 
 		Select(game, 5, Debris(game, 0, 2, 0)[0]);
 		Assert.Equal(6, e.editorSection);
