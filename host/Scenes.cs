@@ -228,7 +228,7 @@ public static class Scenes {
 	static readonly Dictionary<string, float[]> ranges = new Dictionary<string, float[]> {
 		{ "PanelEditor.gameWidth", new[] { 500f, 10000 } }, { "PanelEditor.gameHeight", new[] { 500f, 10000 } },
 		{ "PanelEditor.settingSystemSize", new[] { 50f, 500 } }, { "PanelEditor.settingPlanets", new[] { 0f, 10 } },
-		{ "PanelEditor.starRadius", new[] { 5f, 100 } }, { "PanelEditor.starSystemSize", new[] { 50f, 1000 } }, { "PanelEditor.starOwnershipLevelMax", new[] { 1f, 1000 } },
+		{ "PanelEditor.starRadius", new[] { 5f, 100 } }, { "PanelEditor.starSystemSize", new[] { 50f, 1000 } }, { "PanelEditor.starOwnershipLevelMax", new[] { 1f, 200000 } },
 		{ "PanelEditor.planetRadius", new[] { 1f, 30 } }, { "PanelEditor.planetRotation", new[] { 0f, 360 } }, { "PanelEditor.planetRotationSpeed", new[] { -1f, 1 } },
 		{ "PanelEditor.moduleLevel", new[] { 1f, 3 } },
 		{ "PanelEditor.unitHealth", new[] { 0f, 100 } }, { "PanelEditor.unitShield", new[] { 0f, 100 } }, { "PanelEditor.unitRotation", new[] { 0f, 360 } },
@@ -239,7 +239,7 @@ public static class Scenes {
 		{ "PanelEditor.ringAsteroids", new[] { 1f, 1000 } },
 		{ "PanelEditor.debrisVelocityX", new[] { -10f, 10 } }, { "PanelEditor.debrisVelocityY", new[] { -10f, 10 } }, { "PanelEditor.debrisRotationSpeed", new[] { -1f, 1 } },
 		{ "PanelEditor.debrisMetal", new[] { 0f, 5000 } },
-		{ "PanelEditor.playerBaseMetalStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseResearchStorage", new[] { 0f, 40 } }, { "PanelEditor.playerBaseCommand", new[] { 0f, 500 } },
+		{ "PanelEditor.playerBaseMetalStorage", new[] { 0f, 200 } }, { "PanelEditor.playerBaseResearchStorage", new[] { 0f, 400 } }, { "PanelEditor.playerBaseCommand", new[] { 0f, 1000 } },
 		{ "PanelEditor.playerRelayModules", new[] { 0f, 100 } }, { "PanelEditor.playerRefineryModules", new[] { 0f, 100 } }, { "PanelEditor.playerFactoryModules", new[] { 0f, 100 } },
 		{ "PanelEditor.playerResearchModules", new[] { 0f, 100 } }, { "PanelEditor.playerTurretModules", new[] { 0f, 100 } },
 		{ "PanelEditor.playerProcessingFrequency", new[] { 0f, 60 } }, { "PanelEditor.playerAggressiveness", new[] { 0f, 100 } }, { "PanelEditor.playerSystemAttackDistance", new[] { 0f, 20 } },

@@ -127,10 +127,14 @@ public class EditorTests {
 		Assert.False(e.gameObject.activeSelf);
 		Assert.True(e.mapBorder == null);
 		Assert.Equal("Edit", game.panelEditButtonText.text);
+		Assert.False(game.paused);
 
+		game.panelMenu.ShowResearch();
+		Assert.True(game.panelResearchShown);
 		game.panelMenu.ToggleEditMode();
 		Harness.Frames(1);
 		Assert.True(game.editMode && game.paused && e.gameObject.activeSelf);
+		Assert.False(game.panelResearchShown);
 		NoExceptions();
 	}
 
@@ -178,12 +182,14 @@ public class EditorTests {
 		Assert.Equal(2, game.starCount);
 
 		Select(game, 1, a);
+		float ownershipMax = game.stars[a].ownershipLevelMax;
 		e.starName.text = "Alpha";
 		e.starPlayer.value = 2;
 		e.UpdateStar();
 		Assert.Equal("Alpha", game.stars[a].starName);
 		Assert.Equal(2, game.stars[a].player);
 		Assert.Equal(2, game.stars[a].ownershipPlayer);
+		Assert.Equal(ownershipMax, game.stars[a].ownershipLevel);
 		e.starSystemSize.value = 200;
 		e.UpdateStar();
 		Assert.Equal(200, game.stars[a].systemSize);
