@@ -74,7 +74,7 @@ public class EditorTests {
 	// A star owned by the player at (1000, 1000) with one planet 70 east of it.
 	static GameController StarWithPlanet(int owner){
 		GameController game = PlainMap();
-		int s = AddStar(game, 1000, 1000);
+		AddStar(game, 1000, 1000);
 		game.panelEditor.starPlayer.value = owner;
 		game.panelEditor.UpdateStar();
 		AddPlanet(game, 1070, 1000);
@@ -115,9 +115,10 @@ public class EditorTests {
 		Assert.Equal("Play", game.panelEditButtonText.text);
 		Assert.Equal("Map", e.editorTitle.text);
 
-		game.panelMenu.ToggleEditMode();
+		e.ExitEditMode();
 		Assert.True(game.editMode);
 		Assert.True(e.verificationPanel.activeSelf);
+		Assert.Equal("Warning", e.verificationType);
 		e.SetVerification("Ok");
 
 		AddStar(game, 1000, 1000);
@@ -485,8 +486,10 @@ public class EditorTests {
 		Harness.Frames(1);
 		Assert.Equal(9, e.editorSection);
 		e.playerBaseMetalStorage.value = 10;
+		e.playerBaseResearchStorage.value = 4;
 		e.UpdatePlayer();
 		e.playerMetal.value = 100;
+		e.playerResearch.value = 50;
 		e.playerBaseCommand.value = 150;
 		e.playerAggressiveness.value = 80;
 		e.playerUpgradeMax[6].text = "5";
@@ -496,6 +499,8 @@ public class EditorTests {
 		e.UpdatePlayer();
 		Assert.Equal(5000, game.playerMetalStorageStart[2]);
 		Assert.Equal(100, game.playerMetal[2]);
+		Assert.Equal(100, game.playerResearchStorageStart[2]);
+		Assert.Equal(50, game.playerResearch[2]);
 		Assert.Equal(150, game.playerSupplyMaxStart[2]);
 		Assert.Equal(80, game.playerAIAggressiveness[2]);
 		Assert.Equal(5, game.upgradeMaxLevel[6, 2]);
