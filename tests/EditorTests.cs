@@ -74,7 +74,7 @@ public class EditorTests {
 	// A star owned by the player at (1000, 1000) with one planet 70 east of it.
 	static GameController StarWithPlanet(int owner){
 		GameController game = PlainMap();
-		int s = AddStar(game, 1000, 1000);
+		AddStar(game, 1000, 1000);
 		game.panelEditor.starPlayer.value = owner;
 		game.panelEditor.UpdateStar();
 		AddPlanet(game, 1070, 1000);
@@ -113,10 +113,12 @@ public class EditorTests {
 		Assert.True(e.gameObject.activeSelf);
 		Assert.NotNull(e.mapBorder);
 		Assert.Equal("Play", game.panelEditButtonText.text);
+		Assert.Equal("Map", e.editorTitle.text);
 
-		game.panelMenu.ToggleEditMode();
+		e.ExitEditMode();
 		Assert.True(game.editMode);
 		Assert.True(e.verificationPanel.activeSelf);
+		Assert.Equal("Warning", e.verificationType);
 		e.SetVerification("Ok");
 
 		AddStar(game, 1000, 1000);
@@ -126,10 +128,14 @@ public class EditorTests {
 		Assert.False(e.gameObject.activeSelf);
 		Assert.True(e.mapBorder == null);
 		Assert.Equal("Edit", game.panelEditButtonText.text);
+		Assert.False(game.paused);
 
+		game.panelMenu.ShowResearch();
+		Assert.True(game.panelResearchShown);
 		game.panelMenu.ToggleEditMode();
 		Harness.Frames(1);
 		Assert.True(game.editMode && game.paused && e.gameObject.activeSelf);
+		Assert.False(game.panelResearchShown);
 		NoExceptions();
 	}
 
@@ -169,6 +175,7 @@ public class EditorTests {
 		int a = AddStar(game, 400, 400);
 		Assert.Equal(1, game.starCount);
 		Assert.Equal(1, e.editorSection);
+		Assert.Equal("Star", e.editorTitle.text);
 		AddStar(game, 50, 1000);
 		AddStar(game, 500, 500);
 		Assert.Equal(1, game.starCount);
@@ -176,12 +183,22 @@ public class EditorTests {
 		Assert.Equal(2, game.starCount);
 
 		Select(game, 1, a);
+		float ownershipMax = game.stars[a].ownershipLevelMax;
 		e.starName.text = "Alpha";
 		e.starPlayer.value = 2;
 		e.UpdateStar();
 		Assert.Equal("Alpha", game.stars[a].starName);
 		Assert.Equal(2, game.stars[a].player);
 		Assert.Equal(2, game.stars[a].ownershipPlayer);
+		Assert.Equal(ownershipMax, game.stars[a].ownershipLevel);
+		e.starSystemSize.value = 200;
+		e.UpdateStar();
+		Assert.Equal(200, game.stars[a].systemSize);
+		e.starSystemSize.value = 450;
+		e.UpdateStar();
+		Assert.Equal(200, game.stars[a].systemSize);
+		e.starSystemSize.value = 150;
+		e.UpdateStar();
 
 		int p = AddPlanet(game, 400 + 60, 400);
 		Select(game, 1, a);
@@ -201,23 +218,38 @@ public class EditorTests {
 	[Fact]
 	public void LanesAreAddedAndRemovedByDragging(){
 		GameController game = PlainMap();
-		int a = AddStar(game, 400, 400);
-		int b = AddStar(game, 1400, 400);
+		PanelEditor e = game.panelEditor;
+		e.settingSystemSize.value = 50;
+		e.UpdateGame();
+		// A hub with eleven systems around it, and one system between the hub and the first.
+		int hub = AddStar(game, 1000, 1000);
+		List<Vector2> ring = new List<Vector2>();
+		for (int k = 0; k < 11; k++) {
+			ring.Add(new Vector2(1000 + 700 * Mathf.Cos(k * 2 * Mathf.PI / 11), 1000 + 700 * Mathf.Sin(k * 2 * Mathf.PI / 11)));
+			AddStar(game, ring[k].x, ring[k].y);
+		}
+		int between = AddStar(game, 1350, 1000);
+		Assert.Equal(13, game.starCount);
 		game.ClearUnitSelection();
 		Harness.Frames(1);
-		CtrlDrag(game, new Vector2(400, 400), new Vector2(1400, 400));
-		Assert.Equal(b, game.starLanePaths[a, 0]);
-		Assert.Equal(a, game.starLanePaths[b, 0]);
-		Assert.Single(GameObject.FindGameObjectsWithTag("StarLane"));
 
-		int c = AddStar(game, 900, 400 + 0.5f);
-		Assert.Equal(2, game.starCount);
-		c = AddStar(game, 900, 1400);
-		game.ClearUnitSelection();
-		Harness.Frames(1);
-		CtrlDrag(game, new Vector2(400, 400), new Vector2(1400, 400));
-		Assert.Equal(-1, game.starLanePaths[a, 0]);
-		Assert.Empty(GameObject.FindGameObjectsWithTag("StarLane"));
+		CtrlDrag(game, new Vector2(1000, 1000), ring[0]);
+		Assert.Equal(-1, game.starLanePaths[hub, 0]);
+		Assert.Equal("Placing a star lane here would overlap another star system", e.errorText.text);
+		for (int k = 1; k < 11; k++) {
+			CtrlDrag(game, new Vector2(1000, 1000), ring[k]);
+		}
+		Assert.Equal(10, GameObject.FindGameObjectsWithTag("StarLane").Length);
+		Assert.Equal(2, game.starLanePaths[hub, 0]);
+		Assert.Equal(hub, game.starLanePaths[2, 0]);
+		CtrlDrag(game, new Vector2(1000, 1000), new Vector2(1350, 1000));
+		Assert.Equal(-1, game.starLanePaths[between, 0]);
+		Assert.Contains("cannot have more than 10 star lanes", e.errorText.text);
+
+		CtrlDrag(game, new Vector2(1000, 1000), ring[1]);
+		Assert.Equal(9, GameObject.FindGameObjectsWithTag("StarLane").Length);
+		Assert.Equal(-1, game.starLanePaths[2, 0]);
+		Assert.Equal(-1, game.starLanePaths[hub, 9]);
 		NoExceptions();
 	}
 
@@ -265,6 +297,11 @@ public class EditorTests {
 		e.moonOrbitSpeed.value = 0.05f;
 		e.UpdateMoon();
 		Assert.Equal(0.05f, game.debris[Debris(game, 1, 2, 0)[0]].orbitSpeed);
+		e.DestroyDebris(false);
+		Harness.Frames(1);
+		Assert.Empty(Debris(game, 1, 2, 0));
+		Select(game, 2, 0);
+		e.AddMoon();
 
 		Select(game, 5, Debris(game, 0, 2, 0)[0]);
 		Assert.Equal(6, e.editorSection);
@@ -324,6 +361,25 @@ public class EditorTests {
 		Harness.Frames(1);
 		Assert.False(game.moduleActive[1]);
 		Assert.Equal(0, planet.moduleType[1]);
+
+		// The star module: built from the star module panel, then changed on the star page.
+		Select(game, 1, 0, 1);
+		game.BuildSolarModule(16);
+		Select(game, 2, 0);
+		Select(game, 1, 0, 1);
+		Assert.Equal(1, game.stars[0].modules);
+		e.smoduleType.value = 2;
+		e.UpdateStar();
+		Assert.Equal(18, game.stars[0].solarModule.moduleType);
+		e.smoduleHealth.value = 0.5f;
+		e.smoduleBuildUnit.value = 1;
+		e.UpdateStar();
+		SolarModule solar = game.stars[0].solarModule;
+		Assert.Equal(solar.healthMax / 2, solar.health, 3);
+		Assert.Equal(game.moduleBuildUnits[18, 0], solar.buildUnit);
+		e.DestroySolarModule(false);
+		Harness.Frames(1);
+		Assert.Equal(0, game.stars[0].modules);
 		NoExceptions();
 	}
 
@@ -430,8 +486,10 @@ public class EditorTests {
 		Harness.Frames(1);
 		Assert.Equal(9, e.editorSection);
 		e.playerBaseMetalStorage.value = 10;
+		e.playerBaseResearchStorage.value = 4;
 		e.UpdatePlayer();
 		e.playerMetal.value = 100;
+		e.playerResearch.value = 50;
 		e.playerBaseCommand.value = 150;
 		e.playerAggressiveness.value = 80;
 		e.playerUpgradeMax[6].text = "5";
@@ -441,6 +499,8 @@ public class EditorTests {
 		e.UpdatePlayer();
 		Assert.Equal(5000, game.playerMetalStorageStart[2]);
 		Assert.Equal(100, game.playerMetal[2]);
+		Assert.Equal(100, game.playerResearchStorageStart[2]);
+		Assert.Equal(50, game.playerResearch[2]);
 		Assert.Equal(150, game.playerSupplyMaxStart[2]);
 		Assert.Equal(80, game.playerAIAggressiveness[2]);
 		Assert.Equal(5, game.upgradeMaxLevel[6, 2]);
