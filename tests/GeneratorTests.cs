@@ -1,21 +1,24 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class GeneratorTests {
 
 	// The battle simulator menu with the given map settings, as its sliders' listeners store
 	// them; its start button then loads the Level scene.
-	static GameController StartBattle(float stars, float mapSize, float enemies, float planets = 3){
+	static GameController StartBattle(float stars, float systemSize, float planets, float mapSize, float lanes, float enemies){
 		Harness.Start();
 		Harness.Frames(2);
 		Harness.Get<MenuMain>().ShowMenu(2);
 		MenuBattleSimulator bs = Harness.Get<MenuBattleSimulator>();
 		bs.stars.value = stars;
-		bs.mapSize.value = mapSize;
-		bs.enemies.value = enemies;
+		bs.systemSize.value = systemSize;
 		bs.planets.value = planets;
+		bs.mapSize.value = mapSize;
+		bs.lanes.value = lanes;
+		bs.enemies.value = enemies;
 		bs.SetSettings();
-		return bs == null ? null : Battle(bs);
+		return Battle(bs);
 	}
 
 	static GameController Battle(MenuBattleSimulator bs){
@@ -93,7 +96,7 @@ public class GeneratorTests {
 
 	[Fact]
 	public void RestartingABattleRebuildsItsStartingState(){
-		GameController game = StartBattle(8, 8, 1);
+		GameController game = StartBattle(8, 150, 3, 8, 5, 1);
 		int debris = game.pDebriCount;
 		Harness.Frames(300, 0.2f);
 		Assert.True(game.playerUnitCount[1] > 0);
@@ -108,5 +111,80 @@ public class GeneratorTests {
 		Assert.Equal(debris, System.Linq.Enumerable.Count(game.debriActive, a => a));
 		Harness.Frames(30);
 		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void StarsWithASystemBetweenThemCannotConnect(){
+		GameController game = NewEditorMap(3000, 1000, false);
+		CameraController cam = game.cameraController;
+		foreach (float x in new[] { 500f, 1500f, 2500f }) {
+			Input.mousePosition = new Vector3((x - cam.screenWorldBounds.x) / cam.gameUnitToPixel, (500 - cam.screenWorldBounds.y) / cam.gameUnitToPixel, 0);
+			game.panelEditor.AddStar();
+		}
+		Assert.Equal(3, game.starCount);
+		MapGenerator generator = game.mapGenerator;
+		Assert.False(generator.StarsCanConnect(0, 2, false));
+		Assert.False(generator.StarsCanConnect(1, 1, false));
+		Assert.True(generator.StarsCanConnect(0, 1, false));
+		generator.AddStarLane(0, 1);
+		Assert.False(generator.StarsCanConnect(1, 0, false));
+		Assert.True(generator.StarsCanConnect(1, 0, true));
+	}
+
+	// Every star inside the map and reachable from star 0 along the lanes; each player on its
+	// own home star with its three starting modules.
+	static void AssertWhole(GameController game, int stars, int players){
+		Assert.Equal(stars, game.starCount);
+		bool[] reached = new bool[stars];
+		System.Collections.Generic.Queue<int> next = new System.Collections.Generic.Queue<int>();
+		next.Enqueue(0);
+		reached[0] = true;
+		while (next.Count > 0) {
+			int s = next.Dequeue();
+			StarPoint star = game.stars[s];
+			Assert.InRange(star.centerPoint.x, star.systemSize, game.sizeX - star.systemSize);
+			Assert.InRange(star.centerPoint.y, star.systemSize, game.sizeY - star.systemSize);
+			for (int j = 0; j < 10; j++) {
+				int b = game.starLanePaths[s, j];
+				if (b != -1 && !reached[b]) {
+					reached[b] = true;
+					next.Enqueue(b);
+				}
+			}
+		}
+		Assert.DoesNotContain(false, reached);
+		for (int p = 1; p <= players; p++) {
+			Assert.Equal(p, game.stars[p - 1].player);
+			Assert.Equal(3, game.systemModules[p - 1]);
+		}
+		Harness.Frames(60, 0.25f);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	// Every slider of the battle simulator at its end, on the smallest map.
+	static GameController ExtremeBattle(bool largest){
+		Harness.Start();
+		Harness.Frames(2);
+		Harness.Get<MenuMain>().ShowMenu(2);
+		MenuBattleSimulator bs = Harness.Get<MenuBattleSimulator>();
+		foreach (System.Reflection.FieldInfo f in typeof(MenuBattleSimulator).GetFields()) {
+			if (f.GetValue(bs) is Slider slider) {
+				slider.value = largest ? slider.maxValue : slider.minValue;
+			}
+		}
+		bs.mapSize.value = bs.mapSize.minValue;
+		bs.SetSettings();
+		return Battle(bs);
+	}
+
+	[Fact]
+	public void TheLargestAndSmallestSettingsMakeWholeMaps(){
+		// 40 large systems do not fit on the smallest map: it grows.
+		GameController game = ExtremeBattle(true);
+		Assert.True(game.sizeX > 1000);
+		AssertWhole(game, 40, 6);
+
+		game = ExtremeBattle(false);
+		AssertWhole(game, 2, 2);
 	}
 }
