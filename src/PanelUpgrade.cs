@@ -19,6 +19,8 @@ public class PanelUpgrade : MonoBehaviour {
 	/// Research time left per [upgrade, player]; 0 = not researching.
 	/// </summary>
 	public float[,] researchTime = new float[16, 7];
+	// elapsedTime falls back to 0 when MapRestarter restarts the level, which ends all research.
+	float lastElapsedTime;
 
 	public Text[] textName = new Text[16];
 	public Text[] textLevel = new Text[16];
@@ -41,9 +43,10 @@ public class PanelUpgrade : MonoBehaviour {
 		if (game.paused) {
 			return;
 		}
-		if (researchTime.GetLength(1) < game.players + 1) {
+		if (researchTime.GetLength(1) < game.players + 1 || game.elapsedTime < lastElapsedTime) {
 			researchTime = new float[16, game.players + 1];
 		}
+		lastElapsedTime = game.elapsedTime;
 		for (int p = 1; p <= game.players; p++) {
 			float usage = 0;
 			for (int i = 1; i <= 15; i++) {

@@ -98,8 +98,10 @@ public class GeneratorTests {
 	public void RestartingABattleRebuildsItsStartingState(){
 		GameController game = StartBattle(8, 150, 3, 8, 5, 1);
 		int debris = game.pDebriCount;
+		game.panelUpgrade.ClickUpgrade(6);
 		Harness.Frames(300, 0.2f);
 		Assert.True(game.playerUnitCount[1] > 0);
+		Assert.Equal(0, game.upgradeLevel[6, 1]);
 
 		PanelMenu menu = Harness.Get<PanelMenu>();
 		menu.RestartGame(false);
@@ -109,7 +111,9 @@ public class GeneratorTests {
 		Assert.Equal(new[] { 0, 1, 2 }, new[] { game.stars[7].player, game.stars[0].player, game.stars[1].player });
 		Assert.Equal(6, System.Linq.Enumerable.Count(game.moduleActive, a => a));
 		Assert.Equal(debris, System.Linq.Enumerable.Count(game.debriActive, a => a));
-		Harness.Frames(30);
+		game.playerResearch[1] = 500;
+		Harness.Frames(300, 0.2f);
+		Assert.Equal(0, game.upgradeLevel[6, 1]);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
