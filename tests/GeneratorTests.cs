@@ -51,9 +51,9 @@ public class GeneratorTests {
 		for (int p = 1; p <= 3; p++) {
 			Assert.Equal(p, game.stars[p - 1].player);
 		}
-		Harness.Frames(600);
+		Harness.Frames(100, 0.2f);
 		Assert.Equal(0, EngineHost.ExceptionCount);
-		Assert.True(game.elapsedTime > 15f);
+		Assert.True(game.elapsedTime > 15f && game.playerUnitCount[2] > 0);
 	}
 
 	// The editor menu's new-map panel on cell (0, 0), as a click on a free cell opens it.
