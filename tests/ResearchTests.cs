@@ -90,11 +90,16 @@ public class ResearchTests {
 		Assert.Equal(new[] { "0 / 0", "" }, new[] { panel.textLevel[15].text, panel.textCost[15].text });
 		Assert.False(panel.buttons[15].interactable);
 
+		// A second click on a running research costs nothing; a cap that falls to the level while
+		// the research runs (as event action 257 lowers it) holds the level.
 		panel.ClickUpgrade(6);
 		panel.ClickUpgrade(6);
+		panel.ClickUpgrade(7);
+		game.upgradeMaxLevel[7, 1] = 0;
 		Harness.Frames(90, 0.5f);
-		Assert.Equal(new[] { 0, 0, 1 }, new[] { game.upgradeLevel[15, 1], game.upgradeLevel[15, 2], game.upgradeLevel[6, 1] });
-		Assert.InRange(game.playerResearch[1], 345f, 355f);
+		Assert.Equal(new[] { 0, 0, 1, 0 }, new[] { game.upgradeLevel[15, 1], game.upgradeLevel[15, 2], game.upgradeLevel[6, 1], game.upgradeLevel[7, 1] });
+		Assert.InRange(game.playerResearch[1], 195f, 205f);
+		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
 	[Fact]
