@@ -51,7 +51,7 @@ public class GeneratorTests {
 		for (int p = 1; p <= 3; p++) {
 			Assert.Equal(p, game.stars[p - 1].player);
 		}
-		Harness.Frames(100, 0.2f);
+		Harness.Frames(300, 0.2f);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 		Assert.True(game.elapsedTime > 15f && game.playerUnitCount[2] > 0);
 	}

@@ -33,7 +33,8 @@ public class InputTests {
 	static void Release(int button, Vector3 screen){
 		Input.mousePosition = screen;
 		Input.SetMouseButton(button, false);
-		Harness.Frames(1);
+		// The panels update before GameController, so they show a selection a frame later.
+		Harness.Frames(2);
 	}
 
 	static void Click(int button, Vector3 world){

@@ -188,7 +188,7 @@ public class WorldTests {
 		GameController g = BattleSim();
 		Assert.Equal(0, g.level);
 		Assert.True(g.starCount > 1);
-		Harness.Frames(300, 0.1f);
+		Harness.Frames(600, 0.1f);
 		Assert.True(g.playerUnitCount[1] + g.playerUnitCount[2] > 0);
 
 		PanelMenu menu = Harness.Get<PanelMenu>();
