@@ -14,13 +14,7 @@ public class EventsTests {
 	Events es;
 
 	void Level(int n = 1){
-		Harness.Start();
-		Harness.Frames(2);
-		MenuCampaign mc = Harness.Get<MenuCampaign>();
-		mc.levelShown = n;
-		mc.LoadFile();
-		Harness.Frames(2);
-		g = Harness.Get<GameController>();
+		g = Harness.Campaign(n);
 		es = g.eventsScript;
 	}
 

@@ -30,6 +30,23 @@ public static class Harness {
 		EngineHost.RunFrames(n, deltaTime);
 	}
 
+	/// <summary>A campaign level started as the campaign menu starts it.</summary>
+	public static GameController Campaign(int level){
+		Start();
+		Frames(2);
+		MenuCampaign mc = Get<MenuCampaign>();
+		mc.levelShown = level;
+		mc.LoadFile();
+		Frames(2);
+		return Get<GameController>();
+	}
+
+	/// <summary>The screen point of a world point, where the mouse is set.</summary>
+	public static Vector3 Px(Vector3 world){
+		Vector3 s = Camera.main.WorldToScreenPoint(world);
+		return new Vector3(s.x, s.y, 0);
+	}
+
 	public static T Get<T>() where T : MonoBehaviour {
 		return Scenes.Get<T>();
 	}

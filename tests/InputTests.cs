@@ -10,18 +10,11 @@ using Xunit;
 public class InputTests {
 
 	static GameController Level(){
-		Harness.Start();
-		Harness.Frames(2);
-		MenuCampaign mc = Harness.Get<MenuCampaign>();
-		mc.levelShown = 1;
-		mc.LoadFile();
-		Harness.Frames(2);
-		return Harness.Get<GameController>();
+		return Harness.Campaign(1);
 	}
 
 	static Vector3 Px(Vector3 world){
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		return new Vector3(s.x, s.y, 0);
+		return Harness.Px(world);
 	}
 
 	static void Press(int button, Vector3 screen){

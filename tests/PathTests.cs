@@ -13,13 +13,7 @@ using Xunit;
 public class PathTests {
 
 	static GameController Campaign(){
-		Harness.Start();
-		Harness.Frames(2);
-		MenuCampaign mc = Harness.Get<MenuCampaign>();
-		mc.levelShown = 1;
-		mc.LoadFile();
-		Harness.Frames(2);
-		return Harness.Get<GameController>();
+		return Harness.Campaign(1);
 	}
 
 	// Level 1 without its objectives (and without modules unless kept), edited, then played.
@@ -65,14 +59,9 @@ public class PathTests {
 		((XmlElement)doc.SelectSingleNode("/Data/Players/Player[@Player='" + player + "']")).SetAttribute(attribute, value);
 	}
 
-	static Vector3 Px(Vector2 world){
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		return new Vector3(s.x, s.y, 0);
-	}
-
 	// A mouse click at a world point, as the player makes it.
 	static void Click(int button, Vector2 world){
-		Input.mousePosition = Px(world);
+		Input.mousePosition = Harness.Px(world);
 		Input.SetMouseButton(button, true);
 		Harness.Frames(1);
 		Input.SetMouseButton(button, false);

@@ -10,14 +10,8 @@ public class WorldTests {
 	// Campaign level 1: player 1 at star 0 (planets 0, 1), neutral star 1 (planet 2), player 2,
 	// the top player, at star 2 (planets 3, 4; modules 45 relay, 46 refinery, 47 factory).
 	static GameController Campaign(int level){
-		Harness.Start();
 		Random.InitState(level);
-		Harness.Frames(2);
-		MenuCampaign mc = Harness.Get<MenuCampaign>();
-		mc.levelShown = level;
-		mc.LoadFile();
-		Harness.Frames(2);
-		return Harness.Get<GameController>();
+		return Harness.Campaign(level);
 	}
 
 	// A new battle simulator map, started as MenuBattleSimulator.GenerateMap starts it.
