@@ -201,8 +201,9 @@ public partial class GameController {
 		}
 		StarPoint star = stars[starNumber];
 		if (star.modules > 0 && IsEnemy(player, star.solarModule.player)){
-			if (Vector2.Distance(pos, star.centerPoint) < best){
-				best = Vector2.Distance(pos, star.centerPoint);
+			float d = Vector2.Distance(pos, star.centerPoint);
+			if (d < best){
+				best = d;
 				closest = new Vector3(3, star.solarModule.player, starNumber);
 			}
 		}
@@ -304,11 +305,11 @@ public partial class GameController {
 			int n = kind.Value.Count;
 			for (int i = 0; i < n; i++){
 				Vector3 point;
-				int row = (i + 1) / 2;
 				if (kind.Key == 1){
 					point = GetValidUnitPlacement(target + side * ((i - (n - 1) / 2f) * formationSpacing), 0, starNumber);
 				}else if (kind.Key == 2){
 					// The first ship leads, the others fall back a row at a time on alternate sides.
+					int row = (i + 1) / 2;
 					point = GetValidUnitPlacement(target + (side * (i % 2 == 0 ? row : -row) - front * row) * formationSpacing, 0, starNumber);
 				}else if (kind.Key == 3){
 					float a = 2 * Mathf.PI * i / n;

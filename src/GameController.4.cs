@@ -26,7 +26,7 @@ public partial class GameController {
 	/// left release selects, or sets the rally point or ability target that is armed; a right
 	/// click gives an order or disarms them; a right drag pans when the setting allows it.
 	/// </summary>
-	public void UpdateInput() {
+	void UpdateInput() {
 
 		ctrl = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
 		checkInput = !panelEditor.IgnoreInput();
@@ -237,7 +237,7 @@ public partial class GameController {
 	/// first); without ships the editor's projectiles, then planets, then in the editor debris.
 	/// </summary>
 	void BoxSelect(bool shift) {
-		Rect box = new Rect(dragBoxStart.x < dragBoxEnd.x ? dragBoxStart.x : dragBoxEnd.x, dragBoxStart.y < dragBoxEnd.y ? dragBoxStart.y : dragBoxEnd.y, Mathf.Abs(dragBoxEnd.x - dragBoxStart.x), Mathf.Abs(dragBoxEnd.y - dragBoxStart.y));
+		Rect box = new Rect(Mathf.Min(dragBoxStart.x, dragBoxEnd.x), Mathf.Min(dragBoxStart.y, dragBoxEnd.y), Mathf.Abs(dragBoxEnd.x - dragBoxStart.x), Mathf.Abs(dragBoxEnd.y - dragBoxStart.y));
 		List<int> found = new List<int>();
 		int owner = -1;
 		for (int q = 0; q <= players && owner == -1; q++) {

@@ -6,8 +6,7 @@ using System.Collections.Generic;
 /// Label=TypeSlot, where the type is I, F, S, V or B and the slot (0-4) is the entry in the element's
 /// value array of that type.
 /// </summary>
-public partial class GameController
-{
+public partial class GameController {
 	static readonly string[] elementDefinitions = {
 		"0|Event Complete|EventID=I0|True when the event EventID is complete.",
 		"1|Game Paused|Paused=B0|True when the game's paused state equals Paused.",
@@ -103,8 +102,8 @@ public partial class GameController
 		"240|Set player AI aggressiveness|Player=I0 Aggressiveness=F0|Sets the AI player's aggressiveness (0-100).",
 		"241|Set player AI time|Player=I0 AITime=F0|Sets the seconds between the AI player's turns (1 or more).",
 		"242|Set range of events complete state|EventIDStart=I0 EventIDEnd=I1 Complete=B0|Sets the complete state of the events EventIDStart to EventIDEnd.",
-		"243|Trigger ability 2 at coordinate|Player=I0 StarID=I1 Coordinate=V0 IgnoreCooldown=B0 OnlyThisStar=B1|The player's ship nearest Coordinate uses ability 2 (repair) there; OnlyThisStar searches only that star.",
-		"244|Trigger ability 1 at coordinate|Player=I0 StarID=I1 Coordinate=V0 IgnoreCooldown=B0 OnlyThisStar=B1|The player's ship nearest Coordinate uses ability 1 (cloak) there; OnlyThisStar searches only that star.",
+		"243|Trigger ability 2 at coordinate|Player=I0 StarID=I1 Coordinate=V0 IgnoreCooldown=B0 OnlyThisStar=B1|The player's ship nearest Coordinate uses ability 2 (bombardment) there; OnlyThisStar searches only that star.",
+		"244|Trigger ability 1 at coordinate|Player=I0 StarID=I1 Coordinate=V0 IgnoreCooldown=B0 OnlyThisStar=B1|The player's ship nearest Coordinate uses ability 1 (system bomb) there; OnlyThisStar searches only that star.",
 		"245|Trigger ability 3 at planet|Player=I0 PlanetID=I1 IgnoreCooldown=B0 OnlyPlanetStar=B1|The player's ship nearest the planet uses ability 3 on it; OnlyPlanetStar searches only the planet's star.",
 		"246|Hide Game Display toggle|Hide=B0|Hides or shows the game display.",
 		"247|Update Tech unlocks||Sets player 1's tech unlocks from the capsules collected in earlier plays.",

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// runs the mission clock, the economy and the orbits each frame, and keeps the lists of units,
 /// modules and debris that the rest of the game reads. Paths and targets are in
 /// GameController.3.cs, the player's input and orders in GameController.4.cs, the inspector tables
-/// in GameController.2.cs.
+/// in GameController.2.cs, the event elements and editor help in GameController.5.cs.
 /// </summary>
 public partial class GameController : MonoBehaviour {
 
@@ -215,12 +215,11 @@ public partial class GameController : MonoBehaviour {
 			CountStarEnemies(i);
 		}
 
-		mapFinalizer.UpdateCamera();
+		// The level starts centred and zoomed out to the whole map.
 		cameraController.cameraX = sizeX / 2f;
 		cameraController.cameraY = sizeY / 2f;
 		cameraController.zoom = cameraController.maxZoom;
-		cameraController.UpdateCameraPosition();
-		cameraController.UpdateCameraZoom();
+		mapFinalizer.UpdateCamera();
 
 		panelMenu.SetGameSpeed(gameSpeed);
 		gameStart = true;
@@ -610,8 +609,8 @@ public partial class GameController : MonoBehaviour {
 			}
 		}
 
-		if (selectionType == 2 && selectionList.Remove(planetID) && planet.selectionBox != null) {
-			Destroy(planet.selectionBox);
+		if (selectionType == 2) {
+			RemoveFromSelection(planetID);
 		}
 
 		GameObject explosion = Instantiate(prefabExplosion[5], planet.transform.position, prefabExplosion[5].transform.rotation);

@@ -158,7 +158,7 @@ public class Projectile : MonoBehaviour {
 
 		// The closest point of the step to the target, so a fast shot cannot pass through it.
 		Vector2 offset = new Vector2(point.x - centerPoint2.x, point.y - centerPoint2.y);
-		float stepSquared = step.x * step.x + step.y * step.y;
+		float stepSquared = step.sqrMagnitude;
 		float t = stepSquared > 0 ? Mathf.Clamp((offset.x * step.x + offset.y * step.y) / stepSquared, 0f, 1f) : 0f;
 
 		if (Vector2.Distance(offset, step * t) > radius) {
