@@ -38,8 +38,7 @@ public partial class GameController {
 		}
 
 		if (panelMenuShown) {
-			ClearDragBox();
-			rightPressed = false;
+			PreventSelection();
 			return;
 		}
 
@@ -170,21 +169,16 @@ public partial class GameController {
 			}
 			return;
 		}
-		// A last click of 0 is none: clicks in the level's first half second are single.
-		float now = Time.timeSinceLevelLoad;
 		bool doubleClick = false;
 		if (t == 4) {
 			Unit u = playerUnits[pickPlayer, pickID];
-			doubleClick = u.selectionLastClick > 0 && now - u.selectionLastClick < u.selectionDoubleClickTime;
-			u.selectionLastClick = now;
+			doubleClick = SecondClick(ref u.selectionLastClick, u.selectionDoubleClickTime);
 		}
 		else if (t == 3) {
-			doubleClick = modules[pickID].selectionLastClick > 0 && now - modules[pickID].selectionLastClick < modules[pickID].selectionDoubleClickTime;
-			modules[pickID].selectionLastClick = now;
+			doubleClick = SecondClick(ref modules[pickID].selectionLastClick, modules[pickID].selectionDoubleClickTime);
 		}
 		else if (t == 1) {
-			doubleClick = stars[pickID].selectionLastClick > 0 && now - stars[pickID].selectionLastClick < stars[pickID].selectionDoubleClickTime;
-			stars[pickID].selectionLastClick = now;
+			doubleClick = SecondClick(ref stars[pickID].selectionLastClick, stars[pickID].selectionDoubleClickTime);
 		}
 
 		if (shift && !doubleClick && selectionType == t && selectionPlayer == pickPlayer && selectionList.Contains(pickID)) {
@@ -230,6 +224,15 @@ public partial class GameController {
 				}
 			}
 		}
+	}
+
+	// Records this click in lastClick; true when it follows the last within time. A last click of
+	// 0 is none: clicks in the level's first half second are single.
+	bool SecondClick(ref float lastClick, float time) {
+		float now = Time.timeSinceLevelLoad;
+		bool second = lastClick > 0 && now - lastClick < time;
+		lastClick = now;
+		return second;
 	}
 
 	/// <summary>

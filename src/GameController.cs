@@ -277,32 +277,30 @@ public partial class GameController : MonoBehaviour {
 
 		for (int p = 0; p <= players; p++) {
 
-			float need = playerMetalUsage[p] * dt;
-			if (need <= 0 || playerMetal[p] >= need) {
-				playerMetal[p] -= Mathf.Max(need, 0);
-				playerMetalResourceTime[p] = dt;
-			}
-			else {
-				playerMetalResourceTime[p] = dt * Mathf.Max(playerMetal[p], 0) / need;
-				playerMetal[p] = 0;
-			}
+			playerMetalResourceTime[p] = Drain(ref playerMetal[p], playerMetalUsage[p], dt);
 
 			float researchMax = playerResearchStorage[p] * (1 + upgradeLevel[9, p] * upgradeBenefit[9]);
 			if (playerResearch[p] < researchMax) {
 				playerResearch[p] = Mathf.Clamp(playerResearch[p] + playerResearchProduction[p] * (1 + upgradeLevel[8, p] * upgradeBenefit[8]) * dt, 0, researchMax);
 			}
 
-			need = playerResearchUsage[p] * dt;
-			if (need <= 0 || playerResearch[p] >= need) {
-				playerResearch[p] -= Mathf.Max(need, 0);
-				playerResearchResourceTime[p] = dt;
-			}
-			else {
-				playerResearchResourceTime[p] = dt * Mathf.Max(playerResearch[p], 0) / need;
-				playerResearch[p] = 0;
-			}
+			playerResearchResourceTime[p] = Drain(ref playerResearch[p], playerResearchUsage[p], dt);
 
 		}
+
+	}
+
+	// Takes usage * dt from stock and returns the part of dt that was paid for.
+	float Drain(ref float stock, float usage, float dt) {
+
+		float need = usage * dt;
+		if (need <= 0 || stock >= need) {
+			stock -= Mathf.Max(need, 0);
+			return dt;
+		}
+		float paid = dt * Mathf.Max(stock, 0) / need;
+		stock = 0;
+		return paid;
 
 	}
 

@@ -95,7 +95,8 @@ public class Projectile : MonoBehaviour {
 			moveX = 0;
 			moveY = 0;
 			if (targetType == 0 || EnemyUnitsNear(null).Count > 0) {
-				Burst();
+				Splash(null);
+				DestroyProjectile(true);
 			}
 			return;
 		}
@@ -197,10 +198,7 @@ public class Projectile : MonoBehaviour {
 		}
 
 		if (splashUnits > 0) {
-			foreach (Unit u in EnemyUnitsNear(unit)) {
-				u.Stun(stunDuration);
-				u.Damage(damage);
-			}
+			Splash(unit);
 		}
 
 		// A shield shows its own impact instead of the hit effect.
@@ -208,14 +206,13 @@ public class Projectile : MonoBehaviour {
 
 	}
 
-	void Burst() {
+	// Stuns and damages the enemy units within splashUnits, except the one given.
+	void Splash(Unit except) {
 
-		foreach (Unit u in EnemyUnitsNear(null)) {
+		foreach (Unit u in EnemyUnitsNear(except)) {
 			u.Stun(stunDuration);
 			u.Damage(damage);
 		}
-
-		DestroyProjectile(true);
 
 	}
 
