@@ -4,8 +4,7 @@
 namespace Steamworks {
 
 	public struct AppId_t {
-		public uint m_AppId;
-		public AppId_t(uint value){ m_AppId = value; }
+		public AppId_t(uint value){}
 	}
 
 	public struct CSteamID {
@@ -18,7 +17,6 @@ namespace Steamworks {
 		/// <summary>False: no Steam client. Only tests set it.</summary>
 		public static bool ClientRunning = false;
 		/// <summary>The user a running client reports (tests).</summary>
-		public static string PersonaName = "";
 		public static ulong SteamId = 0;
 
 		/// <summary>True when the game must quit to be relaunched by Steam.</summary>
@@ -26,7 +24,7 @@ namespace Steamworks {
 	}
 
 	public static class SteamFriends {
-		public static string GetPersonaName(){ return SteamAPI.PersonaName; }
+		public static string GetPersonaName(){ return ""; }
 	}
 
 	public static class SteamUser {

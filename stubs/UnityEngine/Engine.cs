@@ -17,7 +17,6 @@ namespace UnityEngine {
 		/// <summary>Exceptions thrown by lifecycle callbacks and coroutines, logged and survived.</summary>
 		public static int ExceptionCount;
 		public static Exception LastException;
-		public static int FrameCount;
 
 		static string DefaultResourcesRoot(){ return System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); }
 
@@ -170,7 +169,6 @@ namespace UnityEngine {
 		internal static void RunFrame(float deltaTime){
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.timeSinceLevelLoad += Time.deltaTime;
-			EngineHost.FrameCount++;
 			// What a handler called between frames destroyed (a click of the last frame) is gone now.
 			FlushDestroys();
 			int n = live.Count;
@@ -245,7 +243,6 @@ namespace UnityEngine {
 				if ((object)t.parentT != null) { t.parentT.children.Remove(t); t.parentT = null; }
 				Kill(g);
 			} else if (obj is Component c) {
-				if (c is Transform) { Debug.LogError("Destroying the Transform component is not permitted."); return; }
 				c.go.components.Remove(c);
 				c.destroyed = true;
 			} else obj.destroyed = true;
@@ -291,7 +288,6 @@ namespace UnityEngine {
 			EngineHost.QuitRequested = false;
 			EngineHost.ExceptionCount = 0;
 			EngineHost.LastException = null;
-			EngineHost.FrameCount = 0;
 		}
 
 		// ---- Instantiate ----
@@ -405,7 +401,6 @@ namespace UnityEngine {
 			if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcRoot = original as GameObject;
 			if ((object)srcRoot == null && original is Component oc) srcRoot = oc.go;
-			if ((object)srcRoot == null) return original.CloneLeaf();
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject root = CloneTree(srcRoot, null, map, pairs);

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Backslash = 92, Delete = 127,
+		Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Backslash = 92, Delete = 127,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		KeypadEnter = 271,
 		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306
 	}
 
@@ -27,8 +27,8 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode key){ return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key){ return down.Contains(key); }
-		public static bool GetMouseButton(int button){ return button >= 0 && button < 3 && mouseHeld[button]; }
-		public static bool GetMouseButtonDown(int button){ return button >= 0 && button < 3 && mouseDown[button]; }
+		public static bool GetMouseButton(int button){ return mouseHeld[button]; }
+		public static bool GetMouseButtonDown(int button){ return mouseDown[button]; }
 		public static float GetAxis(string axisName){ return axes.TryGetValue(axisName, out float v) ? v : 0; }
 
 		/// <summary>Press (held, and down this frame) or release a key.</summary>
@@ -61,8 +61,6 @@ namespace UnityEngine {
 
 	public struct Resolution {
 		public int width, height;
-		public int refreshRate;
-		public override string ToString(){ return width + " x " + height; }
 	}
 
 	public static class Screen {
@@ -73,10 +71,10 @@ namespace UnityEngine {
 		public static Resolution[] resolutions {
 			get {
 				return new Resolution[] {
-					new Resolution { width = 1280, height = 720, refreshRate = 60 },
-					new Resolution { width = 1600, height = 900, refreshRate = 60 },
-					new Resolution { width = 1920, height = 1080, refreshRate = 60 },
-					new Resolution { width = 2560, height = 1440, refreshRate = 60 }
+					new Resolution { width = 1280, height = 720 },
+					new Resolution { width = 1600, height = 900 },
+					new Resolution { width = 1920, height = 1080 },
+					new Resolution { width = 2560, height = 1440 }
 				};
 			}
 		}
@@ -107,7 +105,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message){ Console.WriteLine(message); }
-		public static void LogError(object message){ Console.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context){ Console.WriteLine("Error: " + message); }
 	}
 }

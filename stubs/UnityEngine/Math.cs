@@ -17,9 +17,7 @@ namespace UnityEngine {
 
 		public static Vector2 operator +(Vector2 a, Vector2 b){ return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b){ return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a){ return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d){ return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a){ return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d){ return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b){ return SqrMagnitude(a - b) < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 a, Vector2 b){ return !(a == b); }
@@ -47,7 +45,6 @@ namespace UnityEngine {
 
 		public static Vector3 operator +(Vector3 a, Vector3 b){ return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b){ return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a){ return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d){ return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a){ return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator /(Vector3 a, float d){ return new Vector3(a.x / d, a.y / d, a.z / d); }
@@ -60,17 +57,11 @@ namespace UnityEngine {
 		public override string ToString(){ return "(" + Vector2.F(x) + ", " + Vector2.F(y) + ", " + Vector2.F(z) + ")"; }
 	}
 
-	public struct Vector4 : IEquatable<Vector4> {
+	public struct Vector4 {
 		public float x, y, z, w;
 		public Vector4(float x, float y, float z, float w){ this.x = x; this.y = y; this.z = z; this.w = w; }
 
 		public static implicit operator Vector3(Vector4 v){ return new Vector3(v.x, v.y, v.z); }
-		public static implicit operator Vector4(Vector3 v){ return new Vector4(v.x, v.y, v.z, 0); }
-
-		public bool Equals(Vector4 o){ return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
-		public override bool Equals(object o){ return o is Vector4 v && Equals(v); }
-		public override int GetHashCode(){ return HashCode.Combine(x, y, z, w); }
-		public override string ToString(){ return "(" + Vector2.F(x) + ", " + Vector2.F(y) + ", " + Vector2.F(z) + ", " + Vector2.F(w) + ")"; }
 	}
 
 	/// <summary>Rotation; Euler angles in degrees applied z, then x, then y.</summary>
@@ -87,7 +78,6 @@ namespace UnityEngine {
 			Quaternion qz = new Quaternion(0, 0, (float)Math.Sin(hz), (float)Math.Cos(hz));
 			return qy * qx * qz;
 		}
-		public static Quaternion Euler(float x, float y, float z){ return Euler(new Vector3(x, y, z)); }
 
 		/// <summary>A zero quaternion (new Quaternion()) counts as identity.</summary>
 		internal static Quaternion Normalized(Quaternion q){
@@ -141,8 +131,6 @@ namespace UnityEngine {
 				v.y + q.w * ty + (q.z * tx - q.x * tz),
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
-
-		public override string ToString(){ return "(" + Vector2.F(x) + ", " + Vector2.F(y) + ", " + Vector2.F(z) + ", " + Vector2.F(w) + ")"; }
 	}
 
 	/// <summary>RGBA colour; the constructor does not clamp.</summary>
@@ -167,7 +155,6 @@ namespace UnityEngine {
 		}
 		public static bool operator !=(Color x, Color y){ return !(x == y); }
 		public static implicit operator Color(Vector4 v){ return new Color(v.x, v.y, v.z, v.w); }
-		public static implicit operator Vector4(Color c){ return new Vector4(c.r, c.g, c.b, c.a); }
 
 		public bool Equals(Color o){ return r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a); }
 		public override bool Equals(object o){ return o is Color c && Equals(c); }
@@ -197,8 +184,6 @@ namespace UnityEngine {
 		public static int Abs(int value){ return Math.Abs(value); }
 		public static float Max(float a, float b){ return a > b ? a : b; }
 		public static int Max(int a, int b){ return a > b ? a : b; }
-		public static float Min(float a, float b){ return a < b ? a : b; }
-		public static int Min(int a, int b){ return a < b ? a : b; }
 		public static float Sin(float f){ return (float)Math.Sin(f); }
 		public static float Cos(float f){ return (float)Math.Cos(f); }
 		public static float Atan(float f){ return (float)Math.Atan(f); }

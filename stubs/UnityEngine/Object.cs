@@ -21,13 +21,10 @@ namespace UnityEngine {
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b){ return !(a == b); }
-		public static implicit operator bool(Object o){ return Alive(o); }
 		public override bool Equals(object other){ return ReferenceEquals(this, other); }
 		public override int GetHashCode(){ return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString(){ return name + " (" + GetType().Name + ")"; }
 
-		public static Object Instantiate(Object original){ return Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation){ return Engine.Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, true, position, rotation); }
 
@@ -42,12 +39,6 @@ namespace UnityEngine {
 			if ((object)go == null && target is Component c) go = c.gameObject;
 			if (Alive(go)) go.Root().keepOnLoad = true;
 		}
-
-		/// <summary>Copy of a leaf object (Material, Mesh...); GameObjects and components clone in Engine.</summary>
-		internal virtual Object CloneLeaf(){
-			Object o = (Object)MemberwiseClone();
-			return o;
-		}
 	}
 
 	public sealed class GameObject : Object {
@@ -58,7 +49,6 @@ namespace UnityEngine {
 		internal bool keepOnLoad;   // DontDestroyOnLoad (on roots)
 		internal bool asset;        // prefab held by the host, outside the scene (on roots)
 
-		public GameObject() : this("New Game Object"){}
 		public GameObject(string name){
 			this.name = name;
 			AddComponentInternal(typeof(Transform));
@@ -69,7 +59,7 @@ namespace UnityEngine {
 		public Transform transform { get { return transformComp; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
-		public bool activeInHierarchy {
+		internal bool activeInHierarchy {
 			get {
 				for (Transform t = transformComp; (object)t != null; t = t.parentT) if (!t.gameObject.active) return false;
 				return true;
@@ -149,12 +139,8 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transformComp; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string tag){ return go.CompareTag(tag); }
 		public T GetComponent<T>(){ return go.GetComponent<T>(); }
 		public T GetComponentInChildren<T>(){ return go.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive){ return go.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(){ return go.GetComponentsInChildren<T>(); }
 	}
 
 	public class Behaviour : Component {
@@ -180,7 +166,6 @@ namespace UnityEngine {
 		readonly string content;
 		public TextAsset(string text){ content = text; }
 		public string text { get { return content; } }
-		public override string ToString(){ return content; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -14,8 +14,8 @@ namespace UnityEngine {
 
 		public void AddField(string fieldName, string value){ fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 		public void AddField(string fieldName, int i){ AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null){
-			files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType){
+			files.Add((fieldName, contents, fileName, mimeType));
 		}
 
 		/// <summary>Multipart when binary data was added, else url-encoded.</summary>
@@ -32,7 +32,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class WWW : IDisposable {
+	public class WWW {
 		static readonly HttpClient client = new HttpClient();
 		volatile bool done;
 		string body = "", err;
@@ -52,11 +52,10 @@ namespace UnityEngine {
 			done = true;
 		}
 
-		public bool isDone { get { return done; } }
+		internal bool isDone { get { return done; } }
 		/// <summary>The response body ("" until done).</summary>
 		public string text { get { return done ? body : ""; } }
 		/// <summary>Null when the request succeeded, else a message.</summary>
 		public string error { get { return done ? err : null; } }
-		public void Dispose(){}
 	}
 }
