@@ -505,7 +505,7 @@ public partial class GameController : MonoBehaviour {
 	/// Recounts a star's modules (systemModules, counting its star module), its planets and the
 	/// module kinds and free slots the star icons show.
 	/// </summary>
-	private void UpdateStarModules(int star) {
+	public void UpdateStarModules(int star) {
 
 		int count = stars[star].modules;
 		starPlanets[star] = 0;

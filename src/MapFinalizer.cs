@@ -14,7 +14,7 @@ public class MapFinalizer : MonoBehaviour {
 
 	/// <summary>
 	/// Needs stars, starLanePaths, planets and systemModules. MapLoader runs it before the units
-	/// are read; modules already placed are counted as GameController.UpdateModule counts them.
+	/// are read; modules already placed are counted by GameController.UpdateStarModules.
 	/// </summary>
 	public void UpdateStats () {
 
@@ -40,35 +40,16 @@ public class MapFinalizer : MonoBehaviour {
 					game.starLaneStart[a, j] = game.starLaneStartB[a, b];
 				}
 			}
-			game.systemModules[a] = game.stars[a].modules;
 		}
 
 		for (int p = 0; p < game.planetCount; p++) {
 			PlanetPoint planet = game.planets[p];
-			int s = planet.starNumber;
 			planet.moduleIndexStart = p * game.moduleMax;
 			planet.moduleIndexEnd = planet.moduleIndexStart + game.moduleMax - 1;
-			game.starPlanetsList[s].Add(p);
-			if (planet.destroyed) {
-				continue;
-			}
-			game.starPlanets[s]++;
-			game.starOpenModules[s] += planet.modules - planet.moduleCount;
-			// Kinds by module type: 3 factory, 5 defense, the others economy (types 6-15 are the
-			// upgrades of 1-5).
-			for (int m = planet.moduleIndexStart; m < planet.moduleIndexStart + planet.modules; m++) {
-				if (game.moduleActive[m]) {
-					game.systemModules[s]++;
-					int kind = (game.modules[m].moduleType - 1) % 5 + 1;
-					if (kind == 3) {
-						game.starFactory[s]++;
-					} else if (kind == 5) {
-						game.starDefense[s]++;
-					} else {
-						game.starEconomy[s]++;
-					}
-				}
-			}
+			game.starPlanetsList[planet.starNumber].Add(p);
+		}
+		for (int a = 0; a < starCount; a++) {
+			game.UpdateStarModules(a);
 		}
 	}
 

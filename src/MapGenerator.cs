@@ -138,7 +138,7 @@ public class MapGenerator : MonoBehaviour {
 			for (int tries = 0; count > 0 && tries < 1000; tries++) {
 				float size = Random.Range(planetSizeMin, planetSizeMax);
 				float orbit = Random.Range(starRadius + planetSpacing * 2 + size, systemSize - planetSpacing * 2 - size);
-				if (orbit - size - planetSpacing * 2 >= starRadius && orbit + size + planetSpacing * 2 <= systemSize && OrbitFree(orbits, s, orbit, size)) {
+				if (OrbitFree(orbits, s, orbit, size)) {
 					orbits.Add(new Vector4(s, size, orbit, Random.Range(0, Mathf.PI * 2)));
 					count--;
 				}
@@ -216,7 +216,6 @@ public class MapGenerator : MonoBehaviour {
 		game.playerAITactical = new int[players];
 		game.playerBuildPriority = new float[players, 6];
 		game.lastUnitAdded = new int[players];
-		game.color = new Color[] { Color.grey, Color.cyan, Color.red, Color.green, Color.yellow, Color.magenta, Color.blue };
 		for (int p = 0; p < players; p++) {
 			game.playerSupplyMaxStart[p] = (int)settings.command;
 			game.playerSupplyMax[p] = game.playerSupplyMaxStart[p];
@@ -276,22 +275,9 @@ public class MapGenerator : MonoBehaviour {
 		AddStartingModules();
 
 		// The objectives: victory when no other team has ships or stars (trigger 43, action 202),
-		// as the editor's ResetObjectives makes them.
-		game.events = new List<Event>();
-		Event objectives = new Event();
-		objectives.ResetEvent();
-		objectives.eventName = "Objectives";
-		objectives.complete = false;
-		int[] elementIDs = { 43, 202 };
-		foreach (int id in elementIDs) {
-			Element element = new Element();
-			element.game = game;
-			element.elementID = id;
-			element.elementName = game.elementName[id];
-			element.type = id < 200 ? "Trigger" : "Action";
-			objectives.elements.Add(element);
-		}
-		game.events.Add(objectives);
+		// made by the editor's ResetObjectives.
+		game.events = new List<Event> { new Event() };
+		game.panelEditor.ResetObjectives(true);
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ namespace UnityEngine {
 			string dir = Path.GetDirectoryName(full), file = Path.GetFileName(full);
 			if (!Directory.Exists(dir)) return null;
 			foreach (string f in Directory.GetFiles(dir))
-				if (Path.GetFileNameWithoutExtension(f) == file && !f.EndsWith(".meta"))
+				if (Path.GetFileNameWithoutExtension(f) == file)
 					return new TextAsset(File.ReadAllText(f)) { name = file };
 			return null;
 		}

@@ -29,15 +29,13 @@ namespace UnityEngine.UI {
 
 	[RequireComponent(typeof(RectTransform))]
 	public class Graphic : MonoBehaviour {
-		Color col = Color.white;
 		RectTransform rt;
-		public virtual Color color { get { return col; } set { col = value; } }
+		public Color color = Color.white;
 		public RectTransform rectTransform { get { if (rt == null) rt = GetComponent<RectTransform>(); return rt; } }
 	}
 
 	public class Text : Graphic {
-		string content = "";
-		public virtual string text { get { return content; } set { content = value; } }
+		public string text = "";
 	}
 
 	public class Image : Graphic {
@@ -51,10 +49,8 @@ namespace UnityEngine.UI {
 
 	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : MonoBehaviour {
-		bool canInteract = true;
-		ColorBlock block = new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
-		public bool interactable { get { return canInteract; } set { canInteract = value; } }
-		public ColorBlock colors { get { return block; } set { block = value; } }
+		public bool interactable = true;
+		public ColorBlock colors = new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
 		/// <summary>The Image the control tints: its own.</summary>
 		public Image image { get { return GetComponent<Image>(); } }
 	}
