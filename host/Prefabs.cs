@@ -135,8 +135,6 @@ public static class Prefabs {
 		case "prefabProjectileHit":
 		case "prefabExplosion":
 		case "prefabShieldImpact":
-		case "effectMenuClick":
-		case "effectMenuBeep":
 		case "effectMenuShow":
 		case "effectDialogue":
 			p.tag = "Effect";

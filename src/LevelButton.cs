@@ -13,7 +13,7 @@ public class LevelButton : MonoBehaviour {
 	public void ClickButton () {
 		if (menuEditor != null) {
 			menuEditor.ShowFile(textName.text);
-		}else if (menuSharedMaps != null) {
+		} else if (menuSharedMaps != null) {
 			menuSharedMaps.ShowFile(textName.text);
 		}
 	}

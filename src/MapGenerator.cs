@@ -408,7 +408,7 @@ public class MapGenerator : MonoBehaviour {
 
 	/// <summary>
 	/// Refinery, factory and relay for every starting player, on the planet with the most slots
-	/// of home star player - 1, built from the start.
+	/// of home star player - 1, under construction from the start.
 	/// </summary>
 	public void AddStartingModules () {
 		for (int p = 1; p <= game.playerCount && p <= game.starCount; p++) {

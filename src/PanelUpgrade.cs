@@ -87,7 +87,7 @@ public class PanelUpgrade : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The button of row i.
+	/// The button of an upgrade's row.
 	/// </summary>
 	public void ClickUpgrade (int upgrade) {
 		game.PreventSelection();

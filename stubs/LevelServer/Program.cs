@@ -56,19 +56,13 @@ static class LevelServer
 			int colon = line.IndexOf(':');
 			if (colon > 0) headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
 		}
-		if (headers.TryGetValue("Expect", out string expect) && expect.StartsWith("100", StringComparison.Ordinal))
-		{
-			byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-			stream.Write(go, 0, go.Length);
-		}
-		byte[] body = ReadBody(stream, headers);
+		byte[] body = new byte[headers.TryGetValue("Content-Length", out string length) ? int.Parse(length) : 0];
+		stream.ReadExactly(body);
 
 		// The target is "/BFO2/API/X.php" or, through a proxy, "http://host/BFO2/API/X.php".
 		string[] parts = requestLine.Split(' ');
 		string target = parts.Length > 1 ? parts[1] : "/";
 		if (Uri.TryCreate(target, UriKind.Absolute, out Uri uri) && uri.Scheme.StartsWith("http", StringComparison.Ordinal)) target = uri.AbsolutePath;
-		int query = target.IndexOf('?');
-		if (query >= 0) target = target.Substring(0, query);
 
 		int status = 200;
 		string contentType = "text/plain; charset=utf-8";
@@ -114,37 +108,6 @@ static class LevelServer
 			if (b != '\r') line.Append((char)b);
 		}
 		return line.ToString();
-	}
-
-	static byte[] ReadBody(Stream stream, Dictionary<string, string> headers)
-	{
-		var body = new MemoryStream();
-		if (headers.TryGetValue("Transfer-Encoding", out string te) && te.Contains("chunked"))
-		{
-			for (int size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16); size > 0; size = Convert.ToInt32(ReadLine(stream).Split(';')[0].Trim(), 16))
-			{
-				Copy(stream, body, size);
-				ReadLine(stream);
-			}
-			while (ReadLine(stream) != string.Empty) { }
-		}
-		else if (headers.TryGetValue("Content-Length", out string length))
-		{
-			Copy(stream, body, int.Parse(length));
-		}
-		return body.ToArray();
-	}
-
-	static void Copy(Stream from, Stream to, int count)
-	{
-		byte[] buffer = new byte[8192];
-		while (count > 0)
-		{
-			int read = from.Read(buffer, 0, Math.Min(buffer.Length, count));
-			if (read <= 0) throw new IOException("Request body cut short");
-			to.Write(buffer, 0, read);
-			count -= read;
-		}
 	}
 
 	// Fields of a url-encoded or multipart form, by name, as raw bytes.
