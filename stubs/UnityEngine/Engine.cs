@@ -13,12 +13,10 @@ namespace UnityEngine {
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested;
 		/// <summary>Folder Resources.Load reads (default: Resources beside the program).</summary>
-		public static string ResourcesRoot = DefaultResourcesRoot();
+		public static string ResourcesRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		/// <summary>Exceptions thrown by lifecycle callbacks and coroutines, logged and survived.</summary>
 		public static int ExceptionCount;
 		public static Exception LastException;
-
-		static string DefaultResourcesRoot(){ return System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); }
 
 		/// <summary>Registers a scene: build creates its objects (Awake runs after build returns).</summary>
 		public static void RegisterScene(string name, Action build){ Engine.scenes[name] = build; }
@@ -114,17 +112,11 @@ namespace UnityEngine {
 			MethodInfo mi = LifeOf(b.GetType()).m[which];
 			if (mi == null) return;
 			if (b.calls == null) b.calls = new Action[4];
-			Action a = b.calls[which];
-			if (a == null) {
-				if (mi.ReturnType == typeof(void)) a = (Action)Delegate.CreateDelegate(typeof(Action), b, mi);
-				else a = () => { if (mi.Invoke(b, null) is IEnumerator e) StartCoroutine(b, e); };
-				b.calls[which] = a;
-			}
+			Action a = b.calls[which] ??= (Action)Delegate.CreateDelegate(typeof(Action), b, mi);
 			try { a(); } catch (Exception e) { LogException(e); }
 		}
 
 		internal static void LogException(Exception e){
-			if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
 			EngineHost.ExceptionCount++;
 			EngineHost.LastException = e;
 			Console.WriteLine(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
