@@ -44,12 +44,7 @@ public class MapGenerator : MonoBehaviour {
 		game.sizeX = battle ? settings.mapSize : settings.mapSizeX;
 		game.sizeY = battle ? settings.mapSize : settings.mapSizeY;
 		game.moduleMax = 15;
-		game.background = 0;
-		game.autobuildActive = false;
 		game.autobuildAvailable = true;
-		game.elapsedTime = 0;
-		game.eventTimer = new float[10];
-		game.lastTransportDestroyedCoords = Vector3.zero;
 		// A system holds at least one planet of the largest size, so every home star has one.
 		float systemSize = Mathf.Max(battle ? settings.systemSize : game.editorSystemSize, starRadius + planetSpacing * 4 + planetSizeMax * 2);
 		float planetsPerStar = battle ? settings.planets : game.editorPlanets;
@@ -268,8 +263,6 @@ public class MapGenerator : MonoBehaviour {
 				game.unitGroups[i, j] = new HashSet<int>();
 			}
 		}
-		game.techCapsules = new List<TechCapsule>();
-		game.killBonus = new float[4, 5];
 
 		AddDebris(orbits, systemSize, battle || game.editorAsteroidBelts, battle || game.editorRings, battle || game.editorMoons);
 		AddStartingModules();
