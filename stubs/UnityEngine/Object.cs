@@ -35,9 +35,7 @@ namespace UnityEngine {
 
 		/// <summary>Keeps the root of the object across scene loads.</summary>
 		public static void DontDestroyOnLoad(Object target){
-			GameObject go = target as GameObject;
-			if ((object)go == null && target is Component c) go = c.gameObject;
-			if (Alive(go)) go.Root().keepOnLoad = true;
+			if (target is GameObject go && Alive(go)) go.Root().keepOnLoad = true;
 		}
 	}
 
