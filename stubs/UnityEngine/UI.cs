@@ -81,7 +81,7 @@ namespace UnityEngine.UI {
 			public OptionData(string text){ this.text = text; }
 		}
 
-		readonly List<OptionData> list = new List<OptionData>();
+		List<OptionData> list = new List<OptionData>();
 		int val;
 		public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 
