@@ -44,12 +44,7 @@ public class MapGenerator : MonoBehaviour {
 		game.sizeX = battle ? settings.mapSize : settings.mapSizeX;
 		game.sizeY = battle ? settings.mapSize : settings.mapSizeY;
 		game.moduleMax = 15;
-		game.background = 0;
-		game.autobuildActive = false;
 		game.autobuildAvailable = true;
-		game.elapsedTime = 0;
-		game.eventTimer = new float[10];
-		game.lastTransportDestroyedCoords = Vector3.zero;
 		// A system holds at least one planet of the largest size, so every home star has one.
 		float systemSize = Mathf.Max(battle ? settings.systemSize : game.editorSystemSize, starRadius + planetSpacing * 4 + planetSizeMax * 2);
 		float planetsPerStar = battle ? settings.planets : game.editorPlanets;
@@ -138,7 +133,7 @@ public class MapGenerator : MonoBehaviour {
 			for (int tries = 0; count > 0 && tries < 1000; tries++) {
 				float size = Random.Range(planetSizeMin, planetSizeMax);
 				float orbit = Random.Range(starRadius + planetSpacing * 2 + size, systemSize - planetSpacing * 2 - size);
-				if (orbit - size - planetSpacing * 2 >= starRadius && orbit + size + planetSpacing * 2 <= systemSize && OrbitFree(orbits, s, orbit, size)) {
+				if (OrbitFree(orbits, s, orbit, size)) {
 					orbits.Add(new Vector4(s, size, orbit, Random.Range(0, Mathf.PI * 2)));
 					count--;
 				}
@@ -216,7 +211,6 @@ public class MapGenerator : MonoBehaviour {
 		game.playerAITactical = new int[players];
 		game.playerBuildPriority = new float[players, 6];
 		game.lastUnitAdded = new int[players];
-		game.color = new Color[] { Color.grey, Color.cyan, Color.red, Color.green, Color.yellow, Color.magenta, Color.blue };
 		for (int p = 0; p < players; p++) {
 			game.playerSupplyMaxStart[p] = (int)settings.command;
 			game.playerSupplyMax[p] = game.playerSupplyMaxStart[p];
@@ -269,29 +263,14 @@ public class MapGenerator : MonoBehaviour {
 				game.unitGroups[i, j] = new HashSet<int>();
 			}
 		}
-		game.techCapsules = new List<TechCapsule>();
-		game.killBonus = new float[4, 5];
 
 		AddDebris(orbits, systemSize, battle || game.editorAsteroidBelts, battle || game.editorRings, battle || game.editorMoons);
 		AddStartingModules();
 
 		// The objectives: victory when no other team has ships or stars (trigger 43, action 202),
-		// as the editor's ResetObjectives makes them.
-		game.events = new List<Event>();
-		Event objectives = new Event();
-		objectives.ResetEvent();
-		objectives.eventName = "Objectives";
-		objectives.complete = false;
-		int[] elementIDs = { 43, 202 };
-		foreach (int id in elementIDs) {
-			Element element = new Element();
-			element.game = game;
-			element.elementID = id;
-			element.elementName = game.elementName[id];
-			element.type = id < 200 ? "Trigger" : "Action";
-			objectives.elements.Add(element);
-		}
-		game.events.Add(objectives);
+		// made by the editor's ResetObjectives.
+		game.events = new List<Event> { new Event() };
+		game.panelEditor.ResetObjectives(true);
 	}
 
 	/// <summary>
@@ -422,7 +401,7 @@ public class MapGenerator : MonoBehaviour {
 
 	/// <summary>
 	/// Refinery, factory and relay for every starting player, on the planet with the most slots
-	/// of home star player - 1, built from the start.
+	/// of home star player - 1, under construction from the start.
 	/// </summary>
 	public void AddStartingModules () {
 		for (int p = 1; p <= game.playerCount && p <= game.starCount; p++) {

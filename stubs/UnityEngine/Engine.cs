@@ -13,13 +13,10 @@ namespace UnityEngine {
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested;
 		/// <summary>Folder Resources.Load reads (default: Resources beside the program).</summary>
-		public static string ResourcesRoot = DefaultResourcesRoot();
+		public static string ResourcesRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		/// <summary>Exceptions thrown by lifecycle callbacks and coroutines, logged and survived.</summary>
 		public static int ExceptionCount;
 		public static Exception LastException;
-		public static int FrameCount;
-
-		static string DefaultResourcesRoot(){ return System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); }
 
 		/// <summary>Registers a scene: build creates its objects (Awake runs after build returns).</summary>
 		public static void RegisterScene(string name, Action build){ Engine.scenes[name] = build; }
@@ -115,17 +112,11 @@ namespace UnityEngine {
 			MethodInfo mi = LifeOf(b.GetType()).m[which];
 			if (mi == null) return;
 			if (b.calls == null) b.calls = new Action[4];
-			Action a = b.calls[which];
-			if (a == null) {
-				if (mi.ReturnType == typeof(void)) a = (Action)Delegate.CreateDelegate(typeof(Action), b, mi);
-				else a = () => { if (mi.Invoke(b, null) is IEnumerator e) StartCoroutine(b, e); };
-				b.calls[which] = a;
-			}
+			Action a = b.calls[which] ??= (Action)Delegate.CreateDelegate(typeof(Action), b, mi);
 			try { a(); } catch (Exception e) { LogException(e); }
 		}
 
 		internal static void LogException(Exception e){
-			if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
 			EngineHost.ExceptionCount++;
 			EngineHost.LastException = e;
 			Console.WriteLine(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
@@ -170,7 +161,6 @@ namespace UnityEngine {
 		internal static void RunFrame(float deltaTime){
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.timeSinceLevelLoad += Time.deltaTime;
-			EngineHost.FrameCount++;
 			// What a handler called between frames destroyed (a click of the last frame) is gone now.
 			FlushDestroys();
 			int n = live.Count;
@@ -245,7 +235,6 @@ namespace UnityEngine {
 				if ((object)t.parentT != null) { t.parentT.children.Remove(t); t.parentT = null; }
 				Kill(g);
 			} else if (obj is Component c) {
-				if (c is Transform) { Debug.LogError("Destroying the Transform component is not permitted."); return; }
 				c.go.components.Remove(c);
 				c.destroyed = true;
 			} else obj.destroyed = true;
@@ -291,7 +280,6 @@ namespace UnityEngine {
 			EngineHost.QuitRequested = false;
 			EngineHost.ExceptionCount = 0;
 			EngineHost.LastException = null;
-			EngineHost.FrameCount = 0;
 		}
 
 		// ---- Instantiate ----
@@ -405,7 +393,6 @@ namespace UnityEngine {
 			if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcRoot = original as GameObject;
 			if ((object)srcRoot == null && original is Component oc) srcRoot = oc.go;
-			if ((object)srcRoot == null) return original.CloneLeaf();
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject root = CloneTree(srcRoot, null, map, pairs);
