@@ -20,6 +20,7 @@ public partial class GameController {
 	// The object found by PickObject: its owner, its id and, for type 12, the projectile.
 	private int pickPlayer, pickID;
 	private Projectile pickProjectile;
+	private Dictionary<Unit, int> attacksOnArrival = new Dictionary<Unit, int>();
 
 	/// <summary>
 	/// Called every frame by Update. Presses are ignored while selectionFrameDelay counts down. The
@@ -453,11 +454,33 @@ public partial class GameController {
 		if (GetWaypoints(u.starNumber, s, c) == null) {
 			return;
 		}
+		attacksOnArrival.Remove(u);
+		if (t < 7 && s != u.starNumber) {
+			attacksOnArrival[u] = t;
+			t = 1;
+		}
 		u.SetTarget(t, c, s);
 		u.targetType = t;
 		u.targetID = id;
 		u.targetPlayer = owner;
 		u.targetSpecific = specific;
+	}
+
+	/// <summary>
+	/// A ship under an attack order stops short of its next waypoint, so one sent to attack in
+	/// another system moves there and takes its attack (type kept here) on the lane into the
+	/// target's system. A ship given another order since is dropped.
+	/// </summary>
+	void GiveAttacksOnArrival() {
+		foreach (KeyValuePair<Unit, int> a in new List<KeyValuePair<Unit, int>>(attacksOnArrival)) {
+			Unit u = a.Key;
+			if (u == null || u.targetType != 1 || !u.targetSpecific) {
+				attacksOnArrival.Remove(u);
+			}
+			else if (u.starNumber == (int)u.targetList[u.targetList.Count - 1].z) {
+				OrderUnit(u, a.Value, u.targetList[u.targetList.Count - 1], u.starNumber, u.targetID, u.targetPlayer, true);
+			}
+		}
 	}
 
 	// The order marker: 0 green for a move, 1 red for an attack.

@@ -222,6 +222,7 @@ public partial class GameController : MonoBehaviour {
 		mapFinalizer.UpdateCamera();
 
 		panelMenu.SetGameSpeed(gameSpeed);
+		panelMenu.UpdateGameDisplay();
 		gameStart = true;
 		alertText.gameObject.SetActive(false);
 
@@ -246,6 +247,7 @@ public partial class GameController : MonoBehaviour {
 			UpdateResources();
 			panelUpgrade.UpdateResearch();
 			DebrisUpdate();
+			GiveAttacksOnArrival();
 		}
 
 		// Alerts count down in real time, whatever the game speed or pause.

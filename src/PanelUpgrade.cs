@@ -73,13 +73,14 @@ public class PanelUpgrade : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Starts the next level of an upgrade unless it is being researched or at its cap.
+	/// Starts the next level of an upgrade unless it is being researched, at its cap or costs more
+	/// than the player's research in stock.
 	/// </summary>
 	public void StartUpgrade (int upgrade, int player) {
 		if (researchTime.GetLength(1) < game.players + 1) {
 			researchTime = new float[16, game.players + 1];
 		}
-		if (researchTime[upgrade, player] > 0 || game.upgradeLevel[upgrade, player] >= game.upgradeMaxLevel[upgrade, player]) {
+		if (researchTime[upgrade, player] > 0 || game.upgradeLevel[upgrade, player] >= game.upgradeMaxLevel[upgrade, player] || GetCost(upgrade, player) > game.playerResearch[player]) {
 			return;
 		}
 		researchTime[upgrade, player] = upgradeTime[upgrade];

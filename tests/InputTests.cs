@@ -110,11 +110,15 @@ public class InputTests {
 			Assert.True(Vector2.Distance(u.centerPoint2, point) < 20, u.centerPoint2.ToString());
 		}
 
-		Unit enemy = Ship(g, 1, 1100, 600);
-		Assert.Equal(2, enemy.player);
-		Click(1, enemy.centerPoint2);
-		Assert.True(a.targetType == 3 && a.targetID == enemy.unitID && a.targetPlayer == 2 && a.targetSpecific);
+		// An enemy module two lanes away: the ships travel the lanes and attack it there. The first
+		// is made to last the way.
+		a.healthMax = a.health = 1e6f;
+		Module module = g.modules.First(m => m != null && m.starNumber == 2);
+		Click(1, module.transform.position);
 		Assert.Contains(g.canvasUnitIcons.GetComponentsInChildren<MoveCursor>(), m => m.image.color == Color.red);
+		Harness.Frames(140, 0.5f);
+		Assert.True(a.starNumber == 2 && a.targetType == 2 && a.targetID == module.moduleNumber + module.planetNumber * g.moduleMax && a.targetPlayer == 2 && a.targetSpecific);
+		Assert.True(module.health < module.healthMax);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 

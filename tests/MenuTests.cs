@@ -78,6 +78,21 @@ public class MenuTests {
 	}
 
 	[Fact]
+	public void TheDisplaySettingsHoldFromALevelsStart(){
+		Harness.Start();
+		Harness.Frames(2);
+		Harness.Get<PanelMainMenu>().ToggleHideGameDisplay();
+		MenuCampaign mc = Harness.Get<MenuCampaign>();
+		mc.levelShown = 1;
+		mc.LoadFile();
+		Harness.Frames(2);
+		GameController game = Harness.Get<GameController>();
+		Assert.False(game.panelResources.activeSelf || game.panelMenuButtons.activeSelf);
+		Assert.False(game.cameraController.fpsText.gameObject.activeSelf || game.cameraController.displayText.gameObject.activeSelf || game.cameraController.displayText2.gameObject.activeSelf);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
 	public void TheCampaignOpensLevelOneAndKeepsLevelTwoLocked(){
 		Harness.Start();
 		Harness.Frames(2);

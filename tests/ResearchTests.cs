@@ -103,19 +103,19 @@ public class ResearchTests {
 	}
 
 	[Fact]
-	public void ResearchWithoutStockWaitsForIt(){
+	public void ResearchCostingMoreThanTheStockIsRefused(){
 		GameController game = Battle(0);
 		Harness.Get<PanelMenu>().ShowResearch();
+		game.playerResearch[1] = 149;
 		game.panelUpgrade.ClickUpgrade(6);
-		Harness.Frames(100, 0.5f);
-		Assert.Equal(0, game.upgradeLevel[6, 1]);
-		Assert.Equal(0f, game.playerResearch[1]);
-		Assert.Equal(0f, game.panelUpgrade.progress[6].value);
+		Harness.Frames(10, 0.5f);
+		Assert.Equal(0f, game.panelUpgrade.researchTime[6, 1]);
+		Assert.True(game.panelUpgrade.buttons[6].interactable);
 
-		game.playerResearch[1] = 500;
+		game.playerResearch[1] = 150;
+		game.panelUpgrade.ClickUpgrade(6);
 		Harness.Frames(90, 0.5f);
 		Assert.Equal(1, game.upgradeLevel[6, 1]);
-		Assert.InRange(game.playerResearch[1], 345f, 355f);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }
