@@ -17,13 +17,13 @@ public partial class PanelEditor : MonoBehaviour
             // pick up units.
             game.ClearUnitSelection();
         }
-        // Selects the newest star, at index starCount - 1, and resets the flag so this runs only
-        // once per request. Selection type 1 is the star section, so the star page opens on this
-        // same frame.
-        if (selectLastObject == 1)
+        // Selects the newest star (1), planet (2) or debris (5), and resets the flag so this runs
+        // only once per request. The flag is also the selection type, so the object's page opens
+        // on this same frame.
+        if (selectLastObject != 0)
         {
             game.ClearUnitSelection();
-            game.AddUnitToSelection(1, game.starCount - 1, 0);
+            game.AddUnitToSelection(selectLastObject, selectLastObject == 1 ? game.starCount - 1 : selectLastObject == 2 ? game.planetCount - 1 : game.lastDebriAdded, 0);
             selectLastObject = 0;
         }
         if (game.selectionType == 1 && game.selectionList.Count == 1)

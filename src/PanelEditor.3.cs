@@ -102,7 +102,7 @@ public partial class PanelEditor : MonoBehaviour {
 			
 			// Module slots are the floor of the radius. Radius 3.7 gives 3 slots and moduleAngle =
 			// 2π/3, about 120 degrees.
-			int modulesNew = Mathf.FloorToInt( this.planetRadius.value);
+			int modulesNew = Mathf.FloorToInt( pTemp.planetRadius);
 			
 			if (checkHits == true) {
 				

@@ -812,4 +812,33 @@ public class EditorTests {
 		Assert.False(game.debriActive[last]);
 		NoExceptions();
 	}
+
+	// A new planet or new debris becomes the selection and its page opens, as a new star does.
+	[Fact]
+	public void ANewPlanetOrDebrisIsSelected(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Assert.Equal(2, e.editorSection);
+		Assert.Contains(0, game.selectionList);
+		Mouse(game, 940, 1060);
+		e.AddDebris();
+		Harness.Frames(1);
+		Assert.Equal(8, e.editorSection);
+		Assert.Contains(game.lastDebriAdded, game.selectionList);
+	}
+
+	// A refused growth keeps the planet's radius, and its slots follow that radius.
+	[Fact]
+	public void ARefusedGrowthKeepsThePlanetsSlots(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		e.planetRadius.value = 3;
+		e.UpdatePlanet();
+		e.AddMoon();
+		Harness.Frames(1);
+		e.planetRadius.value = game.debris[Debris(game, 1, 2, 0)[0]].orbitDistance;
+		e.UpdatePlanet();
+		Assert.Equal("Planet would be too close to an asteroid or moon orbiting the planet", e.errorText.text);
+		Assert.Equal(3, game.planets[0].modules);
+	}
 }
