@@ -24,8 +24,9 @@ public class MapGenerator : MonoBehaviour {
 	private float starRadius = 20f;
 	// Refinery, factory and relay, in slots 0-2 of the home star's largest planet.
 	private int[] startingModules = { 2, 3, 1 };
-	// First unit of the five each factory tier (types 3, 8, 13; star factory 18 as 13) can build.
-	private int[] factoryUnits = { 1, 3, 6 };
+	// First unit each factory tier (types 3, 8, 13; star factory 18 as 13) can build; a tier's units
+	// end where the next tier's begin, so each ship has one planet factory level.
+	private int[] factoryUnits = { 1, 4, 7 };
 	private string[] namePrefix = { "Al", "Bel", "Cor", "Dra", "Er", "Fal", "Gor", "Hel", "Ix", "Jor", "Kel", "Lyr", "Mor", "Nov", "Or", "Pol", "Quin", "Ras", "Sol", "Tar", "Ul", "Vel", "Wex", "Xan", "Yor", "Zen" };
 	private string[] nameSuffix = { "a", "is", "on", "ar", "us", "ia", "ex", "or", "ion", "ara" };
 
@@ -153,7 +154,7 @@ public class MapGenerator : MonoBehaviour {
 				game.moduleBuildUnits[t, j] = j == 0 ? game.moduleBuildUnit[t] : -1;
 				if (game.moduleBuildUnit[t] > 0) {
 					int tier = (t - 3) / 5 < 2 ? (t - 3) / 5 : 2;
-					game.moduleBuildUnits[t, j] = factoryUnits[tier] + j < game.units ? factoryUnits[tier] + j : -1;
+					game.moduleBuildUnits[t, j] = factoryUnits[tier] + j < (tier < 2 ? factoryUnits[tier + 1] : game.units) ? factoryUnits[tier] + j : -1;
 				}
 			}
 		}

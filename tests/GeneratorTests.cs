@@ -191,4 +191,39 @@ public class GeneratorTests {
 		game = ExtremeBattle(false);
 		AssertWhole(game, 2, 2);
 	}
+
+	[Fact]
+	public void AFactoryIIAndAFactoryIIIAreSwitchedToAnotherShipAndStopped(){
+		// Issue 19: each ship is on one planet factory level's list, so the production panel
+		// changes the factory whose row shows it.
+		GameController game = StartBattle(8, 150, 3, 8, 5, 1);
+		PanelModule panel = Harness.Get<PanelModule>();
+		int planet = -1;
+		for (int i = 0; i < game.planetCount * game.moduleMax; i++) {
+			if (game.moduleActive[i] && game.modules[i].player == 1 && game.modules[i].moduleType == 3) planet = i / game.moduleMax;
+		}
+		game.upgradeLevel[3, 1] = 3;
+		game.AddUnitToSelection(2, planet, 1);
+		panel.BuildModule(3);
+		// Both factories to level II (Shift), then one to III; 0 builds nothing, so the last pass waits.
+		foreach (int m in new[] { 8, 13, 0 }) {
+			game.playerMetal[1] = game.playerMetalStorage[1];
+			Harness.Frames(200, 0.5f);
+			Input.SetKey(KeyCode.LeftShift, m == 8);
+			panel.BuildModule(m);
+		}
+		Input.SetKey(KeyCode.LeftShift, false);
+		Module[] factories = { game.modules[planet * game.moduleMax + 3], game.modules[planet * game.moduleMax + 1] };
+		Assert.Equal(new[] { 8, 13 }, new[] { factories[0].moduleType, factories[1].moduleType });
+		foreach (Module f in factories) {
+			Assert.True(f.built && f.buildUnit != -1);
+			int other = game.moduleBuildUnits[f.moduleType, f.buildUnit == game.moduleBuildUnits[f.moduleType, 0] ? 1 : 0];
+			panel.BuildUnitRemove(f.buildUnit);
+			panel.BuildUnitAdd(other);
+			Assert.Equal(other, f.buildUnit);
+			panel.BuildUnitRemove(other);
+			Assert.Equal(-1, f.buildUnit);
+		}
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
 }
