@@ -139,6 +139,7 @@ public static class Prefabs {
 		case "effectDialogue":
 			p.tag = "Effect";
 			SoundEffect effect = p.AddComponent<SoundEffect>();
+			effect.sound = p.AddComponent<AudioSource>();
 			effect.destroy = true;
 			effect.time = 1;
 			effect.soundScale = 1;

@@ -70,11 +70,15 @@ public static class Scenes {
 		Make("MenuBattleSimulator", canvas, typeof(MenuBattleSimulator));
 		Make("MenuEditor", canvas, typeof(MenuEditor));
 		WireScene();
+		// The colour picker's one child in the scene, which MenuBattleSimulator.Initiate keeps.
+		Make("Background", Get<MenuBattleSimulator>().colorPicker, typeof(RectTransform), typeof(Image));
 	}
 
 	static void BuildLevel(){
 		scene.Clear();
-		Make("Main Camera", null, typeof(Camera), typeof(CameraController)).tag = "MainCamera";
+		GameObject camera = Make("Main Camera", null, typeof(Camera), typeof(CameraController));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().orthographic = true;
 		Make("EventSystem", null, typeof(EventSystem));
 		// The panels start before GameController, which opens the editor that PanelEditor.Start hides.
 		GameObject canvas = Make("Canvas", null, typeof(RectTransform));
@@ -235,7 +239,7 @@ public static class Scenes {
 		{ "PanelEditor.gameWidth", new[] { 500f, 10000 } }, { "PanelEditor.gameHeight", new[] { 500f, 10000 } },
 		{ "PanelEditor.settingSystemSize", new[] { 50f, 500 } }, { "PanelEditor.settingPlanets", new[] { 0f, 10 } },
 		{ "PanelEditor.starRadius", new[] { 5f, 100 } }, { "PanelEditor.starSystemSize", new[] { 50f, 1000 } }, { "PanelEditor.starOwnershipLevelMax", new[] { 1f, 200000 } },
-		{ "PanelEditor.planetRadius", new[] { 1f, 30 } }, { "PanelEditor.planetRotation", new[] { 0f, 360 } }, { "PanelEditor.planetRotationSpeed", new[] { -1f, 1 } },
+		{ "PanelEditor.planetRadius", new[] { 1f, 15 } }, { "PanelEditor.planetRotation", new[] { 0f, 360 } }, { "PanelEditor.planetRotationSpeed", new[] { -1f, 1 } },
 		{ "PanelEditor.moduleLevel", new[] { 1f, 3 } },
 		{ "PanelEditor.unitHealth", new[] { 0f, 100 } }, { "PanelEditor.unitShield", new[] { 0f, 100 } }, { "PanelEditor.unitRotation", new[] { 0f, 360 } },
 		{ "PanelEditor.moonOrbitDistance", new[] { 0f, 100 } }, { "PanelEditor.moonOrbitSpeed", new[] { -0.1f, 0.1f } }, { "PanelEditor.moonRotationSpeed", new[] { -1f, 1 } },
@@ -261,8 +265,19 @@ public static class Scenes {
 		{ "MenuEditor.mapWidth", new[] { 1000f, 10000 } }, { "MenuEditor.mapHeight", new[] { 1000f, 10000 } },
 		{ "PanelAutobuild.sliders", new[] { 0f, 100 } },
 	};
+	// Ranged sliders that hold whole numbers: those the code reads as a count or a step.
+	static readonly HashSet<string> whole = new HashSet<string> {
+		"MenuBattleSimulator.stars", "MenuBattleSimulator.systemSize", "MenuBattleSimulator.planets", "MenuBattleSimulator.mapSize",
+		"MenuBattleSimulator.lanes", "MenuBattleSimulator.enemies", "MenuBattleSimulator.metalStart", "MenuBattleSimulator.metalStorage",
+		"MenuBattleSimulator.researchStart", "MenuBattleSimulator.researchStorage", "MenuBattleSimulator.command",
+		"MenuBattleSimulator.upgradeModules", "MenuBattleSimulator.upgradeEconomy", "MenuBattleSimulator.upgradeMilitary",
+		"PanelEditor.settingPlanets", "PanelEditor.starOwnershipLevelMax", "PanelEditor.moduleLevel", "PanelEditor.ringAsteroids",
+		"PanelEditor.playerBaseMetalStorage", "PanelEditor.playerBaseResearchStorage", "PanelEditor.playerBaseCommand",
+		"PanelEditor.playerAggressiveness", "PanelEditor.playerSystemAttackDistance", "PanelEditor.playerAbilityCheckChance",
+		"PanelEditor.playerAbilityUsageChance",
+	};
 
-	/// <summary>The options and ranges of the tables above, set on the scene's controls.</summary>
+	/// <summary>The options, ranges and whole numbers of the tables above, set on the scene's controls.</summary>
 	static void Settle(){
 		foreach (MonoBehaviour b in scene) {
 			foreach (FieldInfo f in b.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
@@ -277,6 +292,7 @@ public static class Scenes {
 						d.AddOptions(new List<string>(o));
 					}
 					if (c is Slider s && ranges.TryGetValue(key, out float[] r)) {
+						s.wholeNumbers = whole.Contains(key);
 						s.maxValue = r[1];
 						s.minValue = r[0];
 					}

@@ -54,12 +54,18 @@ public class MenuTests {
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
-	[Fact]
-	public void SettingsAreStillSetWhenPersistDataIsMadeAgain(){
+	// The main menu's settings page.
+	static PanelMainMenu Settings(){
 		Harness.Start();
 		Harness.Frames(2);
 		PanelMainMenu menu = Harness.Get<PanelMainMenu>();
 		menu.ShowPage(2);
+		return menu;
+	}
+
+	[Fact]
+	public void SettingsAreStillSetWhenPersistDataIsMadeAgain(){
+		PanelMainMenu menu = Settings();
 		menu.musicSlider.value = 0.2f;
 		menu.SetSoundLevel(0);
 		bool paused = Harness.Persist.pauseAtStart;
@@ -78,6 +84,27 @@ public class MenuTests {
 	}
 
 	[Fact]
+	public void TheEffectsVolumeReachesTheSoundOfAnEffectMadeAfter(){
+		PanelMainMenu menu = Settings();
+		menu.effectsSlider.value = 0.3f;
+		menu.SetSoundLevel(1);
+		Harness.Persist.PlayEffectMenuShow(0.5f);
+		Harness.Frames(1);
+		GameObject[] effects = GameObject.FindGameObjectsWithTag("Effect");
+		Assert.Equal(0.15f, effects[effects.Length - 1].GetComponent<SoundEffect>().sound.volume, 3);
+	}
+
+	// The mouse moved onto a tile of a menu's map, where it lies on the screen, then a left click there.
+	static void ClickTile(GameObject tile){
+		Input.mousePosition = Camera.main.WorldToScreenPoint(tile.transform.position);
+		Assert.True(new Rect(0, 0, Screen.width, Screen.height).Contains(Input.mousePosition));
+		Harness.Frames(1);
+		Input.SetMouseButton(0, true);
+		Harness.Frames(1);
+		Input.SetMouseButton(0, false);
+	}
+
+	[Fact]
 	public void TheCampaignOpensLevelOneAndKeepsLevelTwoLocked(){
 		Harness.Start();
 		Harness.Frames(2);
@@ -86,12 +113,10 @@ public class MenuTests {
 		Assert.Equal(1, mc.gridColor[mc.levelX[2], mc.levelY[2]]);
 
 		// A locked level opens no popup.
-		mc.lastX = mc.levelX[2]; mc.lastY = mc.levelY[2];
-		mc.ShowLevelPopup();
+		ClickTile(mc.gridColorA[mc.levelX[2], mc.levelY[2]]);
 		Assert.False(mc.levelPopup.activeSelf);
 
-		mc.lastX = mc.levelX[1]; mc.lastY = mc.levelY[1];
-		mc.ShowLevelPopup();
+		ClickTile(mc.gridColorA[mc.levelX[1], mc.levelY[1]]);
 		Assert.True(mc.levelPopup.activeSelf);
 		Assert.Equal("First Contact", mc.levelNameText.text);
 		Assert.Equal("Best Time: 0:00", mc.levelBestTimeLabel.text);
@@ -178,13 +203,8 @@ public class MenuTests {
 		return Harness.Get<MenuEditor>();
 	}
 
-	// The mouse moved onto a cell of the editor's grid, then a left click there.
 	static void ClickCell(MenuEditor me, int x, int y){
-		Input.mousePosition = Camera.main.WorldToScreenPoint(me.gridColorA[x, y].transform.position);
-		Harness.Frames(1);
-		Input.SetMouseButton(0, true);
-		Harness.Frames(1);
-		Input.SetMouseButton(0, false);
+		ClickTile(me.gridColorA[x, y]);
 	}
 
 	[Fact]

@@ -1,10 +1,12 @@
 // Stand-in for Unity's camera, rendering, light, particle and audio components, written for this
-// project. Nothing is drawn or played: they hold the values the scripts set and read. The camera is
-// orthographic and converts world and screen points with plain math.
+// project. Nothing is drawn or played: they hold the values the scripts set and read. The camera looks
+// along +z, perspective unless set orthographic, and converts world and screen points with plain math.
 namespace UnityEngine {
 
 	public class Camera : Behaviour {
+		public bool orthographic;
 		public float orthographicSize = 5;
+		public float fieldOfView = 60;
 
 		/// <summary>The enabled camera on an active object tagged "MainCamera".</summary>
 		public static Camera main {
@@ -18,19 +20,19 @@ namespace UnityEngine {
 		}
 
 		public int pixelHeight { get { return Screen.height; } }
-		float PixelsPerUnit { get { return Screen.height / (2 * orthographicSize); } }
+		float PixelsPerUnit(float depth){ return Screen.height / (2 * (orthographic ? orthographicSize : depth * (float)System.Math.Tan(fieldOfView * Mathf.Deg2Rad / 2))); }
 
 		/// <summary>Screen pixels to world; z of the point is the distance in front of the camera.</summary>
 		public Vector3 ScreenToWorldPoint(Vector3 position){
 			Vector3 c = transform.position;
-			float k = PixelsPerUnit;
+			float k = PixelsPerUnit(position.z);
 			return new Vector3(c.x + (position.x - Screen.width / 2f) / k, c.y + (position.y - Screen.height / 2f) / k, c.z + position.z);
 		}
 
 		/// <summary>World to screen pixels; z is the distance in front of the camera.</summary>
 		public Vector3 WorldToScreenPoint(Vector3 position){
 			Vector3 c = transform.position;
-			float k = PixelsPerUnit;
+			float k = PixelsPerUnit(position.z - c.z);
 			return new Vector3((position.x - c.x) * k + Screen.width / 2f, (position.y - c.y) * k + Screen.height / 2f, position.z - c.z);
 		}
 	}

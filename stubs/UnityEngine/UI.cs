@@ -92,13 +92,15 @@ namespace UnityEngine.UI {
 
 	public class Slider : Selectable {
 		float min = 0, max = 1, val = 0;
+		public bool wholeNumbers;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
-		/// <summary>Clamped to [minValue, maxValue].</summary>
+		/// <summary>Clamped to [minValue, maxValue], then rounded when wholeNumbers.</summary>
 		public float value { get { return val; } set { Set(value); } }
 		public float minValue { get { return min; } set { min = value; Set(val); } }
 		public float maxValue { get { return max; } set { max = value; Set(val); } }
 		void Set(float v){
 			v = Mathf.Clamp(v, min, max);
+			if (wholeNumbers) v = Mathf.Round(v);
 			if (v == val) return;
 			val = v;
 			onValueChanged.Invoke(val);
