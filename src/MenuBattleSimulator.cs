@@ -251,7 +251,7 @@ public class MenuBattleSimulator : MonoBehaviour {
 			for(int i = 1; i <= 6; i++) {
 				// The int overload excludes the maximum, giving indices 0 to 5.
 				if(i > 1) SetDropdownValue(playerDifficulty[i], Random.Range(0, 6));
-				SetDropdownValue(playerTeam[i], Random.Range(1, 6));
+				SetDropdownValue(playerTeam[i], Random.Range(0, 6));
 				// Colours go only to the images here; SetSettings below copies them into
 				// persistData.
 				playerColor[i].color = new Color(Random.value, Random.value, Random.value);

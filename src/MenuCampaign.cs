@@ -465,11 +465,12 @@ public class MenuCampaign : MonoBehaviour
 			// by 0.9 and clamps it at minZoom.
 			if ((this.zoom > this.minZoom) && (this.screenBounds.Contains (Input.mousePosition)))
 			{
-				// The world point under the cursor is taken before the zoom changes. Shifting the
-				// camera by diff * (1 - zoom / lastZoom) keeps that point under the cursor.
+				// The world point under the cursor, at the folder's depth (zoom), is taken before the
+				// zoom changes. Shifting the camera by diff * (1 - zoom / lastZoom) keeps that point
+				// under the cursor.
 				// Example: 600 to 540 gives a factor of 0.1, so a point 50 units off centre moves
 				// the camera 5.
-				Vector3 lastClick = Camera.main.ScreenToWorldPoint (Input.mousePosition);
+				Vector3 lastClick = Camera.main.ScreenToWorldPoint (new Vector3 (Input.mousePosition.x, Input.mousePosition.y, zoom));
 
 				zoom *= 0.9f;
 				if (zoom < minZoom)
@@ -493,7 +494,7 @@ public class MenuCampaign : MonoBehaviour
 		{
 			if ((this.zoom != this.maxZoom) && (this.screenBounds.Contains (Input.mousePosition)))
 			{
-				Vector3 lastClick = Camera.main.ScreenToWorldPoint (Input.mousePosition);
+				Vector3 lastClick = Camera.main.ScreenToWorldPoint (new Vector3 (Input.mousePosition.x, Input.mousePosition.y, zoom));
 
 				zoom /= 0.9f;
 				if (zoom > maxZoom)
@@ -811,7 +812,7 @@ public class MenuCampaign : MonoBehaviour
 
 				foreach (XmlNode node in eventNode)
 				{
-					if ((node.Attributes ["Objective"] != null) && (string.Compare(node.Attributes ["Objective"].Value, "#Description not available#") == 1))
+					if ((node.Attributes ["Objective"] != null) && (string.Compare(node.Attributes ["Objective"].Value, "#Description not available#") != 0))
 					{
 						XmlElement objective = doc.CreateElement ("Objective");
 
@@ -965,7 +966,7 @@ public class MenuCampaign : MonoBehaviour
 
 			foreach (string pos in levelObj[currentLevel])
 			{
-				if (string.Compare(pos, "#Description not available#") == 1)
+				if (string.Compare(pos, "#Description not available#") != 0)
 				{
 					var instance = Instantiate (objectiveTogglePrefab);
 

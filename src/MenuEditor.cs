@@ -565,7 +565,7 @@ public class MenuEditor : MonoBehaviour
         {
 			if ((zoom > minZoom) && (screenBounds.Contains(Input.mousePosition)))
 			{
-				Vector3 toWorld = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+				Vector3 toWorld = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, zoom));
 				zoom *= 0.9f;
 				if (zoom < minZoom)
 				{
@@ -591,7 +591,7 @@ public class MenuEditor : MonoBehaviour
 			// zoom never exceeds maxZoom after the clamp, so inequality is enough.
 			if ((zoom != maxZoom) && (screenBounds.Contains(Input.mousePosition)))
 			{
-				Vector3 toWorld = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+				Vector3 toWorld = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, zoom));
 				zoom /= 0.9f;
 				if (zoom > maxZoom)
 				{

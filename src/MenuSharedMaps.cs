@@ -227,7 +227,10 @@ public class MenuSharedMaps : MonoBehaviour
 
         XmlDocument levelDoc = new XmlDocument();
         levelDoc.XmlResolver = null;
-        levelDoc.Load(file);
+        if (File.Exists(file))
+        {
+            levelDoc.Load(file);
+        }
 
         XmlNodeList mapNodes = levelDoc.SelectNodes("/Data/Level");
         width = 0;
@@ -655,7 +658,7 @@ public class MenuSharedMaps : MonoBehaviour
             if (zoom > minZoom && screenBounds.Contains(Input.mousePosition))
             {
                 // Get parameters before change
-                Vector3 startOffset = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Vector3 startOffset = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, zoom));
 
                 zoom *= 0.9f;
                 if (zoom < minZoom)
@@ -683,7 +686,7 @@ public class MenuSharedMaps : MonoBehaviour
             if (zoom != maxZoom && screenBounds.Contains(Input.mousePosition))
             {
                 // Get parameters before change
-                Vector3 startOffset = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Vector3 startOffset = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, zoom));
 
                 zoom /= 0.9f;
                 if (zoom > maxZoom)
@@ -971,7 +974,7 @@ public class MenuSharedMaps : MonoBehaviour
             levelObjectivesText.text = "<color=white>Author</color>\n" + levelAuthor[selectedMap] + "\n\n\n" + "<color=white>Objectives</color>";
             foreach (string objective in levelObj[selectedMap])
             {
-                if (string.Compare(objective, "#Description not available#") == 1)
+                if (string.Compare(objective, "#Description not available#") != 0)
                 {
                     levelObjectivesText.text += "\n" + objective;
                 }
@@ -1141,10 +1144,10 @@ public class MenuSharedMaps : MonoBehaviour
 		yield return w;
 		if (level == levelShown && levelPopup.activeSelf)
 		{
-			if (w.text.Substring(0, 6) == "Error:")
+			if (w.error != null || w.text.StartsWith("Error:"))
 			{
-				ShowVerification("Notice", w.text, "Ok", string.Empty);
-				Debug.Log(w.text);
+				ShowVerification("Notice", w.error ?? w.text, "Ok", string.Empty);
+				Debug.Log(w.error ?? w.text);
 			}
 			else
 			{
@@ -1215,7 +1218,7 @@ public class MenuSharedMaps : MonoBehaviour
 		WWW w = new WWW(url, form);
 		yield return w;
         
-		if (w.text.Substring(0, 6) == "Error:")
+		if (w.error != null || w.text.StartsWith("Error:"))
 		{
 			ShowVerification("Notice", "Error: Could not submit score", "Ok", string.Empty);
 			Debug.Log(w.text);
@@ -1298,7 +1301,7 @@ public class MenuSharedMaps : MonoBehaviour
 		WWW w = new WWW(url, form);
 		yield return w;
         
-		if (w.text.Substring(0, 6) == "Error:")
+		if (w.error != null || w.text.StartsWith("Error:"))
 		{
 			ShowVerification("Notice", "Error: Could not submit rating", "Ok", string.Empty);
 			Debug.Log(w.text);
@@ -1338,7 +1341,7 @@ public class MenuSharedMaps : MonoBehaviour
 		
 		WWW w = new WWW(url, form);
 		yield return w;
-		if (w.text.Substring(0, 6) == "Error:")
+		if (w.error != null || w.text.StartsWith("Error:"))
 		{
 			ShowVerification("Notice", "Error: Could not get high scores", "Ok", string.Empty);
 			Debug.Log(w.text);

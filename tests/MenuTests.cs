@@ -117,6 +117,17 @@ public class MenuTests {
 		Input.SetMouseButton(0, false);
 	}
 
+	/// <summary>A scroll wheel step in each way with the cursor on a tile away from the centre.</summary>
+	public static void ZoomKeepsTheTileUnderTheCursor(GameObject tile){
+		Input.mousePosition = Camera.main.WorldToScreenPoint(tile.transform.position);
+		foreach (float step in new[] { 1f, -1f }) {
+			Vector3 before = Camera.main.WorldToScreenPoint(tile.transform.position);
+			Input.SetAxis("Mouse ScrollWheel", step);
+			Harness.Frames(1);
+			Assert.True(Vector2.Distance(before, Camera.main.WorldToScreenPoint(tile.transform.position)) < 1, before + " " + Camera.main.WorldToScreenPoint(tile.transform.position));
+		}
+	}
+
 	[Fact]
 	public void TheCampaignOpensLevelOneAndKeepsLevelTwoLocked(){
 		Harness.Start();
@@ -124,6 +135,8 @@ public class MenuTests {
 		MenuCampaign mc = Harness.Get<MenuCampaign>();
 		Assert.Equal(2, mc.gridColor[mc.levelX[1], mc.levelY[1]]);
 		Assert.Equal(1, mc.gridColor[mc.levelX[2], mc.levelY[2]]);
+
+		ZoomKeepsTheTileUnderTheCursor(mc.gridColorA[mc.levelX[2], mc.levelY[2]]);
 
 		// A locked level opens no popup.
 		ClickTile(mc.gridColorA[mc.levelX[2], mc.levelY[2]]);
@@ -344,6 +357,8 @@ public class MenuTests {
 	[Fact]
 	public void TheEditorListSearchFindsAMapAndShowsIt(){
 		MenuEditor me = OpenEditor();
+		int beta = me.levelName.IndexOf("Beta");
+		ZoomKeepsTheTileUnderTheCursor(me.gridColorA[me.levelX[beta], me.levelY[beta]]);
 		me.levelListSearch.text = "ET";
 		me.UpdateLevelList();
 		Harness.Frames(1);
@@ -351,7 +366,6 @@ public class MenuTests {
 		Assert.Equal(new[] { "Beta" }, System.Array.ConvertAll(rows, r => r.textName.text));
 		rows[0].ClickButton();
 		Harness.Frames(30);
-		int beta = me.levelName.IndexOf("Beta");
 		Assert.Equal(me.gridColorA[me.levelX[beta], me.levelY[beta]].transform.localPosition.x, me.cameraX);
 		Assert.Equal(me.minZoom, me.zoom);
 		Assert.Equal(0, EngineHost.ExceptionCount);

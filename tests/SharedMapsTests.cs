@@ -170,6 +170,7 @@ public class SharedMapsTests : IDisposable {
 		Assert.Equal(1, sm.gridColor[sm.levelX[i], sm.levelY[i]]);
 		Assert.Equal(3, sm.levelStars[i].Count);
 		Assert.Equal("Player", sm.levelAuthor[i]);
+		MenuTests.ZoomKeepsTheTileUnderTheCursor(sm.gridColorA[sm.levelX[i], sm.levelY[i]]);
 
 		sm.levelListSearch.text = "RIO";
 		sm.UpdateLevelList();
@@ -239,6 +240,30 @@ public class SharedMapsTests : IDisposable {
 		Until(() => sm.verificationType == "Error");
 		Assert.Equal("Could not contact server...loading from local data", sm.verificationText.text);
 		Assert.Contains("Orion", sm.levelName);
+
+		// A download, a rating and the high scores each end in a notice that can be closed.
+		ShowMap(sm, "Orion");
+		sm.DownloadMap();
+		Until(() => sm.verificationYes.text == "Ok");
+		Assert.NotEmpty(sm.verificationText.text);
+		sm.levelMyRatingText.value = 4;
+		sm.RatingSubmit();
+		Until(() => sm.verificationText.text == "Error: Could not submit rating");
+		sm.ShowHighScore();
+		Until(() => sm.verificationText.text == "Error: Could not get high scores");
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void AFirstStartWithTheServerStoppedShowsAnEmptyMap(){
+		StopServer();
+		Harness.Start();
+		Harness.Frames(2);
+		Harness.Get<MenuMain>().ShowMenu(1);
+		MenuSharedMaps sm = Harness.Get<MenuSharedMaps>();
+		Until(() => sm.verificationType == "Error");
+		Assert.Empty(sm.levelName);
+		Assert.Equal(5, sm.gridColor.GetLength(0));
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 }
