@@ -320,7 +320,7 @@ public partial class PanelEditor : MonoBehaviour
         }
         else if (game.ctrl && game.dragBoxActive && Input.GetMouseButton(0))
         {
-            if (editorSection == 0)
+            if (editorSection == 0 && game.starCount > 0)
             {
                 // ScreenToWorldPoint returns the camera's z, so z is flattened to 0 to match the
                 // star centers.

@@ -81,16 +81,13 @@ public partial class PanelEditor : MonoBehaviour {
 			GameObject[] units = GameObject.FindGameObjectsWithTag ("Unit");
 			foreach (GameObject unitObject in units) {
 				Unit unitC = unitObject.GetComponent<Unit> ();
-				if(unitC.starNumber > starNumber){
-					unitC.starNumber --;
-				}
 
 				// These equality checks must run before the decrements below. Otherwise a target
 				// on star starNumber+1 would first drop to starNumber and then be reset as if it
 				// pointed at the removed star.
 				if(unitC.targetCoords.z == starNumber){
-					// SetTarget receives unitC.starNumber after it was shifted above, so the
-					// fallback target uses the new numbering.
+					// SetTarget receives unitC.starNumber before it is shifted below, so the
+					// fallback target is in the old numbering and is shifted with the others.
 					unitC.SetTarget (1, new Vector3 (unitC.centerPoint.x, unitC.centerPoint.y, unitC.starNumber), unitC.starNumber);
 				}
 				if(unitC.targetCoordsLastMove.z == starNumber){
@@ -102,8 +99,12 @@ public partial class PanelEditor : MonoBehaviour {
 				if(unitC.targetCoordsLastMove.z > starNumber){
 					unitC.targetCoordsLastMove.z --;
 				}
+				if(unitC.starNumber > starNumber){
+					unitC.starNumber --;
+				}
 				// If any waypoint lay in the removed star, the whole order is replaced by a hold
-				// at the unit's own position. Remaining waypoints are then renumbered.
+				// at the unit's own position. The waypoints are renumbered first, so the hold,
+				// made in the new numbering, is not shifted again.
 				bool doNewOrder = false;
 				// If any of the targets are from the destroyed star, then regenerate the path
 				for(int n = 0; n < unitC.targetList.Count; n++){
@@ -112,14 +113,14 @@ public partial class PanelEditor : MonoBehaviour {
 						doNewOrder = true;
 					}
 				}
-				if(doNewOrder){
-					unitC.SetTarget (1, new Vector3 (unitC.centerPoint.x, unitC.centerPoint.y, unitC.starNumber), unitC.starNumber);
-				}
 				for(int m = 0; m < unitC.targetList.Count; m++){
 					Vector3 tempV = unitC.targetList[m];
 					if(tempV.z > starNumber){
 						unitC.targetList[m] = tempV + new Vector3 (0, 0, -1);
 					}
+				}
+				if(doNewOrder){
+					unitC.SetTarget (1, new Vector3 (unitC.centerPoint.x, unitC.centerPoint.y, unitC.starNumber), unitC.starNumber);
 				}
 			}
 			
@@ -703,7 +704,7 @@ public partial class PanelEditor : MonoBehaviour {
 		game.modules = modules;
 		game.moduleActive = moduleActive;
 
-		game.mapGenerator.CreatePlanet (c, nearestStarSystem.starNumber, nearestStarSystem.player, (int)Mathf.Clamp (Mathf.Floor (Random.Range (0, game.mapGenerator.planetTypes-1)), 0, game.mapGenerator.planetTypes - 1), 
+		game.mapGenerator.CreatePlanet (c, nearestStarSystem.starNumber, nearestStarSystem.player, (int)Mathf.Clamp (Mathf.Floor (Random.Range (0, game.mapGenerator.planetTypes)), 0, game.mapGenerator.planetTypes - 1), 
 		                                newOrbitDistance, Random.Range (game.mapGenerator.planetOrbitSpeedMin, game.mapGenerator.planetOrbitSpeedMax), 
 		                                Mathf.Atan2 (position2.y - nearestStarSystem.centerPoint.y, position2.x - nearestStarSystem.centerPoint.x),
 		                                Random.Range (game.mapGenerator.planetRotationSpeedMin, game.mapGenerator.planetRotationSpeedMax), planetSize);

@@ -202,12 +202,12 @@ public partial class PanelEditor : MonoBehaviour
     /// <summary>
     /// The destroy methods re-enter through here with verified true. verificationType is set first
     /// because SetVerification dispatches on it, even when editorVerifyActions is off and the panel
-    /// is skipped so the action runs at once.
+    /// of a Yes prompt is skipped so the action runs at once. Warnings and errors are still shown.
     /// </summary>
     public void ShowVerification(string type, string text, string yesText, string noText)
     {
         verificationType = type;
-        if (!game.editorVerifyActions)
+        if (!game.editorVerifyActions && yesText == "Yes")
         {
             SetVerification("Yes");
             return;

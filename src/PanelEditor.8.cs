@@ -125,7 +125,11 @@ public partial class PanelEditor : MonoBehaviour
 
     public void RemoveElement(bool verified)
     {
-        if (verified)
+        if (currentElement == -1)
+        {
+            ShowVerification("Error", "Select a trigger or action to remove", "Ok", "Cancel");
+        }
+        else if (verified)
         {
             game.events[currentEvent].elements.RemoveAt(currentElement);
             // Cleared before the rebuild so no stale index into the new button array is used.
@@ -190,6 +194,7 @@ public partial class PanelEditor : MonoBehaviour
         elementDropdown.Hide();
         if (e == -1)
         {
+            currentElement = -1;
             elementType.text = "Trigger:";
             elementDropdown.ClearOptions();
             for (var j = 0; j < 10; j++)
@@ -434,6 +439,7 @@ public partial class PanelEditor : MonoBehaviour
         event2.ResetEvent();
         event2.eventName = event1.eventName;
         event2.complete = event1.complete;
+        event2.log = event1.log;
         // j is the index of the element just added, which holds only while event2 has no elements
         // after ResetEvent.
         var j = 0;

@@ -13,8 +13,8 @@ public partial class PanelEditor : MonoBehaviour
     /// Holds one entry per section, read by index in Start. Tab values follow the i*10+1 page
     /// numbering.
     /// </summary>
-    public int[] editorTab = new int[10];
-    public int[] editorHelpPage = new int[10];
+    public int[] editorTab = new int[11];
+    public int[] editorHelpPage = new int[11];
 
     public int i, ip;
 

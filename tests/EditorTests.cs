@@ -813,6 +813,64 @@ public class EditorTests {
 		NoExceptions();
 	}
 
+	// After a removal, or once another event is shown, no element is selected: copy and remove
+	// refuse until one is picked again.
+	[Fact]
+	public void CopyAndRemoveNeedASelectedElement(){
+		GameController game = PlainMap();
+		PanelEditor e = game.panelEditor;
+		e.ShowEventEditor();
+		e.AddEvent();
+		int empty = e.currentEvent;
+		e.AddEvent();
+		e.AddElement("Trigger");
+		e.AddElement("Action");
+		e.RemoveElement(false);
+		e.RemoveElement(false);
+		Assert.Single(game.events[e.currentEvent].elements);
+		e.SelectElement(0);
+		e.ShowEvent(empty);
+		e.CopyElement();
+		e.RemoveElement(false);
+		Assert.Empty(game.events[empty].elements);
+		Assert.Equal("Error", e.verificationType);
+		NoExceptions();
+	}
+
+	// Removing a star renumbers a ship two stars above it once: its order to the removed star
+	// becomes a hold in its own star.
+	[Fact]
+	public void RemovingAStarLeavesAHigherShipHoldingInItsOwnStar(){
+		GameController game = PlainMap();
+		PanelEditor e = game.panelEditor;
+		int a = AddStar(game, 400, 1000);
+		AddStar(game, 1000, 1000);
+		AddStar(game, 1600, 1000);
+		e.starPlayer.value = 1;
+		e.UpdateStar();
+		game.ClearUnitSelection();
+		Harness.Frames(1);
+		CtrlDrag(game, new Vector2(1600, 1000), new Vector2(1000, 1000));
+		CtrlDrag(game, new Vector2(1000, 1000), new Vector2(400, 1000));
+		Mouse(game, 1630, 1000);
+		e.AddUnit();
+		Harness.Frames(1);
+		Unit unit = game.playerUnits[1, game.lastUnitAdded[1]];
+		Select(game, 4, unit.unitID, 1);
+		Mouse(game, 420, 1000);
+		Input.SetMouseButton(1, true);
+		Harness.Frames(1);
+		Input.SetMouseButton(1, false);
+		Harness.Frames(1);
+		Assert.Equal(a, (int)unit.targetCoordsLastMove.z);
+		Select(game, 1, a);
+		e.DestroyStar(false);
+		Harness.Frames(1);
+		Assert.Equal(1, unit.starNumber);
+		Assert.Equal(new[] { 1f, 1f, 1f }, new[] { unit.targetCoords.z, unit.targetCoordsLastMove.z, unit.targetList[0].z });
+		NoExceptions();
+	}
+
 	// A new planet or new debris becomes the selection and its page opens, as a new star does.
 	[Fact]
 	public void ANewPlanetOrDebrisIsSelected(){
