@@ -601,19 +601,21 @@ public class MapSaver : MonoBehaviour
 		//write file
 		string filePath = string.Empty;
 		// levelType is compared as an exact, case-sensitive string. EditorFinal and Shared place
-		// the file under a folder chosen from game.saveName, while Editor and the default branch
-		// do not use it. Every other type, BattleSim included, goes to the data saves folder.
+		// the file under the level's folder (saveNameMaster once a save is loaded, else
+		// game.saveName), while Editor and the default branch do not use it. Every other type,
+		// BattleSim included, goes to the data saves folder.
+		string levelName = game.persistData.saveNameMaster != string.Empty ? game.persistData.saveNameMaster : game.saveName;
 		if (game.persistData.levelType == "Editor")
 		{
 			filePath = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), this.fileName);
 		}
 		else if (game.persistData.levelType == "EditorFinal")
 		{
-			filePath = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorSaves(game.saveName), this.fileName);
+			filePath = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorSaves(levelName), this.fileName);
 		}
 		else if (game.persistData.levelType == "Shared")
 		{
-			filePath = FileManager.BuildLevelFilePath(FileManager.GetFolderSharedSaves(game.saveName), this.fileName);
+			filePath = FileManager.BuildLevelFilePath(FileManager.GetFolderSharedSaves(levelName), this.fileName);
 		}
 		else
 		{

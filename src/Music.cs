@@ -36,9 +36,9 @@ public class Music : MonoBehaviour {
 
             int newTrack = track;
 
-            // In "Level" the track is drawn from 1 to Length − 1 and never repeats the current
-            // one.
-            while (newTrack == track) {
+            // In "Level" the track is drawn from 1 to Length − 1 and repeats the current one only
+            // when it is the only level track.
+            while (newTrack == track && (track == 0 || tracks.Length > 2)) {
                 newTrack = Random.Range(1, tracks.Length);
             }
 

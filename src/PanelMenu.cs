@@ -191,14 +191,16 @@ public class PanelMenu : MonoBehaviour
                     DestroyImmediate(button.gameObject);
                 }
                 string pathSaves = string.Empty;
+                // A level's saves sit in its folder; once a save is loaded its name is saveNameMaster.
+                string levelName = game.persistData.saveNameMaster != string.Empty ? game.persistData.saveNameMaster : game.persistData.saveName;
 
                 if (game.persistData.levelType == "EditorFinal")
                 {
-                    pathSaves = FileManager.GetFolderEditorSaves(game.persistData.saveName);
+                    pathSaves = FileManager.GetFolderEditorSaves(levelName);
                 }
                 else if (game.persistData.levelType == "Shared")
                 {
-                    pathSaves = FileManager.GetFolderSharedSaves(game.persistData.saveName);
+                    pathSaves = FileManager.GetFolderSharedSaves(levelName);
                 }
                 else
                 {
@@ -363,7 +365,11 @@ public class PanelMenu : MonoBehaviour
             // saveNameMaster while saveName becomes the save's name; other types clear levelType.
             if (game.persistData.levelType == "EditorFinal" || game.persistData.levelType == "Shared")
             {
-                game.persistData.saveNameMaster = game.saveName;
+                // A save loaded from a loaded save keeps the level's name.
+                if (game.persistData.saveNameMaster == string.Empty)
+                {
+                    game.persistData.saveNameMaster = game.saveName;
+                }
             }
             else
             {
@@ -466,14 +472,15 @@ public class PanelMenu : MonoBehaviour
             if (newFileName != string.Empty)
             {
                 string newFilePath = string.Empty;
+                string levelName = game.persistData.saveNameMaster != string.Empty ? game.persistData.saveNameMaster : game.saveName;
 
                 if (game.persistData.levelType == "EditorFinal")
                 {
-                    newFilePath = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorSaves(game.saveName), newFileName);
+                    newFilePath = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorSaves(levelName), newFileName);
                 }
                 else if (game.persistData.levelType == "Shared")
                 {
-                    newFilePath = FileManager.BuildLevelFilePath(FileManager.GetFolderSharedSaves(game.saveName), newFileName);
+                    newFilePath = FileManager.BuildLevelFilePath(FileManager.GetFolderSharedSaves(levelName), newFileName);
                 }
                 else
                 {

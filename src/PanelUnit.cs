@@ -99,7 +99,8 @@ public class PanelUnit : MonoBehaviour
                     unitPanel[u].gameObject.SetActive(false);
                 }
             }
-            panel.rectTransform.sizeDelta = Vector2.zero;
+            // The background holds the shown types' columns of five, 65 apart both ways.
+            panel.rectTransform.sizeDelta = new Vector2(65 * ((totalRows + 4) / 5), 65 * Mathf.Min(totalRows, 5));
 
             // row 0 means no ship was counted.
             if (row == 0)
@@ -193,7 +194,7 @@ public class PanelUnit : MonoBehaviour
                         aPanel[a].rectTransform.localPosition = new Vector3(panelX + (col * 34), panelY + (row2 * 34), 0);
                         if (readyAbilityCount[a] > 0)
                         {
-                            aBackground[a].color = new Color(0, 50, 0, 255);
+                            aBackground[a].color = new Color(0, 50 / 255f, 0, 1);
                             aButton[a].interactable = true;
                             aProgress[a].fillAmount = 0;
                             aCount[a].text = readyAbilityCount[a].ToString();

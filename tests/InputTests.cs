@@ -192,6 +192,8 @@ public class InputTests {
 		Assert.True(a.behavior == 2 && b.behavior == 2 && a.formation == 1 && b.formation == 1);
 		Harness.Frames(1);
 		Assert.True(panel.oBehavior[2].isOn && !panel.oBehavior[0].isOn && panel.oFormation[1].isOn);
+		// The background holds the two types' rows, one column.
+		Assert.Equal(new Vector2(65, 130), panel.panel.rectTransform.sizeDelta);
 		// The ring, which the computer players also give their fleets, is shown too.
 		panel.SetFormation(3);
 		Harness.Frames(1);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -338,6 +339,40 @@ public class MenuTests {
 		me.SetVerification("Yes");
 		Assert.False(File.Exists(FileManager.BuildLevelFilePath(folder, "Alpha")));
 		Assert.Equal(0, me.gridColor[2, 3]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
+	[Fact]
+	public void AFinalizedMapsSavesStayInItsFolderWhenASaveIsLoaded(){
+		MenuEditor me = OpenEditor();
+		int beta = me.levelName.IndexOf("Beta");
+		ClickCell(me, me.levelX[beta], me.levelY[beta]);
+		me.FinalizeMap(false);
+		me.SetVerification("Yes");
+		me.LoadFile(false);
+		Harness.Frames(2);
+		PanelMenu menu = Harness.Get<PanelMenu>();
+		menu.ShowMenu();
+		menu.saveGameName.text = "First";
+		menu.SaveGame(false);
+		menu.ShowMenu();
+		menu.SelectFile(0);
+		menu.LoadFile();
+		Harness.Frames(2);
+
+		// In the loaded save the page lists the map's saves and saves beside them.
+		menu = Harness.Get<PanelMenu>();
+		menu.ShowMenu();
+		Assert.Single(menu.files);
+		menu.saveGameName.text = "Second";
+		menu.SaveGame(false);
+		string[] saves = Directory.GetFiles(FileManager.GetFolderEditorSaves("Beta"));
+		Assert.Equal(new[] { "First", "Second" }, System.Array.ConvertAll(saves, Path.GetFileNameWithoutExtension).OrderBy(n => n));
+		menu.ShowMenu();
+		menu.SelectFile(1);
+		menu.LoadFile();
+		Harness.Frames(2);
+		Assert.Equal("Second", Harness.Get<GameController>().saveName);
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 

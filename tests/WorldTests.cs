@@ -272,6 +272,22 @@ public class WorldTests {
 		NoExceptions();
 	}
 
+	[Fact]
+	public void WithOneLevelTrackTheRestartPlaysItAgain(){
+		Harness.Start();
+		Harness.Frames(2);
+		Music music = Harness.Persist.music;
+		music.tracks = new[] { music.tracks[0], music.tracks[1] };
+		BattleSim();
+		Harness.Frames(1);
+		Assert.Equal(1, music.track);
+		// A restart picks a new level track; the only one is played again (it hung before).
+		System.Threading.Tasks.Task restart = System.Threading.Tasks.Task.Run(() => Harness.Get<PanelMenu>().RestartGame(true));
+		Assert.True(restart.Wait(10000));
+		Assert.Equal(1, music.track);
+		NoExceptions();
+	}
+
 	// ---- issue 6: planets and shots ----
 
 	[Fact]
