@@ -462,7 +462,6 @@ public class MapLoader : MonoBehaviour{
 		game.playerUnitActive = new bool[game.players + 1, game.unitMax];
 		game.playerUnitCount = new int[game.players + 1];
 		for(int i  = 0; i < game.players + 1; i++){
-			game.lastUnitAdded[i] = -1;
 			game.playerUnitCount[i] = 0;
 			for(int j = 0; j < game.unitMax; j++){
 				game.playerUnitActive[i, j] = false;
@@ -477,7 +476,6 @@ public class MapLoader : MonoBehaviour{
 		game.starPlayerCommand = new int[game.starCount, game.players + 1];
 		game.starHarvesters = new int[game.starCount];
 		for(int i = 0; i < game.starCount; i++){
-			game.starTargetLane[i] = -1;
 			game.starHarvesters[i] = 0;
 			for(int j = 0; j < game.players + 1; j++){
 				game.starPlayerEnemies[i, j] = 0;

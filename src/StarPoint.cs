@@ -213,7 +213,7 @@ public class StarPoint : MonoBehaviour
                 starCircle.lineColor = new Color(1, 0, 0, 1 - alertRingTime/2);
                 circleChange = true;
             }
-            if (alertRingTime > -1)
+            else if (alertRingTime > -1)
             {
                 starCircle.lineColor = new Color(1, 0, 0, 1 + alertRingTime/2);
                 circleChange = true;
@@ -347,7 +347,7 @@ public class StarPoint : MonoBehaviour
                                 game.modules[m].AddModuleStats();
                                 if (game.modules[m].shieldRadius > 0)
                                 {
-                                    game.modules[m].shield.GetComponent<Renderer>().material.color = game.color[player];
+                                    game.modules[m].shield.GetComponent<Renderer>().material.color = game.color[possibleOwnershipPlayer];
                                 }
                                 if (game.modules[m].buildUnit > 0)
                                 {
@@ -364,7 +364,7 @@ public class StarPoint : MonoBehaviour
                         game.stars[starNumber].solarModule.AddModuleStats();
                         if (game.stars[starNumber].solarModule.shieldRadius > 0)
                         {
-                            game.stars[starNumber].solarModule.shield.GetComponent<Renderer>().material.color = game.color[player];
+                            game.stars[starNumber].solarModule.shield.GetComponent<Renderer>().material.color = game.color[possibleOwnershipPlayer];
                         }
                     }
 

@@ -438,4 +438,31 @@ public class WorldTests {
 		Assert.Equal(range, Vector2.Distance(from, last), step);
 		NoExceptions();
 	}
+
+	// ---- issue 23 ----
+
+	[Fact]
+	public void ACapturedNeutralStarsShieldsTakeTheNewOwnersColour(){
+		GameController g = Campaign(1);
+		// A shielded defence module on the neutral planet 2 and a shielded star module at star 1,
+		// both built, as MapLoader places them.
+		g.planets[2].AddModule(10, 0, false);
+		g.UpdateModule(2, 0, true, g.planets[2].module[0].GetComponent<Module>(), false);
+		Module defence = g.modules[2 * g.moduleMax];
+		defence.built = true;
+		g.stars[1].AddModule(20, false);
+		g.UpdateSolarModule(1, true, g.stars[1].solarModule);
+		g.stars[1].solarModule.built = true;
+		Harness.Frames(2);
+		for (int i = 0; i < 3; i++) {
+			Ship(g, 6, 1, 1, 690 + 10 * i, 640);
+		}
+		for (int i = 0; i < 600 && g.stars[1].player == 0; i++) {
+			Harness.Frames(1, 0.1f);
+		}
+		Assert.Equal(1, g.stars[1].player);
+		Assert.Equal(g.color[1], defence.shield.GetComponent<Renderer>().material.color);
+		Assert.Equal(g.color[1], g.stars[1].solarModule.shield.GetComponent<Renderer>().material.color);
+		NoExceptions();
+	}
 }
