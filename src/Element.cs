@@ -98,6 +98,7 @@ public class Element
             case 6:
                 player = vInt[0];
                 if (player < 0 || player > game.players) return "#Invalid Player#";
+                if (vInt[1] < 0 || vInt[1] >= game.starCount) return "#Invalid StarID#";
                 if (player == 1) return "Capture the " + game.stars[vInt[1]].starName + " star system";
                 return "Player " + vInt[0] + " captures the " + game.stars[vInt[1]].starName + " star system";
             case 7:

@@ -396,7 +396,7 @@ public class GameAI : MonoBehaviour {
 					for (int j = 0; j < 10; j++){
 						int s = game.starLanePaths[i,j];
 						if (s > -1 && game.stars[s].player == game.stars[i].player && fight[s] && 
-							csize[s] > ftime[i]){
+							csize[s]/2 > ftime[i]){
 							game.starTarget[i] = s;
 							game.starTargetLane[i] = j;
 							csize[i] = csize[s]/2;

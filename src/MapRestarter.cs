@@ -175,7 +175,7 @@ public class MapRestarter : MonoBehaviour {
 		for (int p = 0; p < game.players + 1; p++) {
 			for (int n = 0; n < game.unitMax; n++) {
 				if (game.playerUnitActive[p,n]) {
-					Object.DestroyImmediate(game.playerUnits[p,n].unitIconImage);
+					Object.DestroyImmediate(game.playerUnits[p,n].unitIconImage.gameObject);
 					Object.DestroyImmediate(game.playerUnits[p,n].healthBar);
 					// Destroy shieldbar
 					if (game.playerUnits[p,n].shieldRadius > 0) {

@@ -635,6 +635,7 @@ public class Module : MonoBehaviour {
 
 			if (newModuleComponent.firingRange != null) {
 				Destroy (newModuleComponent.firingRange.gameObject);
+				newModuleComponent.UpdateStats ();
 				newModuleComponent.AddFiringRange ();
 			}
 

@@ -766,7 +766,7 @@ public class Unit : MonoBehaviour {
             DestroyImmediate(shield, true);
         }
         if (unitIconImage != null) {
-            DestroyImmediate(unitIconImage);
+            DestroyImmediate(unitIconImage.gameObject);
         }
         game.UpdateUnitGroup("remove", player, 0, unitID);
         if (selectionBox != null) { // Unit might not be selected
@@ -1145,7 +1145,7 @@ public class Unit : MonoBehaviour {
         if (unitID == -1) {
             // Unit will be removed at end of frame
             Destroy(gameObject);
-            if (refineryID != -1) {
+            if (unitType == 0) {
                 game.starHarvesters[starNumber]--;
             }
             if (beam != null) {
