@@ -133,9 +133,10 @@ public class PanelModule : MonoBehaviour {
 			float currentTop = top;
 			float currentLeft = left;
 			for (int j=1;j<6;j++) {
-				// System views show the unlocked type rows and edit mode every row, even when the
-				// count is zero. A single planet only shows types it actually has.
-				if (((count[j,1] + count[j,2] + count[j,3]) > 0 && game.selectionType==3)||(game.selectionType==2 && game.upgradeLevel[j,p]>=1 || game.editMode)) {
+				// System views and edit mode show every type row even when its count is zero. A
+				// single planet only shows types it actually has. Either way a row is laid out only
+				// once its type is unlocked, as it is kept active below.
+				if ((((count[j,1] + count[j,2] + count[j,3]) > 0)||(game.selectionType==2 || game.editMode)) && (game.upgradeLevel[j,p]>=1||game.editMode)) {
 					unitPanel[j].rectTransform.position = new Vector3(currentLeft,currentTop,0);	
 					currentTop -= 78;
 					
