@@ -1073,7 +1073,7 @@ public class MenuEditor : MonoBehaviour
 			int currentObjective = 0;
 			foreach (string objectives in levelObj[level])
 			{
-				if (string.Compare(objectives, "#Description not available#") == 1)
+				if (string.Compare(objectives, "#Description not available#") != 0)
 				{
 					GameObject objectiveToggle = (GameObject)Instantiate(objectiveTogglePrefab);
 					RectTransform objectiveToggleSize = objectiveToggle.GetComponent<RectTransform>();
@@ -1142,9 +1142,9 @@ public class MenuEditor : MonoBehaviour
 
 	/// <summary>
 	/// With level -1, a new entry is appended to every parallel list and placed in the first free
-	/// active cell, scanning column by column. Otherwise the existing entry's parsed data is
-	/// cleared, and finalized, published and best time are reset. Callers that need those values
-	/// restore them afterwards.
+	/// active cell, scanning column by column; with none free, it stays invalid. Otherwise the
+	/// existing entry's parsed data is cleared, and finalized, published and best time are reset.
+	/// Callers that need those values restore them afterwards.
 	/// </summary>
 	public void UpdateLevelInfo(string path, string name, string lastUpdate, int level = -1)
 	{
@@ -1185,6 +1185,14 @@ public class MenuEditor : MonoBehaviour
 						}
 					}
 				}
+			}
+			// With every active cell taken, the entry gets no cell and stays invalid, so the
+			// lists stay in step and the grid, the list and the data file skip it.
+			if (levelX.Count == level)
+			{
+				levelX.Add(-1);
+				levelY.Add(-1);
+				levelValid[level] = false;
 			}
 		}
 		else
@@ -1248,7 +1256,7 @@ public class MenuEditor : MonoBehaviour
 			XmlNode objectivesNode = xmlDoc.SelectNodes("/Data/Events/Event")[0];
 			foreach (XmlNode objectiveNode in objectivesNode)
 			{
-				if ((objectiveNode.Attributes["Objective"] != null) && (string.Compare(objectiveNode.Attributes["Objective"].Value, "#Description not available#") == 1))
+				if ((objectiveNode.Attributes["Objective"] != null) && (string.Compare(objectiveNode.Attributes["Objective"].Value, "#Description not available#") != 0))
 				{
 					levelObj[level].Add(objectiveNode.Attributes["Objective"].Value);	
 				}
@@ -1352,13 +1360,15 @@ public class MenuEditor : MonoBehaviour
 					Directory.Move(folderSaveCurrent, folderSaveNew);
 					
 					levelName[levelShown] = verificationInput.text;
-					// UpdateLevelInfo resets these flags, so they are saved here and restored
-					// after it runs. Best time is not restored and ends up at -1.
+					// UpdateLevelInfo resets these flags and the best time, so they are saved here
+					// and restored after it runs.
 					bool finalized = levelFinalized[levelShown];
 					bool published = levelPublished[levelShown];
+					float bestTime = levelBestTime[levelShown];
 					UpdateLevelInfo(newLocation, verificationInput.text, File.GetLastWriteTime(newLocation).ToString(), levelShown);
 					levelFinalized[levelShown] = finalized;
 					levelPublished[levelShown] = published;
+					levelBestTime[levelShown] = bestTime;
 					// ShowLevelPopup reads lastX/lastY, so they are pointed at the renamed map's
 					// cell.
 					lastX = levelShownX;
@@ -1671,6 +1681,8 @@ public class MenuEditor : MonoBehaviour
 
 	public IEnumerator WWWPublishMap()
 	{
+		// The popup may show another map by the time the reply comes, so the uploaded one is kept.
+		int level = levelShown;
 		string levelFile = FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), levelName[levelShown]);
 		XmlDocument xmlDoc = new XmlDocument();
 		xmlDoc.Load(levelFile);
@@ -1707,8 +1719,8 @@ public class MenuEditor : MonoBehaviour
 			ClosePublishMap();
 			CloseLevelPopup();
 			ShowVerification("Notice", request.text, "Ok", string.Empty);
-			levelPublished[levelShown] = true;
-			SetGridColor(levelShownX, levelShownY, 5);
+			levelPublished[level] = true;
+			SetGridColor(levelX[level], levelY[level], 5);
 			GenerateDataFile();
 			Debug.Log(request.text);
 		}

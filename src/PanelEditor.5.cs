@@ -185,7 +185,7 @@ public partial class PanelEditor : MonoBehaviour
                 cloneNav.refineryID = refineryNumber;
                 cloneNav.metal = metal2;
                 cloneNav.shieldActive = shieldActive;
-                cloneNav.shieldHealth = unit.shieldHealthMax;
+                cloneNav.shieldHealth = game.unitShieldHealthMax[unitType.value + 1];
                 cloneNav.velocity = velocity;
                 cloneNav.stunTime = stunTime;
                 foreach (Vector3 vector3 in moveTargets)
@@ -422,10 +422,11 @@ public partial class PanelEditor : MonoBehaviour
         ringOrbitDistance.value = orbitDistance;
         ringOrbitSpeed.value = orbitSpeed;
         ringRotationSpeed.value = rotationSpeed;
-        ringMetal.value = metal;
+        // Each maximum is set before its value, so the value is not clamped to the last ring's.
         ringMetal.maxValue = orbitType == 1 ? 25000 : 5000;
-        ringAsteroids.value = asteroids;
+        ringMetal.value = metal;
         ringAsteroids.maxValue = orbitType == 1 ? 1000 : 200;
+        ringAsteroids.value = asteroids;
         ringThickness.value = thickness2;
     }
     public void UpdateDebrisDisplay()
@@ -467,13 +468,14 @@ public partial class PanelEditor : MonoBehaviour
         playerLabelColorB.text = "Color B: " + Mathf.FloorToInt(game.color[playerSelect].b * 255).ToString();
         // The slider works in steps of 500, so 2500 shows as 5.
         playerBaseMetalStorage.value = game.playerMetalStorageStart[playerSelect] / 500;
-        playerMetal.value = game.playerMetal[playerSelect];
-        // The cap grows with upgrade 7: 1000 × (1 + 2 × 0.1) = 1200.
+        // The cap grows with upgrade 7: 1000 × (1 + 2 × 0.1) = 1200. Each cap is set before its
+        // value, so the value is not clamped to the last player's cap.
         playerMetal.maxValue = game.playerMetalStorage[playerSelect] * (1 + game.upgradeLevel[7, playerSelect] * game.upgradeBenefit[7]);
+        playerMetal.value = game.playerMetal[playerSelect];
         // Research storage slider works in steps of 25.
         playerBaseResearchStorage.value = game.playerResearchStorageStart[playerSelect] / 25;
-        playerResearch.value = game.playerResearch[playerSelect];
         playerResearch.maxValue = game.playerResearchStorage[playerSelect] * (1 + game.upgradeLevel[9, playerSelect] * game.upgradeBenefit[9]);
+        playerResearch.value = game.playerResearch[playerSelect];
         playerBaseCommand.value = game.playerSupplyMaxStart[playerSelect];
         playerRelayModules.value = game.playerBuildPriority[playerSelect, 1];
         playerRefineryModules.value = game.playerBuildPriority[playerSelect, 2];
@@ -481,8 +483,8 @@ public partial class PanelEditor : MonoBehaviour
         playerResearchModules.value = game.playerBuildPriority[playerSelect, 4];
         playerTurretModules.value = game.playerBuildPriority[playerSelect, 5];
         playerProcessingFrequency.value = game.playerAITimeMax[playerSelect];
-        playerProcessingTimeRemaining.value = game.playerAITime[playerSelect];
         playerProcessingTimeRemaining.maxValue = game.playerAITimeMax[playerSelect];
+        playerProcessingTimeRemaining.value = game.playerAITime[playerSelect];
         playerAggressiveness.value = game.playerAIAggressiveness[playerSelect];
         playerSystemAttackDistance.value = game.playerAIMaxSystemDistance[playerSelect];
         playerStrengthRatio.value = game.playerAIStrengthRatio[playerSelect];

@@ -841,4 +841,108 @@ public class EditorTests {
 		Assert.Equal("Planet would be too close to an asteroid or moon orbiting the planet", e.errorText.text);
 		Assert.Equal(3, game.planets[0].modules);
 	}
+
+	// Issue 24: a star ring shown after a planet ring keeps its asteroid count above 200 and its
+	// metal above 5000, and an untouched update leaves the ring as it is.
+	[Fact]
+	public void AStarRingShownAfterAPlanetRingKeepsItsValues(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Random.InitState(1);
+		Select(game, 2, 0);
+		e.AddPlanetAsteroids();
+		Select(game, 1, 0);
+		e.AddStarAsteroids();
+		Select(game, 5, Debris(game, 0, 1, 0)[0]);
+		e.SelectAsteroidRing();
+		Harness.Frames(1);
+		e.ringAsteroids.value = 300;
+		e.UpdateRing();
+		e.ringMetal.value = 8000;
+		e.UpdateRing();
+		Harness.Frames(1);
+		Assert.Equal(300, Debris(game, 0, 1, 0).Count);
+		Select(game, 5, Debris(game, 0, 2, 0)[0]);
+		e.SelectAsteroidRing();
+		Harness.Frames(1);
+		Select(game, 5, Debris(game, 0, 1, 0)[0]);
+		e.SelectAsteroidRing();
+		Harness.Frames(1);
+		Assert.Equal(300, e.ringAsteroids.value);
+		Assert.Equal(8000, e.ringMetal.value, 0);
+		e.UpdateRing();
+		Harness.Frames(1);
+		Assert.Equal(300, Debris(game, 0, 1, 0).Count);
+		NoExceptions();
+	}
+
+	// Issue 24: a player's metal, research and AI time are shown in full after a player with
+	// smaller maxima was shown.
+	[Fact]
+	public void APlayerShownAfterAnotherKeepsItsMetalResearchAndAITime(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		e.SelectPlayer(2);
+		Harness.Frames(1);
+		e.playerBaseMetalStorage.value = 10;
+		e.playerBaseResearchStorage.value = 8;
+		e.playerProcessingFrequency.value = 40;
+		e.UpdatePlayer();
+		Harness.Frames(1);
+		e.playerMetal.value = 4000;
+		e.playerResearch.value = 150;
+		e.playerProcessingTimeRemaining.value = 30;
+		e.UpdatePlayer();
+		e.SelectPlayer(1);
+		Harness.Frames(1);
+		e.playerBaseResearchStorage.value = 4;
+		e.playerProcessingFrequency.value = 10;
+		e.UpdatePlayer();
+		Harness.Frames(1);
+		e.SelectPlayer(2);
+		Harness.Frames(1);
+		Assert.Equal(4000, e.playerMetal.value);
+		Assert.Equal(150, e.playerResearch.value);
+		Assert.Equal(30, e.playerProcessingTimeRemaining.value);
+		NoExceptions();
+	}
+
+	// Issue 24: a unit changed to another type gets that type's full shield.
+	[Fact]
+	public void AChangedUnitGetsItsOwnTypesShield(){
+		GameController game = StarWithPlanet(1);
+		PanelEditor e = game.panelEditor;
+		Mouse(game, 940, 940);
+		e.AddUnit();
+		Harness.Frames(1);
+		Select(game, 4, 0, 1);
+		e.unitType.value = 2;
+		e.UpdateUnit();
+		Harness.Frames(1);
+		e.unitType.value = 5;
+		e.UpdateUnit();
+		Harness.Frames(1);
+		Assert.Equal(6, game.playerUnits[1, 0].unitType);
+		Assert.Equal(game.unitShieldHealthMax[6], game.playerUnits[1, 0].shieldHealth);
+		NoExceptions();
+	}
+
+	// Issue 24: more maps in the folder than the editor grid has cells (49). The one left over
+	// gets no cell and is kept out of the grid and the list; the others show.
+	[Fact]
+	public void MapsBeyondTheGridsCellsAreLeftOut(){
+		Harness.Start();
+		string level = File.ReadAllText(Path.Combine(EngineHost.ResourcesRoot, "Campaign0", "Level 1.xml"));
+		for (int k = 0; k < 50; k++) {
+			File.WriteAllText(FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), "Map " + k), level);
+		}
+		Harness.Frames(2);
+		Harness.Get<MenuMain>().ShowMenu(3);
+		Harness.Frames(1);
+		MenuEditor me = Harness.Get<MenuEditor>();
+		Assert.Equal(me.levelName.Count, me.levelX.Count);
+		Assert.Equal(49, me.levelValid.FindAll(v => v).Count);
+		Assert.Equal(49, me.levelListContainer.GetComponentsInChildren<LevelButton>().Length);
+		NoExceptions();
+	}
 }

@@ -162,6 +162,35 @@ public class SharedMapsTests : IDisposable {
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
+	// Issue 24: another map's popup opened while the upload is pending leaves the uploaded map the
+	// one marked published.
+	[Fact]
+	public void TheUploadedMapIsMarkedPublishedWhenAnotherIsShown(){
+		MenuEditor me = EditorWithMap();
+		File.WriteAllText(FileManager.BuildLevelFilePath(FileManager.GetFolderEditorLevels(), "Vega"), ResourceLevel(2));
+		Harness.Get<MenuMain>().ShowMenu(3);
+		int orion = me.levelName.IndexOf("Orion"), vega = me.levelName.IndexOf("Vega");
+		me.lastX = 0;
+		me.lastY = 0;
+		me.ShowLevelPopup();
+		me.levelBestTime[orion] = 95;
+		me.ShowPublishMap();
+		me.publishEmail.text = "pilot@example.org";
+		me.publishDescription.text = "Three stars, one foe";
+		me.PublishMap();
+		// Escape closes the dialogs, and a click on Vega's cell opens its popup.
+		me.CloseLevelPopup();
+		me.lastX = me.levelX[vega];
+		me.lastY = me.levelY[vega];
+		me.ShowLevelPopup();
+		Until(() => me.verificationType != "Publishing");
+		Assert.True(me.levelPublished[orion]);
+		Assert.False(me.levelPublished[vega]);
+		Assert.Equal(5, me.gridColor[0, 0]);
+		Assert.Equal(4, me.gridColor[me.levelX[vega], me.levelY[vega]]);
+		Assert.Equal(0, EngineHost.ExceptionCount);
+	}
+
 	[Fact]
 	public void TheSharedMapsMenuListsThePublishedMapOnItsGridAndInItsList(){
 		MenuSharedMaps sm = SharedMapsWithOrion();
