@@ -892,6 +892,7 @@ public class EditorTests {
 		PanelEditor e = game.panelEditor;
 		e.planetRadius.value = 3;
 		e.UpdatePlanet();
+		Random.InitState(1);
 		e.AddMoon();
 		Harness.Frames(1);
 		e.planetRadius.value = game.debris[Debris(game, 1, 2, 0)[0]].orbitDistance;
