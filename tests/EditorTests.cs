@@ -398,6 +398,11 @@ public class EditorTests {
 		e.UpdateUnit();
 		Harness.Frames(1);
 		Assert.Equal(3, game.playerUnits[1, 0].unitType);
+		// A changed unit gets its new type's full shield.
+		e.unitType.value = 5;
+		e.UpdateUnit();
+		Harness.Frames(1);
+		Assert.Equal(game.unitShieldHealthMax[6], game.playerUnits[1, 0].shieldHealth);
 		e.unitPlayer.value = 2;
 		e.UpdateUnit();
 		Assert.True(game.playerUnitActive[2, 0] || game.selectionPlayer == 2);
@@ -963,26 +968,6 @@ public class EditorTests {
 		Assert.Equal(4000, e.playerMetal.value);
 		Assert.Equal(150, e.playerResearch.value);
 		Assert.Equal(30, e.playerProcessingTimeRemaining.value);
-		NoExceptions();
-	}
-
-	// Issue 24: a unit changed to another type gets that type's full shield.
-	[Fact]
-	public void AChangedUnitGetsItsOwnTypesShield(){
-		GameController game = StarWithPlanet(1);
-		PanelEditor e = game.panelEditor;
-		Mouse(game, 940, 940);
-		e.AddUnit();
-		Harness.Frames(1);
-		Select(game, 4, 0, 1);
-		e.unitType.value = 2;
-		e.UpdateUnit();
-		Harness.Frames(1);
-		e.unitType.value = 5;
-		e.UpdateUnit();
-		Harness.Frames(1);
-		Assert.Equal(6, game.playerUnits[1, 0].unitType);
-		Assert.Equal(game.unitShieldHealthMax[6], game.playerUnits[1, 0].shieldHealth);
 		NoExceptions();
 	}
 
