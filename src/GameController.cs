@@ -6,8 +6,9 @@ using System.Collections.Generic;
 /// The centre of the Level scene. It holds the map's state, starts the level (loaded or made),
 /// runs the mission clock, the economy and the orbits each frame, and keeps the lists of units,
 /// modules and debris that the rest of the game reads. Paths and targets are in
-/// GameController.3.cs, the player's input and orders in GameController.4.cs, the inspector tables
-/// in GameController.2.cs, the event elements and editor help in GameController.5.cs.
+/// GameController.Paths.cs, the player's input and orders in GameController.Input.cs, the inspector
+/// tables in GameController.Tables.cs, the event elements and editor help in
+/// GameController.EventElements.cs.
 /// </summary>
 public partial class GameController : MonoBehaviour {
 
@@ -55,7 +56,7 @@ public partial class GameController : MonoBehaviour {
 	public bool editorRings = true;
 	public bool editorMoons = true;
 
-	// Selection and input (handled in GameController.4.cs)
+	// Selection and input (handled in GameController.Input.cs)
 	public int selectionType;
 	public int selectionPlayer;
 	public HashSet<int> selectionList = new HashSet<int>();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// GameController, part 2: routes over the star lanes, unit placement, targets and formations.
+/// Routes over the star lanes, unit placement, targets and formations.
 /// </summary>
 public partial class GameController {
 
