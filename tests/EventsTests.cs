@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Scripted events (issue 13): campaign level 1 is loaded as the campaign menu does it, events are
+/// Scripted events: campaign level 1 is loaded as the campaign menu does it, events are
 /// added to game.events as the editor builds them, and the Level scene runs them.
 /// </summary>
 public class EventsTests {
@@ -599,10 +599,10 @@ public class EventsTests {
 		Clean();
 	}
 
-	// ---- slips S1-S5 ----
+	// ---- bounds and blank values ----
 
 	[Fact]
-	public void Slip1UnitCountBelowPassDoesNotThrow(){
+	public void UnitCountBelowPassDoesNotThrow(){
 		Level();
 		Event ev = Ev(E(41, new[] { 2, 0 }), E(237, new[] { 1 }, new[] { 1f }));
 		Harness.Frames(1);
@@ -611,7 +611,7 @@ public class EventsTests {
 	}
 
 	[Fact]
-	public void Slip2IdsEqualToTheArrayLengthLogAnError(){
+	public void IdsEqualToTheArrayLengthLogAnError(){
 		Level();
 		int end = g.planetCount * g.moduleMax;
 		string log = Run(E(210, new[] { g.maxDebris }), E(213, new[] { g.maxDebris }), E(214, new[] { g.maxDebris }), E(215, new[] { g.maxDebris }), E(216, new[] { g.maxDebris }), E(217, new[] { end }), E(219, new[] { end }));
@@ -621,7 +621,7 @@ public class EventsTests {
 	}
 
 	[Fact]
-	public void Slip3TechTypeMinusUnitsIsRejected(){
+	public void TechTypeMinusUnitsIsRejected(){
 		Level();
 		g.lastTransportDestroyedCoords = new Vector3(720, 640, 0);
 		Assert.Contains("Not a valid Tech Type", Run(E(251, new[] { -g.units })));
@@ -630,7 +630,7 @@ public class EventsTests {
 	}
 
 	[Fact]
-	public void Slip4BlankPromptTextDoesNotOpenThePrompt(){
+	public void BlankPromptTextDoesNotOpenThePrompt(){
 		Level();
 		Assert.Contains("Text cannot be blank", Run(E(259, s: new[] { "", "Yes", "No" })));
 		Assert.False(es.promptPanel.gameObject.activeSelf);
@@ -638,7 +638,7 @@ public class EventsTests {
 	}
 
 	[Fact]
-	public void Slip5ModuleType20IsAccepted(){
+	public void ModuleType20IsAccepted(){
 		Level();
 		es.loggingOn = true;
 		Assert.False(Holds(47, new[] { 2, 20 }));

@@ -194,7 +194,7 @@ public class GeneratorTests {
 
 	[Fact]
 	public void AFactoryIIAndAFactoryIIIAreSwitchedToAnotherShipAndStopped(){
-		// Issue 19: each ship is on one planet factory level's list, so the production panel
+		// Each ship is on one planet factory level's list, so the production panel
 		// changes the factory whose row shows it.
 		GameController game = StartBattle(8, 150, 3, 8, 5, 1);
 		PanelModule panel = Harness.Get<PanelModule>();
