@@ -118,24 +118,24 @@ public class GameAI : MonoBehaviour {
 								// Fallback star. Of 10 samples, kind 20 takes the one with the
 								// largest y+z; other kinds take the first with y+z of 0, which
 								// ends the loop.
-								int ss = (int)stars[UnityEngine.Random.Range(0,stars.Count)].x;
-								float occ = 0;
+								int star = (int)stars[UnityEngine.Random.Range(0,stars.Count)].x;
+								float mostThreat = 0;
 								for (int j = 0; j < 10; j++){
 									int k = UnityEngine.Random.Range(0,stars.Count);
 									if (best == 20){
-										if (stars[k].y + stars[k].z > occ){
-											ss = (int)stars[k].x;
-											occ = stars[k].y + stars[k].z;
+										if (stars[k].y + stars[k].z > mostThreat){
+											star = (int)stars[k].x;
+											mostThreat = stars[k].y + stars[k].z;
 										}
 									}
 									if (best != 20){
 										if (stars[k].y + stars[k].z == 0){
-											ss = (int)stars[k].x;
+											star = (int)stars[k].x;
 											j = 10;
 										}
 									}
 								}
-								game.stars[ss].AddModule(best, true);
+								game.stars[star].AddModule(best, true);
 							}
 						}
 						// Range(0,100) gives 0-99 and the test uses <=, so a setting of 0 still
@@ -153,19 +153,19 @@ public class GameAI : MonoBehaviour {
 													// of radius, keeps the one whose nearest own unit is
 													// farthest away. Distances are squared.
 													Vector2 d = UnityEngine.Random.insideUnitCircle*(game.stars[j].systemSize-20)+game.stars[j].centerPoint2;
-													float md = 0;
+													float farthest = 0;
 													for (int l = 0; l < 20; l++){
 														Vector2 t = UnityEngine.Random.insideUnitCircle*(game.stars[j].systemSize-20)+
 															game.stars[j].centerPoint2;
-														float md2 = 100000000;
+														float nearest = 100000000;
 														foreach (int m in game.starPlayerUnits[j,i]){
 															float dist = Vector2.SqrMagnitude(t-game.playerUnits[i,m].centerPoint2);
-															if (dist < md2){
-																md2 = dist;
+															if (dist < nearest){
+																nearest = dist;
 															}
 														}
-														if (md2 > md){
-															md = md2;
+														if (nearest > farthest){
+															farthest = nearest;
 															d = t;
 														}
 													}			
@@ -182,8 +182,8 @@ public class GameAI : MonoBehaviour {
 														if (game.stars[d].player == i || game.stars[t].player == i ||
 														    game.playerTeam[game.stars[d].player] == game.playerTeam[i] ||
 													        game.playerTeam[game.stars[t].player] == game.playerTeam[i]){
-															Vector4 m = game.GetStarPathInfo(i,d,t);
-															if (m.x == 0 && m.w <= 5){
+															Vector4 pathInfo = game.GetStarPathInfo(i,d,t);
+															if (pathInfo.x == 0 && pathInfo.w <= 5){
 																game.TargetAbility2(i,k,game.starLaneStart[d,l],d);
 															}
 														}
@@ -209,8 +209,8 @@ public class GameAI : MonoBehaviour {
 															d *= 2;
 														}
 														if (d > bestScore2){
-															Vector3 sd = (Vector3)game.GetStarPathInfo(i,j,s);
-															if (sd.x <= 2){
+															Vector3 pathInfo = game.GetStarPathInfo(i,j,s);
+															if (pathInfo.x <= 2){
 																bestScore2 = d;
 																bestP = f;
 															}
@@ -218,7 +218,7 @@ public class GameAI : MonoBehaviour {
 													}
 												}
 												if (bestP != -1){
-													game.TargetAbility3(i,k,(game.planets[bestP]).transform.position,game.planets[bestP].starNumber,
+													game.TargetAbility3(i,k,game.planets[bestP].transform.position,game.planets[bestP].starNumber,
 													    bestP);
 												}
 											}
@@ -334,12 +334,12 @@ public class GameAI : MonoBehaviour {
 				game.starTargetDelay[i] <= 0 && UnityEngine.Random.Range(0,100) < game.playerAIAggressiveness[np]){
 				int bestS = -1;
 				int bestScore = 99999999;
-				HashSet<int> vis = new HashSet<int>();
-				vis.Add(i);
+				HashSet<int> visited = new HashSet<int>();
+				visited.Add(i);
 				// Repeats and the origin still use up one of the 20 samples.
 				for (int j = 0; j < 20; j++){
 					int k = UnityEngine.Random.Range(0,game.starCount);
-					if (!vis.Contains(k)){
+					if (!visited.Contains(k)){
 						Vector4 pathInfo = game.GetStarPathInfo(np,i,k);
 						if (pathInfo.x+pathInfo.y+pathInfo.z <= game.playerAIMaxSystemDistance[np]){
 							int score1 = (int)pathInfo.w + game.starPlayerTeamEnemiesInbound[k,np];
@@ -360,7 +360,7 @@ public class GameAI : MonoBehaviour {
 							}
 						}
 					}
-					vis.Add(k);
+					visited.Add(k);
 				}
 				if (bestS != -1){
 					// Avoids dividing by zero. E.g. command 12 against score 4 gives 3, which is

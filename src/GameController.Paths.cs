@@ -254,13 +254,13 @@ public partial class GameController {
 	}
 
 	/// <summary>
-	/// Stars of the player (with flag, only those without a star module): x the star, y its
+	/// Stars of the player (with withoutModule, only those without a star module): x the star, y its
 	/// neighbours held by other teams, z enemy ships there and inbound. y + z is 0 for a safe star.
 	/// </summary>
-	public List<Vector3> GetPlayerStars(int player, bool flag){
+	public List<Vector3> GetPlayerStars(int player, bool withoutModule){
 		List<Vector3> list = new List<Vector3>();
 		for (int s = 0; s < starCount; s++){
-			if (stars[s].player == player && (!flag || stars[s].modules == 0)){
+			if (stars[s].player == player && (!withoutModule || stars[s].modules == 0)){
 				int border = 0;
 				for (int j = 0; j < 10; j++){
 					int t = starLanePaths[s,j];
