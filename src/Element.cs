@@ -31,12 +31,12 @@ public class Element
         //List all variables in this elements
         string s = string.Empty;
         int i = 0;
-        foreach(string j in game.elementVarName[elementID])
+        foreach(string name in game.elementVarName[elementID])
         {
             // The separator goes only between entries, so an element with no variables returns an
             // empty string.
             if (s != string.Empty) s += "; ";
-            s += j + ": ";
+            s += name + ": ";
             // The type code chooses the value array and the slot index chooses the entry in it. An
             // unrecognised code appends only the name and colon.
             if (game.elementVarType[elementID][i] == "I") s += vInt[game.elementVarIndex[elementID][i]].ToString();
@@ -63,15 +63,15 @@ public class Element
     /// </summary>
     public string GetObjectiveDescription()
     {
-        // These are reused as scratch values across cases. stars also holds event and planet IDs.
+        // These are reused as scratch values across cases. id holds an event or planet ID.
         int player;
-        int stars;
+        int id;
         switch (elementID)
         {
             case 0:
-                stars = vInt[0];
-                if (stars < 0 || stars >= game.events.Count) return "#Invalid EventID#";
-                return "Event " + stars + " is completed";
+                id = vInt[0];
+                if (id < 0 || id >= game.events.Count) return "#Invalid EventID#";
+                return "Event " + id + " is completed";
             case 1:
                 return (vBool[0] ? "Pause" : "Unpause") + " the game";
             case 2:
@@ -86,8 +86,8 @@ public class Element
                 if (player == 1) return "Use at most " + vInt[1] + " command";
                 return "Player " + vInt[0] + " uses at most " + vInt[1] + " command";
             case 4:
-                stars = vInt[0];
-                if (stars < 0 || stars >= game.planetCount) return "#Invalid PlanetID#";
+                id = vInt[0];
+                if (id < 0 || id >= game.planetCount) return "#Invalid PlanetID#";
                 if (vBool[0]) return "Destroy planet " + vInt[0];
                 return "Planet " + vInt[0] + " is not destoyed";
             case 5:
@@ -225,9 +225,9 @@ public class Element
                 if (player == 1) return "Upgrade " + game.upgradeNames[vInt[1]] + " to level " + vInt[2];
                 return "Player " + vInt[0] + " upgrades " + game.upgradeNames[vInt[1]] + " to level " + vInt[2];
             case 37:
-                stars = vInt[0];
-                if (stars < 0 || stars >= game.events.Count) return "#Invalid EventID#";
-                return "Event " + stars + " is not completed";
+                id = vInt[0];
+                if (id < 0 || id >= game.events.Count) return "#Invalid EventID#";
+                return "Event " + id + " is not completed";
             case 38:
                 if (vInt[0] < 0 || vInt[0] > game.players) return "#Invalid Player#";
                 if (vInt[0] == 1) return "Build at least " + vInt[1] + " ships";
