@@ -1023,8 +1023,8 @@ public class Events : MonoBehaviour
                 { 
                     // Explosion types 0-5 index prefabExplosion. Every type uses prefab 0's
                     // rotation and is placed at z = -10.
-                    GameObject obj = Instantiate(game.prefabExplosion[e.vInt[0]], new Vector3(e.vVector2[0].x, e.vVector2[0].y, -10), game.prefabExplosion[0].transform.rotation) as GameObject;
-                    obj.transform.SetParent(game.folderSFX.transform);
+                    GameObject explosion = Instantiate(game.prefabExplosion[e.vInt[0]], new Vector3(e.vVector2[0].x, e.vVector2[0].y, -10), game.prefabExplosion[0].transform.rotation);
+                    explosion.transform.SetParent(game.folderSFX.transform);
 
                     AddEventMessage("Action Performed", e.elementName, e.GetDescription() );
                 }

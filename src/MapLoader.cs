@@ -102,10 +102,10 @@ public class MapLoader : MonoBehaviour{
 		}
 		nodeList = doc.SelectNodes("/Data/BuildUnits/BuildUnit");
 		foreach (XmlNode node in nodeList) {
-			int index1 = int.Parse(node.Attributes["Module"].Value);
-			int index2 = int.Parse(node.Attributes["Index"].Value);
+			int moduleType = int.Parse(node.Attributes["Module"].Value);
+			int slot = int.Parse(node.Attributes["Index"].Value);
 			int unitType = int.Parse(node.Attributes["Unit"].Value);
-			game.moduleBuildUnits[index1, index2] = unitType;
+			game.moduleBuildUnits[moduleType, slot] = unitType;
 		}
 		game.unitBuildable = new bool[game.players + 1, game.units];
 		for(int i = 0; i <= game.players; i++){
@@ -490,7 +490,7 @@ public class MapLoader : MonoBehaviour{
 		game.mapFinalizer.UpdateStats();
 		nodeList = doc.SelectNodes("/Data/Units/Unit");
 		foreach (XmlNode node in nodeList) {
-			GameObject newUnit = Instantiate(game.prefabUnit[int.Parse(node.Attributes["UnitType"].Value)], transform.position, transform.rotation) as GameObject;
+			GameObject newUnit = Instantiate(game.prefabUnit[int.Parse(node.Attributes["UnitType"].Value)], transform.position, transform.rotation);
 			Unit newUnitCode = newUnit.GetComponent<Unit>();
 			int starNumber = int.Parse(node.Attributes["StarNumber"].Value);
 			int p = int.Parse(node.Attributes["Player"].Value);
