@@ -135,7 +135,7 @@ public class MapSaver : MonoBehaviour
 		node = doc.CreateElement(ns, "Events", ns);
 		dataNode.AppendChild(node);
 		// This index advances once per event, even for events with no elements.
-		int i2 = 0;
+		int eventIndex = 0;
 		foreach (Event evt in game.events)
 		{
 			XmlElement newEventNode = doc.CreateElement("Event");
@@ -147,9 +147,9 @@ public class MapSaver : MonoBehaviour
 			{
 				XmlElement newElementNode = doc.CreateElement("Element");
 				newElementNode.SetAttribute("ElementID", element.elementID.ToString());
-				// i2 counts events in enumeration order, so only the elements of the first event
+				// eventIndex counts events in enumeration order, so only the elements of the first event
 				// in game.events carry an Objective attribute. Elements of later events omit it.
-				if (i2 == 0)
+				if (eventIndex == 0)
 				{
 					//only save the text to display in objectives list for the elements of the first event
 					newElementNode.SetAttribute("Objective", element.GetObjectiveDescription());
@@ -167,7 +167,7 @@ public class MapSaver : MonoBehaviour
 				}
 				newEventNode.AppendChild(newElementNode);
 			}
-			i2++;
+			eventIndex++;
 		}
 
 		//Stars 
