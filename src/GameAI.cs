@@ -79,7 +79,7 @@ public class GameAI : MonoBehaviour {
 						// building modules are under a tenth of the weighted total, or when none
 						// are building. E.g. storage 1000, level 2, benefit 0.5 gives a threshold
 						// of 200.
-						if ((game.playerMetal[i] > (game.playerMetalStorage[i] * (0.1f*(1f+game.upgradeLevel[7,i]*game.upgradeBenefit[7]))) &&
+						if ((game.playerMetal[i] > (game.playerMetalStorage[i] * (0.1f*(1f+game.upgradeLevel[(int)GameController.upgradeName.storage,i]*game.upgradeBenefit[(int)GameController.upgradeName.storage]))) &&
 							playerModulesBuilding[i]/total < 0.1f) || playerModulesBuilding[i] == 0){
 							game.BuildModuleAI(i,best);
 						}

@@ -354,7 +354,7 @@ public partial class GameController : MonoBehaviour {
 	/// </summary>
 	public void UpdateResourceDisplay() {
 
-		metalText.text = Mathf.FloorToInt(playerMetal[1]).ToString() + " / " + Mathf.FloorToInt(playerMetalStorage[1] * (1 + upgradeLevel[7, 1] * upgradeBenefit[7])).ToString();
+		metalText.text = Mathf.FloorToInt(playerMetal[1]).ToString() + " / " + Mathf.FloorToInt(playerMetalStorage[1] * (1 + upgradeLevel[(int)upgradeName.storage, 1] * upgradeBenefit[(int)upgradeName.storage])).ToString();
 		researchText.text = Mathf.FloorToInt(playerResearch[1]).ToString() + " / " + Mathf.FloorToInt(playerResearchStorage[1] * (1 + upgradeLevel[9, 1] * upgradeBenefit[9])).ToString();
 
 	}
