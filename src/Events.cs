@@ -950,7 +950,7 @@ public class Events : MonoBehaviour
                 techCapsuleData = new HashSet<Vector2>();
                 foreach (TechCapsule tech in game.techCapsules)
                 {
-                    techCapsuleData.Add(new Vector2 ((float)tech.techID, (float)tech.techType));
+                    techCapsuleData.Add(new Vector2 (tech.techID, tech.techType));
                 }
 
                 game.persistData.SetMissionComplete(game.level, game.elapsedTime, techCapsuleData);
