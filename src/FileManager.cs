@@ -104,44 +104,36 @@ public class FileManager : MonoBehaviour {
 		return path;
 	}
 	public static string GetFileData(){
-		string path = Path.Combine(GetFolderRoot(), fileData);
-		return path;
+		return Path.Combine(GetFolderRoot(), fileData);
 	}
 	public static string GetFileGameKey(){
 		string path = Path.Combine(GetFolderRoot(), fileGameKey);
 		return path;
 	}
 	public static string GetFileProgress(){
-		string path = Path.Combine(GetFolderRoot(), fileProgress);
-		return path;
+		return Path.Combine(GetFolderRoot(), fileProgress);
 	}
 	public static string GetFileSettings(){
-		string path = Path.Combine(GetFolderRoot(), fileSettings);
-		return path;
+		return Path.Combine(GetFolderRoot(), fileSettings);
 	}
 	public static string GetFileEditorData(){
-		string path = Path.Combine(GetFolderEditor(), fileEditorData);
-		return path;
+		return Path.Combine(GetFolderEditor(), fileEditorData);
 	}
 	public static string GetFileSharedData(){
-		string path = Path.Combine(GetFolderShared(), fileSharedData);
-		return path;
+		return Path.Combine(GetFolderShared(), fileSharedData);
 	}
 	public static string GetFileSharedProgress(){
-		string path = Path.Combine(GetFolderShared(), fileSharedProgress);
-		return path;
+		return Path.Combine(GetFolderShared(), fileSharedProgress);
 	}
 	public static string BuildFilePath(string Folder, string file){
-		string path = Path.Combine(Folder, file);
-		return path;
+		return Path.Combine(Folder, file);
 	}
 	/// <summary>
 	/// Appends the save extension, e.g. ("Levels", "Map1") gives Levels/Map1.bfo2; a name already
 	/// ending in .bfo2 gets it twice.
 	/// </summary>
 	public static string BuildLevelFilePath(string Folder, string file){
-		string path = Path.Combine(Folder, file+"."+fileExtension);
-		return path;
+		return Path.Combine(Folder, file+"."+fileExtension);
 	}
 	/// <summary>
 	/// CreateDirectory also builds missing parent folders and does nothing for existing ones, so
