@@ -9,7 +9,7 @@ public class Event {
     //Basic
     public string eventName;
     public bool complete;
-	public System.Boolean log;
+	public bool log;
 
     //Custom
     public List<Element> elements;
