@@ -23,8 +23,7 @@ public class Event {
 		this.complete = false;
         this.log = true;
         elements = new List<Element>();
-        GameObject[] gameControllerObject = GameObject.FindGameObjectsWithTag ("GameController");
-        game = gameControllerObject [0].GetComponent<GameController> ();
+        game = GameObject.FindGameObjectsWithTag ("GameController") [0].GetComponent<GameController> ();
 	}
 		
 	/// <summary>

@@ -49,8 +49,7 @@ public class Events : MonoBehaviour
     {
 		// Takes the first object tagged GameController. This replaces whatever was assigned in the
 		// inspector and throws if no such object exists.
-		GameObject[] gameControllerObject = GameObject.FindGameObjectsWithTag ("GameController");
-		game = gameControllerObject [0].GetComponent<GameController> ();
+		game = GameObject.FindGameObjectsWithTag ("GameController") [0].GetComponent<GameController> ();
 		// The prompt panel starts hidden; action 259 shows it and PromptSelection hides it again.
 		promptPanel.gameObject.SetActive (false);
 	}
@@ -60,8 +59,7 @@ public class Events : MonoBehaviour
 		// The new event's EventID is its index, which is Count - 1 after the add.
 		game.events.Add (new Event());
 
-		int i = game.events.Count - 1;
-		game.events [i].ResetEvent ();
+		game.events [game.events.Count - 1].ResetEvent ();
 	}
 
 	public void RemoveEvent(int e)

@@ -86,8 +86,7 @@ public class GameAI : MonoBehaviour {
 						if (i > 1){
 							// Integer Random.Range excludes the max, so upgrades 1 to 14 are
 							// tried.
-							int t = UnityEngine.Random.Range(1,15);
-							game.panelUpgrade.StartUpgrade(t,i);
+							game.panelUpgrade.StartUpgrade(UnityEngine.Random.Range(1,15),i);
 						}
 						if (UnityEngine.Random.Range(0,20) == 0 && playerSolarModulesBuilding[i] == 0){ 
 							total = 0;

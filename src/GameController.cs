@@ -192,8 +192,7 @@ public partial class GameController : MonoBehaviour {
 	/// </summary>
 	void Start () {
 
-		GameObject[] persistents = GameObject.FindGameObjectsWithTag("PersistData");
-		persistData = persistents[0].GetComponent<PersistData>();
+		persistData = GameObject.FindGameObjectsWithTag("PersistData")[0].GetComponent<PersistData>();
 		persistDataStatic = persistData;
 
 		level = persistData.level;
