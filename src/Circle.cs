@@ -42,7 +42,7 @@ public class Circle : MonoBehaviour {
 		int[] tris = new int[(pointCount * 2) * 3];
 
 		for(int i = 0; i < pointCount; i++) {
-			float radians = (float)i / (float)(pointCount) * Mathf.PI * 2;
+			float radians = (float)i / pointCount * Mathf.PI * 2;
 			
 			float outerRadiusX = size * Mathf.Cos(radians);
 			float outerRadiusY = size * Mathf.Sin(radians);

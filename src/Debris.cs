@@ -159,7 +159,7 @@ public class Debris : MonoBehaviour
 
 	public void AddSelectionBox()
 	{
-		selectionBox = Instantiate(game.prefabSelectionBox, this.transform.position, game.prefabSelectionBox.transform.rotation) as GameObject;
+		selectionBox = Instantiate(game.prefabSelectionBox, this.transform.position, game.prefabSelectionBox.transform.rotation);
 		selectionBox.transform.localScale = new Vector3(selectionBoxPadding, selectionBoxPadding, selectionBoxPadding);
 		selectionBox.transform.SetParent(this.gameObject.transform);
 	}

@@ -96,7 +96,7 @@ public class Module : MonoBehaviour {
         // distance.
         float angle = planet.planet.transform.eulerAngles.z * Mathf.Deg2Rad + planet.moduleAngle * moduleNumber;
 
-        healthBar = (GameObject)Instantiate (game.prefabHealthBar);
+        healthBar = Instantiate (game.prefabHealthBar);
 		healthBar.transform.position = planet.transform.position + new Vector3 (Mathf.Cos(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance), Mathf.Sin(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance), 0);
 		healthBar.transform.eulerAngles = new Vector3 (0, 0, angle * Mathf.Rad2Deg + 90);
 		healthBar.transform.SetParent(transform);
@@ -105,7 +105,7 @@ public class Module : MonoBehaviour {
         // bar, ManageBuildUnit never produces anything.
         if (game.moduleBuildUnits [moduleType, 0] != -1 || maxHarvesters > 0) {//if this module builds units
 
-			progressBar = (GameObject)Instantiate (game.prefabProgressBar);
+			progressBar = Instantiate (game.prefabProgressBar);
 			progressBar.transform.position = planet.transform.position + new Vector3 (Mathf.Cos(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance + 1f), Mathf.Sin(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance + 1f), 0);
 			progressBar.transform.eulerAngles = new Vector3 (0, 0, angle * Mathf.Rad2Deg + 90);
 			progressBar.transform.SetParent(transform);
@@ -115,12 +115,12 @@ public class Module : MonoBehaviour {
 			
 	    if (shieldRadius > 0) {//if this module has a shield
 
-			shieldBar = (GameObject)Instantiate (game.prefabShieldBar);
+			shieldBar = Instantiate (game.prefabShieldBar);
 			shieldBar.transform.position = planet.transform.position + new Vector3 (Mathf.Cos(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance + 1f), Mathf.Sin(angle) * (planet.planetRadius + planet.moduleDistance + healthBarDistance + 1f), 0);
 			shieldBar.transform.eulerAngles = new Vector3 (0, 0, angle * Mathf.Rad2Deg + 90);
 			shieldBar.transform.SetParent(transform);
 
-			shield = (GameObject)Instantiate (game.prefabShield, transform.position, transform.rotation);
+			shield = Instantiate (game.prefabShield, transform.position, transform.rotation);
 			shield.SetActive (shieldActive);
 			shield.transform.SetParent (transform);
 			// The module and planet scales are divided out so the shield's diameter stays 2 ×
@@ -240,14 +240,14 @@ public class Module : MonoBehaviour {
 
 				Vector2 randomPoint = Random.insideUnitCircle * selectionBoxPadding / 3;
 
-                GameObject newExplosion = (GameObject)Instantiate(game.prefabExplosion[0], transform.position + new Vector3(randomPoint.x, randomPoint.y, -10), game.prefabExplosion[0].transform.rotation);
+                GameObject newExplosion = Instantiate(game.prefabExplosion[0], transform.position + new Vector3(randomPoint.x, randomPoint.y, -10), game.prefabExplosion[0].transform.rotation);
                 newExplosion.transform.SetParent(game.folderSFX.transform);
 
             }
 
             if (deadTime < 0) {
 
-                GameObject newExplosion = (GameObject)Instantiate(game.prefabExplosion[moduleLevel], transform.position, game.prefabExplosion[moduleLevel].transform.rotation);
+                GameObject newExplosion = Instantiate(game.prefabExplosion[moduleLevel], transform.position, game.prefabExplosion[moduleLevel].transform.rotation);
                 newExplosion.transform.SetParent(game.folderSFX.transform);
 
                 if (built) {
@@ -385,7 +385,7 @@ public class Module : MonoBehaviour {
 	public void AddSelectionBox() {
 
         //add selection box
-        selectionBox = (GameObject)Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
+        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
         selectionBox.transform.localScale = new Vector3(selectionBoxPadding,selectionBoxPadding,selectionBoxPadding);
         selectionBox.transform.SetParent(gameObject.transform);
         selectionBox.transform.rotation = transform.rotation;
@@ -399,7 +399,7 @@ public class Module : MonoBehaviour {
 		// The circle is parented to selectionBox, so this needs selectionBox set first.
 		if (weaponRange > 0 && game.persistData.showWeaponRange) {
 
-			GameObject newCircle = (GameObject)Instantiate (game.prefabCircle, transform.position, transform.rotation);
+			GameObject newCircle = Instantiate (game.prefabCircle, transform.position, transform.rotation);
 			newCircle.transform.localScale = new Vector3 (1f, 1f, 1f);
 			newCircle.transform.SetParent (selectionBox.transform);
 			firingRange = newCircle.GetComponent<Circle> ();
@@ -508,7 +508,7 @@ public class Module : MonoBehaviour {
         if (shieldActive) {
 
             // The cast applies before the division: radius 25 picks impact prefab 2.
-            GameObject newImpact = (GameObject)Instantiate(game.prefabShieldImpact[(int) shieldRadius / 10], transform.position, transform.rotation);
+            GameObject newImpact = Instantiate(game.prefabShieldImpact[(int) shieldRadius / 10], transform.position, transform.rotation);
             newImpact.transform.SetParent(transform);
 
             // Upgrade 11 reduces shield damage, e.g. level 2 with benefit 0.1 takes 80%.
@@ -568,7 +568,7 @@ public class Module : MonoBehaviour {
 					targetVelocity = game.playerUnits[(int)target.y,(int)target.z].velocity;
                 }
 
-                GameObject newProjectile = (GameObject)Instantiate(game.prefabProjectile[weaponType]);
+                GameObject newProjectile = Instantiate(game.prefabProjectile[weaponType]);
                 Projectile newProjectileComponent = newProjectile.GetComponent<Projectile>();
 
                 // The projectile gets 20% more range than the firing range. The target kind is
@@ -576,7 +576,7 @@ public class Module : MonoBehaviour {
                 newProjectileComponent.CreateProjectile(game, player, starNumber, transform.position, targetPosition, (int)target.x + 1, (int)target.z, (int)target.y, weaponRange * (1f + game.upgradeLevel[15, player] * game.upgradeBenefit[15]) * 1.2f, weaponDamage * (1f + game.upgradeLevel[12, player] * game.upgradeBenefit[12]), targetVelocity, splashUnits, stunDuration);
 
                 if (game.prefabProjectileLaunch[weaponType] != null) {
-                    GameObject newLaunchSound = (GameObject)GameObject.Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
+                    GameObject newLaunchSound = GameObject.Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
                     newLaunchSound.transform.SetParent(game.folderSFX.transform);
                 }
             }
@@ -785,7 +785,7 @@ public class Module : MonoBehaviour {
 
         game.UpdateModuleResources(player, unitSupply, 0, 0, 0, 0);
 
-		GameObject newUnit = (GameObject)Instantiate (game.prefabUnit [buildUnit], transform.position, transform.rotation);
+		GameObject newUnit = Instantiate (game.prefabUnit [buildUnit], transform.position, transform.rotation);
 		Unit newUnitComponent = newUnit.GetComponent<Unit>(); 
 
 		newUnitComponent.game = game;

@@ -94,7 +94,7 @@ public class PlanetPoint : MonoBehaviour {
 		transform.SetParent(game.folderPlanets.transform);
 		transform.localScale = new Vector3(planetRadius * 2, planetRadius * 2, planetRadius * 2);
 
-		planet = (GameObject)Instantiate(game.prefabPlanet[planetType]);
+		planet = Instantiate(game.prefabPlanet[planetType]);
 		planetTransform = planet.transform;
 		planetTransform.SetParent(transform);
 		planetTransform.position = transform.position;
@@ -131,7 +131,7 @@ public class PlanetPoint : MonoBehaviour {
 
 	public void AddSelectionBox() {
 
-		selectionBox = (GameObject)Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
+		selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
 		selectionBox.transform.localScale = new Vector3(planetRadius * 2 + selectionBoxPadding, planetRadius * 2 + selectionBoxPadding, planetRadius * 2 + selectionBoxPadding);
 		selectionBox.transform.SetParent(transform);
 
@@ -149,7 +149,7 @@ public class PlanetPoint : MonoBehaviour {
 		float angle = planet.transform.eulerAngles.z * Mathf.Deg2Rad + moduleAngle * slot;
 		float distance = planetRadius + moduleDistance;
 
-		module[slot] = (GameObject)Instantiate(game.prefabModule[type]);
+		module[slot] = Instantiate(game.prefabModule[type]);
 		module[slot].transform.position = transform.position + new Vector3(Mathf.Cos(angle) * distance, Mathf.Sin(angle) * distance, -10);
 		module[slot].transform.eulerAngles = new Vector3(0, 0, angle * Mathf.Rad2Deg + 90);
 		module[slot].transform.SetParent(planet.transform);
@@ -179,7 +179,7 @@ public class PlanetPoint : MonoBehaviour {
 
 	GameObject AddConnector(float angle, float distance, float length, float turn, Transform parent) {
 
-		GameObject connector = (GameObject)Instantiate(prefabConnector);
+		GameObject connector = Instantiate(prefabConnector);
 		connector.transform.position = transform.position + new Vector3(Mathf.Cos(angle) * distance, Mathf.Sin(angle) * distance, 0);
 		connector.transform.localScale = new Vector3(length, 0.5f, 1);
 		connector.transform.eulerAngles = new Vector3(0, 0, angle * Mathf.Rad2Deg + turn);

@@ -245,7 +245,7 @@ public class Projectile : MonoBehaviour {
 	public void DestroyProjectile(bool animate) {
 
 		if (animate && game.prefabProjectileHit[weaponType] != null) {
-			GameObject hit = (GameObject)Instantiate(game.prefabProjectileHit[weaponType], transform.position, transform.rotation);
+			GameObject hit = Instantiate(game.prefabProjectileHit[weaponType], transform.position, transform.rotation);
 			hit.transform.SetParent(game.folderSFX.transform);
 		}
 

@@ -77,26 +77,26 @@ public class SolarModule : MonoBehaviour {
 		// Type 17 owns a single beam object, created hidden, which ManageHarvester shows while it
 		// harvests.
 		if(moduleType == 17){
-			beam = (GameObject)Instantiate(game.prefabProjectile[weaponType]);
+			beam = Instantiate(game.prefabProjectile[weaponType]);
 			beam.SetActive(false);
 			beam.transform.SetParent(game.folderShips.transform);
 		}
 
-		healthBar = (GameObject)Instantiate(game.prefabHealthBar);
+		healthBar = Instantiate(game.prefabHealthBar);
 		healthBar.transform.SetParent(transform);
 		// The bar offset shrinks on larger stars. For example, starRadius 6 gives y = -0.5 - 0.5 =
 		// -1.
 		healthBar.transform.localPosition = new Vector3(0f,-0.5f - 3f/star.starRadius,0f);
 
-		progressBar = (GameObject)Instantiate(game.prefabProgressBar);
+		progressBar = Instantiate(game.prefabProgressBar);
 		progressBar.transform.SetParent(transform);
 		progressBar.transform.localPosition = new Vector3(0f,-0.5f - 4f/star.starRadius,0f);
 		if(shieldRadius > 0){
-			shieldBar = (GameObject)Instantiate(game.prefabShieldBar);
+			shieldBar = Instantiate(game.prefabShieldBar);
 			shieldBar.transform.SetParent(transform);
 			shieldBar.transform.localPosition = new Vector3(0f,-0.5f - 4f/star.starRadius,0f);
 
-			shield = Instantiate(game.prefabShield,transform.position,transform.rotation) as GameObject;
+			shield = Instantiate(game.prefabShield,transform.position,transform.rotation);
 			shield.SetActive(shieldActive);
 			shield.transform.SetParent(transform);
             shield.transform.localScale = new Vector3(2f*shieldRadius/transform.localScale.x/star.transform.localScale.x, 2f*shieldRadius/transform.localScale.y/star.transform.localScale.y, 1);
@@ -135,7 +135,7 @@ public class SolarModule : MonoBehaviour {
 		healthMax = game.moduleHealthMax[moduleType];
 		buildTime = game.moduleBuildTime[moduleType];
 		buildCost = game.moduleBuildCost[moduleType];
-		supplyMax = (int)((float)game.moduleSupplyMax[moduleType]);
+		supplyMax = game.moduleSupplyMax[moduleType];
 		metalStorage = game.moduleMetalStorage[moduleType];
 		researchProduction = game.moduleResearchProduction[moduleType];
 		researchStorage = game.moduleResearchStorage[moduleType];
@@ -265,7 +265,7 @@ public class SolarModule : MonoBehaviour {
 
 		if(animate){
 			game.playerModuleDestroyedCoordinate[player,moduleType] = new Vector2(transform.position.x,transform.position.y);
-			GameObject explosion = Instantiate(game.prefabExplosion[moduleLevel],transform.position,game.prefabExplosion[moduleLevel].transform.rotation) as GameObject;
+			GameObject explosion = Instantiate(game.prefabExplosion[moduleLevel],transform.position,game.prefabExplosion[moduleLevel].transform.rotation);
 			explosion.transform.SetParent(game.folderSFX.transform);
 		}
 
@@ -281,7 +281,7 @@ public class SolarModule : MonoBehaviour {
 
 	public void Damage(float amount){
         if(shieldActive){
-            GameObject shieldImpact = Instantiate(game.prefabShieldImpact[(int)shieldRadius/10],transform.position,transform.rotation) as GameObject;
+            GameObject shieldImpact = Instantiate(game.prefabShieldImpact[(int)shieldRadius/10],transform.position,transform.rotation);
             shieldImpact.transform.SetParent(transform);
             // Upgrade 11 reduces all damage by level*benefit.
             shieldHealth -= amount * (1 - game.upgradeLevel[11,player] * game.upgradeBenefit[11]);
@@ -354,11 +354,11 @@ public class SolarModule : MonoBehaviour {
 				// Index 0 is Component2's own transform, since GetComponentsInChildren includes
 				// the object itself. Each child is a muzzle.
 				for(int i=1;i<weapons.Length;i++){
-					GameObject projectile = (GameObject)Instantiate(game.prefabProjectile[weaponType]);
+					GameObject projectile = Instantiate(game.prefabProjectile[weaponType]);
 					Projectile p = projectile.GetComponent<Projectile>();
 					// Projectiles travel 1.2 times the upgraded range.
 					p.CreateProjectile(game, player, starNumber, weapons[i].position, centerPoint, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15])*1.2f, weaponDamage*(1 + game.upgradeLevel[12,player]*game.upgradeBenefit[12]), u, splashUnits, stunDuration);
-					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation) as GameObject;
+					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation);
 					launch.transform.SetParent(game.folderSFX.transform);
 				}
 			}
@@ -441,7 +441,7 @@ public class SolarModule : MonoBehaviour {
 			buildTimeRemainingUnit += game.unitBuildTime[buildUnit];
 			game.UpdateModuleResources(player,unitSupply, 0, 0, 0, 0);
 
-			GameObject unit = (GameObject)Instantiate(game.prefabUnit[buildUnit],transform.position,transform.rotation);
+			GameObject unit = Instantiate(game.prefabUnit[buildUnit],transform.position,transform.rotation);
 			Unit u = unit.GetComponent<Unit>();
 			u.game = game;
 			u.player = player;
@@ -572,7 +572,7 @@ public class SolarModule : MonoBehaviour {
 				beam.transform.rotation = new Quaternion();
 				beam.transform.Rotate(new Vector3(0,0,angleB));
 
-				GameObject impact = (GameObject)Instantiate(game.prefabProjectileHit[weaponType], tPos, transform.rotation);
+				GameObject impact = Instantiate(game.prefabProjectileHit[weaponType], tPos, transform.rotation);
 				impact.transform.SetParent(game.folderShips.transform);
 
 				// Harvesting may have used up the debris, so a new target is sought.

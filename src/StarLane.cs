@@ -55,8 +55,8 @@ public class StarLane : MonoBehaviour
         transform.Rotate(new Vector3(0, 0, angle));
 
 
-        wormhole1 = GameObject.Instantiate(game.prefabWormhole) as GameObject;
-        wormhole2 = GameObject.Instantiate(game.prefabWormhole) as GameObject;
+        wormhole1 = GameObject.Instantiate(game.prefabWormhole);
+        wormhole2 = GameObject.Instantiate(game.prefabWormhole);
         wormhole1.transform.position = new Vector3(game.starLaneStartB[star1, star2].x, game.starLaneStartB[star1, star2].y, -40);
         wormhole2.transform.position = new Vector3(game.starLaneStartB[star2, star1].x, game.starLaneStartB[star2, star1].y, -40);
         wormhole1.transform.SetParent(game.folderStars.transform);

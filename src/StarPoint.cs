@@ -421,7 +421,7 @@ public class StarPoint : MonoBehaviour
 
     public void AddSelectionBox()
     {
-        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation) as GameObject;
+        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
         // The box spans the clamped diameter plus the padding: a radius of 10 with a padding of 8
         // gives 28.
         selectionBox.transform.localScale = new Vector3(starRadius * 2 + selectionBoxPadding, starRadius * 2 + selectionBoxPadding, starRadius * 2 + selectionBoxPadding);

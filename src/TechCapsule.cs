@@ -69,7 +69,7 @@ public class TechCapsule : MonoBehaviour {
 
     public void AddSelectionBox()
     {
-        selectionBox = (GameObject)Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
+        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
         selectionBox.transform.position -= new Vector3(0, 0, 1);
         selectionBox.transform.localScale = new Vector3(selectionBoxPadding, selectionBoxPadding, selectionBoxPadding);
         selectionBox.transform.SetParent(gameObject.transform);

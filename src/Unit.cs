@@ -163,7 +163,7 @@ public class Unit : MonoBehaviour {
             shieldBar = Instantiate(game.prefabShieldBar);
             shieldBar.transform.SetParent(game.folderShips.transform);
 
-            shield = Instantiate(game.prefabShield, transform.position, transform.rotation) as GameObject;
+            shield = Instantiate(game.prefabShield, transform.position, transform.rotation);
             shield.SetActive(shieldActive);
             shield.transform.SetParent(transform);
             // The shield is a child of the ship, so the diameter is divided by the ship's scale.
@@ -279,13 +279,13 @@ public class Unit : MonoBehaviour {
             // Tier 0 never triggers, since the roll tops out at exactly 100.
             if (Random.Range(0f, 100f) + tier * 2 > 100) {
                 Vector2 explosionPos = Random.insideUnitCircle * selectionBoxPadding / 3;
-                GameObject boomOb = Instantiate(game.prefabExplosion[0], transform.position + new Vector3(explosionPos.x, explosionPos.y, -10), game.prefabExplosion[0].transform.rotation) as GameObject;
+                GameObject boomOb = Instantiate(game.prefabExplosion[0], transform.position + new Vector3(explosionPos.x, explosionPos.y, -10), game.prefabExplosion[0].transform.rotation);
                 boomOb.transform.SetParent(game.folderSFX.transform);
             }
 
             if (deadTime < 0) {
 
-                GameObject boomOb = Instantiate(game.prefabExplosion[tier], transform.position, game.prefabExplosion[tier].transform.rotation) as GameObject;
+                GameObject boomOb = Instantiate(game.prefabExplosion[tier], transform.position, game.prefabExplosion[tier].transform.rotation);
                 boomOb.transform.SetParent(game.folderSFX.transform);
 
                 // Debris worth 25% to 75% of the build cost.
@@ -554,7 +554,7 @@ public class Unit : MonoBehaviour {
                     Projectile boom = shotBomb.GetComponent<Projectile>();
                     boom.CreateProjectile(game, player, starNumber, transform.position, game.GetValidUnitPlacement(transform.position, 50f, starNumber), -1, 0, 0, 75 * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, abilityDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), Vector2.zero, 5, 0);
                     if (game.prefabProjectileLaunch[10] != null) {
-                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[10], transform.position, transform.rotation) as GameObject;
+                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[10], transform.position, transform.rotation);
                         itemOb.transform.SetParent(game.folderSFX.transform);
                     }
                 }
@@ -565,7 +565,7 @@ public class Unit : MonoBehaviour {
                 Projectile boom = shotBomb.GetComponent<Projectile>();
                 boom.CreateProjectile(game, player, starNumber, centerPoint, targetCoords, 0, 0, 0, 0, abilityDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), Vector2.zero, 999, 10);
                 if (game.prefabProjectileLaunch[9] != null) {
-                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[9], transform.position, transform.rotation) as GameObject;
+                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[9], transform.position, transform.rotation);
                         itemOb.transform.SetParent(game.folderSFX.transform);
                     }
 
@@ -701,7 +701,7 @@ public class Unit : MonoBehaviour {
     }
 
     public void AddSelectionBox() {
-        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation) as GameObject;
+        selectionBox = Instantiate(game.prefabSelectionBox, transform.position, game.prefabSelectionBox.transform.rotation);
         // One unit nearer the camera than the ship. The firing-range circle is parented to this
         // box, so it goes away with it.
         selectionBox.transform.position -= new Vector3(0, 0, 1);
@@ -714,7 +714,7 @@ public class Unit : MonoBehaviour {
 
     public void AddFiringRange() {
         if (weaponRange > 0 && game.persistData.showWeaponRange) { // Stationary circle to indicate firing range
-            GameObject firingRangeObj = Instantiate(game.prefabCircle, transform.position, transform.rotation) as GameObject;
+            GameObject firingRangeObj = Instantiate(game.prefabCircle, transform.position, transform.rotation);
             firingRangeObj.transform.localScale = new Vector3(1, 1, 1);
             firingRangeObj.transform.SetParent(selectionBox.transform);
             firingRange = firingRangeObj.GetComponent<Circle>();
@@ -855,7 +855,7 @@ public class Unit : MonoBehaviour {
                         shot.CreateProjectile(game, player, starNumber, weapons[i].transform.position, targetCo, (int)closest.x + 1, (int)closest.z, (int)closest.y, weaponRange * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, weaponDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), targetPredict, splashUnits, stunDuration);
 
                         if (game.prefabProjectileLaunch[weaponType] != null) {
-                            GameObject itemOb = Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation) as GameObject;
+                            GameObject itemOb = Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
                             itemOb.transform.SetParent(game.folderSFX.transform);
                         }
 
@@ -1072,7 +1072,7 @@ public class Unit : MonoBehaviour {
 
             // The impact prefab is picked by shield radius in steps of 10. Example: radius 25 uses
             // index 2.
-            GameObject pow = Instantiate(game.prefabShieldImpact[(int)shieldRadius / 10], transform.position, transform.rotation) as GameObject;
+            GameObject pow = Instantiate(game.prefabShieldImpact[(int)shieldRadius / 10], transform.position, transform.rotation);
             pow.transform.SetParent(transform);
 
             // Armor scales incoming damage by 1 − level × benefit. Example: 20 damage at level 2
