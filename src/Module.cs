@@ -403,8 +403,8 @@ public class Module : MonoBehaviour {
 			newCircle.transform.localScale = new Vector3 (1f, 1f, 1f);
 			newCircle.transform.SetParent (selectionBox.transform);
 			firingRange = newCircle.GetComponent<Circle> ();
-			// e.g. range 50 with upgrade 15 at level 2 and benefit 0.1 gives 60.
-			firingRange.size = weaponRange * (1f + game.upgradeLevel[15, player] * game.upgradeBenefit[15]);
+			// e.g. range 50 with the weaponryRange upgrade at level 2 and benefit 0.1 gives 60.
+			firingRange.size = weaponRange * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]);
 			firingRange.game = game;
 			firingRange.lineThickness = 0.5f;
 
@@ -511,8 +511,8 @@ public class Module : MonoBehaviour {
             GameObject newImpact = Instantiate(game.prefabShieldImpact[(int) shieldRadius / 10], transform.position, transform.rotation);
             newImpact.transform.SetParent(transform);
 
-            // Upgrade 11 reduces shield damage, e.g. level 2 with benefit 0.1 takes 80%.
-            shieldHealth -= amount * (1f - game.upgradeLevel[11, player] * game.upgradeBenefit[11]);
+            // The armor upgrade reduces shield damage, e.g. level 2 with benefit 0.1 takes 80%.
+            shieldHealth -= amount * (1f - game.upgradeLevel[(int)GameController.upgradeName.armor, player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]);
 
             if (shieldHealth <= 0) {
                 // The overflow, a negative value, hits health without the armor reduction used
@@ -529,9 +529,9 @@ public class Module : MonoBehaviour {
 
 			// Scaling up, subtracting, then scaling back divides the damage by the armor factor.
 			// With factor 1.32, 66 damage removes 50 health.
-			health *= (1 + game.upgradeLevel [11, player] * game.upgradeBenefit [11]) * (1 + planet.bonusHealth);
+			health *= (1 + game.upgradeLevel [(int)GameController.upgradeName.armor, player] * game.upgradeBenefit [(int)GameController.upgradeName.armor]) * (1 + planet.bonusHealth);
 			health -= amount;
-			health /= (1 + game.upgradeLevel [11, player] * game.upgradeBenefit [11]) * (1 + planet.bonusHealth);
+			health /= (1 + game.upgradeLevel [(int)GameController.upgradeName.armor, player] * game.upgradeBenefit [(int)GameController.upgradeName.armor]) * (1 + planet.bonusHealth);
 
         }
 
@@ -548,12 +548,12 @@ public class Module : MonoBehaviour {
         weaponCooldownRemaining -= Time.deltaTime;
         if (weaponCooldownRemaining <= 0) {
 
-            // Upgrade 14 shortens the cooldown.
-            weaponCooldownRemaining = weaponCooldown * (1f - game.upgradeLevel[14, player] * game.upgradeBenefit[14]);
+            // The weaponrySpeed upgrade shortens the cooldown.
+            weaponCooldownRemaining = weaponCooldown * (1f - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]);
 
             // The result is encoded as x = target kind (0 none, 1 module, 2 unit), y = owning
             // player, z = index.
-            Vector3 target = game.GetClosestEnemyUnit(transform.position, weaponRange * (1f + game.upgradeLevel[15, player] * game.upgradeBenefit[15]), starNumber, player, "ship");
+            Vector3 target = game.GetClosestEnemyUnit(transform.position, weaponRange * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]), starNumber, player, "ship");
             Vector3 targetPosition = target;
 
             if (target.x > 0) {
@@ -573,7 +573,7 @@ public class Module : MonoBehaviour {
 
                 // The projectile gets 20% more range than the firing range. The target kind is
                 // passed as x + 1.
-                newProjectileComponent.CreateProjectile(game, player, starNumber, transform.position, targetPosition, (int)target.x + 1, (int)target.z, (int)target.y, weaponRange * (1f + game.upgradeLevel[15, player] * game.upgradeBenefit[15]) * 1.2f, weaponDamage * (1f + game.upgradeLevel[12, player] * game.upgradeBenefit[12]), targetVelocity, splashUnits, stunDuration);
+                newProjectileComponent.CreateProjectile(game, player, starNumber, transform.position, targetPosition, (int)target.x + 1, (int)target.z, (int)target.y, weaponRange * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, weaponDamage * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), targetVelocity, splashUnits, stunDuration);
 
                 if (game.prefabProjectileLaunch[weaponType] != null) {
                     GameObject newLaunchSound = GameObject.Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
@@ -583,7 +583,7 @@ public class Module : MonoBehaviour {
             else {
 				// Without a target, only a quarter of the cooldown remains, e.g. 4 s becomes a 1 s
 				// retry.
-				weaponCooldownRemaining -= weaponCooldown * (1f - game.upgradeLevel[14, player] * game.upgradeBenefit[14]) * 0.75f;
+				weaponCooldownRemaining -= weaponCooldown * (1f - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]) * 0.75f;
             }
 
         }

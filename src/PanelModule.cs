@@ -237,7 +237,7 @@ public class PanelModule : MonoBehaviour {
 			statName[0].text = "Cost";
 			statName[1].text = "Build Time";
 			statName[2].text = "Health";
-			if (game.upgradeLevel[11,currentPlayer]>0) statName[2].text += " (" + game.upgradeLevel[11,currentPlayer] + ")";
+			if (game.upgradeLevel[(int)GameController.upgradeName.armor,currentPlayer]>0) statName[2].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.armor,currentPlayer] + ")";
 			
 			int modLevel = game.upgradeLevel[highlight,currentPlayer];			
 			for (int j=0;j<3;j++) {
@@ -249,7 +249,7 @@ public class PanelModule : MonoBehaviour {
 					stats[j,1].text = game.moduleBuildTime[highlight + j*5].ToString() + "s";
 					// Upgrades scale linearly: with upgrade level 2 and benefit 0.1, health is max
 					// * 1.2.
-					stats[j,2].text = (game.moduleHealthMax[highlight + j*5] * (1+game.upgradeLevel[11,currentPlayer]*game.upgradeBenefit[11])).ToString();
+					stats[j,2].text = (game.moduleHealthMax[highlight + j*5] * (1+game.upgradeLevel[(int)GameController.upgradeName.armor,currentPlayer]*game.upgradeBenefit[(int)GameController.upgradeName.armor])).ToString();
 				} else {
 					statLevel[j+1].text = string.Empty;
 					stats[j,0].text = string.Empty;
@@ -273,10 +273,10 @@ public class PanelModule : MonoBehaviour {
 			if (highlight==2) {
 				lines = 4;
 				statName[3].text = "Storage";
-				if (game.upgradeLevel[7,currentPlayer]>0) statName[3].text += " (" + game.upgradeLevel[7,currentPlayer] + ")";
+				if (game.upgradeLevel[(int)GameController.upgradeName.storage,currentPlayer]>0) statName[3].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.storage,currentPlayer] + ")";
 				for (int j=0;j<3;j++) {
 					if (j<modLevel) {
-						stats[j,3].text = (game.moduleMetalStorage[highlight + j*5] * (1+game.upgradeLevel[7,currentPlayer]*game.upgradeBenefit[7])).ToString();
+						stats[j,3].text = (game.moduleMetalStorage[highlight + j*5] * (1+game.upgradeLevel[(int)GameController.upgradeName.storage,currentPlayer]*game.upgradeBenefit[(int)GameController.upgradeName.storage])).ToString();
 					} else {
 						stats[j,3].text = string.Empty;
 					}
@@ -304,19 +304,19 @@ public class PanelModule : MonoBehaviour {
 				lines = 7;
 				statName[3].text = "Weapon";
 				statName[4].text = "Fire Rate";
-				if (game.upgradeLevel[14,currentPlayer]>0) statName[4].text += " (" + game.upgradeLevel[14,currentPlayer] + ")";
+				if (game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,currentPlayer]>0) statName[4].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,currentPlayer] + ")";
 				statName[5].text = "Range";
-				if (game.upgradeLevel[15,currentPlayer]>0) statName[5].text += " (" + game.upgradeLevel[15,currentPlayer] + ")";
+				if (game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,currentPlayer]>0) statName[5].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,currentPlayer] + ")";
 				statName[6].text = "Damage";
-				if (game.upgradeLevel[12,currentPlayer]>0) statName[6].text += " (" + game.upgradeLevel[12,currentPlayer] + ")";
+				if (game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,currentPlayer]>0) statName[6].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,currentPlayer] + ")";
 				for (int j=0;j<3;j++) {
 					if (j<modLevel) {
 						stats[j,3].text = game.weaponName[game.moduleWeaponType[5 + j*5]];
 						// Fire-rate upgrades shorten the cooldown, so the factor is 1 -
 						// level*benefit rather than 1 + level*benefit.
-						stats[j,4].text = (game.moduleWeaponCooldown[highlight + j*5] * (1-game.upgradeLevel[14,currentPlayer]*game.upgradeBenefit[14])).ToString() + "s";
-						stats[j,5].text = (game.moduleWeaponRange[highlight + j*5] * (1+game.upgradeLevel[15,currentPlayer]*game.upgradeBenefit[15])).ToString();
-						stats[j,6].text = (game.moduleWeaponDamage[highlight + j*5] * (1+game.upgradeLevel[12,currentPlayer]*game.upgradeBenefit[12])).ToString();
+						stats[j,4].text = (game.moduleWeaponCooldown[highlight + j*5] * (1-game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,currentPlayer]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed])).ToString() + "s";
+						stats[j,5].text = (game.moduleWeaponRange[highlight + j*5] * (1+game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,currentPlayer]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])).ToString();
+						stats[j,6].text = (game.moduleWeaponDamage[highlight + j*5] * (1+game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,currentPlayer]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage])).ToString();
 					} else {
 						stats[j,3].text = string.Empty;
 						stats[j,4].text = string.Empty;

@@ -188,15 +188,15 @@ public class PanelSolarModule : MonoBehaviour
             statName[0].text = "Cost";
             statName[1].text = "Build Time";
             statName[2].text = "Health";
-            if (game.upgradeLevel[11, player] > 0)
+            if (game.upgradeLevel[(int)GameController.upgradeName.armor, player] > 0)
             {
-                statName[2].text += " (" + game.upgradeLevel[11, player] + ")";
+                statName[2].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.armor, player] + ")";
             }
             stat[0].text = game.moduleBuildCost[hover + 15].ToString();
             stat[1].text = game.moduleBuildTime[hover + 15].ToString() + "s";
             // Upgrades scale stats as base * (1 + level * benefit). For example, 100 health at
             // level 2 with benefit 0.1 shows 120.
-            stat[2].text = (game.moduleHealthMax[hover + 15] * (1 + (game.upgradeLevel[11, player] * game.upgradeBenefit[11]))).ToString();
+            stat[2].text = (game.moduleHealthMax[hover + 15] * (1 + (game.upgradeLevel[(int)GameController.upgradeName.armor, player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]))).ToString();
 
             if (hover == 1)
             {
@@ -208,11 +208,11 @@ public class PanelSolarModule : MonoBehaviour
             {
                 count = 4;
                 statName[3].text = "Storage";
-                if (game.upgradeLevel[7, player] > 0)
+                if (game.upgradeLevel[(int)GameController.upgradeName.storage, player] > 0)
                 {
-                    statName[3].text += " (" + game.upgradeLevel[7, player] + ")";
+                    statName[3].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.storage, player] + ")";
                 }
-                stat[3].text = (game.moduleMetalStorage[hover + 15] * (1 + (game.upgradeLevel[7, player] * game.upgradeBenefit[7]))).ToString();
+                stat[3].text = (game.moduleMetalStorage[hover + 15] * (1 + (game.upgradeLevel[(int)GameController.upgradeName.storage, player] * game.upgradeBenefit[(int)GameController.upgradeName.storage]))).ToString();
             }
             if (hover == 4)
             {
@@ -237,24 +237,24 @@ public class PanelSolarModule : MonoBehaviour
                 statName[4].text = "Fire Rate";
                 statName[5].text = "Range";
                 statName[6].text = "Damage";
-                if (game.upgradeLevel[14, player] > 0)
+                if (game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed, player] > 0)
                 {
-                    statName[4].text += " (" + game.upgradeLevel[14, player] + ")";
+                    statName[4].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed, player] + ")";
                 }
-                if (game.upgradeLevel[15, player] > 0)
+                if (game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] > 0)
                 {
-                    statName[5].text += " (" + game.upgradeLevel[15, player] + ")";
+                    statName[5].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] + ")";
                 }
-                if (game.upgradeLevel[12, player] > 0)
+                if (game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] > 0)
                 {
-                    statName[6].text += " (" + game.upgradeLevel[12, player] + ")";
+                    statName[6].text += " (" + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] + ")";
                 }
                 // This branch only runs for hover 5, so index 20 is the same type as hover + 15.
                 stat[3].text = game.weaponName[game.moduleWeaponType[20]];
                 // Cooldown shrinks with upgrades: 2s at level 3 with benefit 0.1 shows 1.4s.
-                stat[4].text = (game.moduleWeaponCooldown[hover + 15] * (1 - (game.upgradeLevel[14, player] * game.upgradeBenefit[14]))).ToString() + "s";
-                stat[5].text = (game.moduleWeaponRange[hover + 15] * (1 + (game.upgradeLevel[15, player] * game.upgradeBenefit[15]))).ToString();
-                stat[6].text = (game.moduleWeaponDamage[hover + 15] * (1 + (game.upgradeLevel[12, player] * game.upgradeBenefit[12]))).ToString();
+                stat[4].text = (game.moduleWeaponCooldown[hover + 15] * (1 - (game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]))).ToString() + "s";
+                stat[5].text = (game.moduleWeaponRange[hover + 15] * (1 + (game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]))).ToString();
+                stat[6].text = (game.moduleWeaponDamage[hover + 15] * (1 + (game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]))).ToString();
             }
 
             // Shield is always the last row, directly after the type-specific rows.

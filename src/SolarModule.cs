@@ -283,8 +283,8 @@ public class SolarModule : MonoBehaviour {
         if(shieldActive){
             GameObject shieldImpact = Instantiate(game.prefabShieldImpact[(int)shieldRadius/10],transform.position,transform.rotation);
             shieldImpact.transform.SetParent(transform);
-            // Upgrade 11 reduces all damage by level*benefit.
-            shieldHealth -= amount * (1 - game.upgradeLevel[11,player] * game.upgradeBenefit[11]);
+            // The armor upgrade reduces all damage by level*benefit.
+            shieldHealth -= amount * (1 - game.upgradeLevel[(int)GameController.upgradeName.armor,player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]);
             if(shieldHealth <= 0){
                 // Overflow carries into health. For example, shield 5 and a reduced hit of 8 leave
                 // health 3 lower.
@@ -294,7 +294,7 @@ public class SolarModule : MonoBehaviour {
                 shieldHealth = 0;
             }
         }else{
-            health -= amount * (1 - game.upgradeLevel[11,player] * game.upgradeBenefit[11]);
+            health -= amount * (1 - game.upgradeLevel[(int)GameController.upgradeName.armor,player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]);
         }
 
         if(health <= 0f){
@@ -309,12 +309,12 @@ public class SolarModule : MonoBehaviour {
 
 		weaponCooldownRemaining -= Time.deltaTime;
 
-		weaponRecoil -= Time.deltaTime*(weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14]));
+		weaponRecoil -= Time.deltaTime*(weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]));
 		if(weaponRecoil < 0){weaponRecoil = 0;}
 
-		Component2.transform.localPosition = new Vector3(-0.25f*weaponRecoil/(weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14])), 0, -0.01f);
+		Component2.transform.localPosition = new Vector3(-0.25f*weaponRecoil/(weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed])), 0, -0.01f);
 
-		Vector3 closestEnemy = game.GetClosestEnemyUnit(transform.position, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15]), starNumber, player, "ship");
+		Vector3 closestEnemy = game.GetClosestEnemyUnit(transform.position, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]), starNumber, player, "ship");
 		Vector3 centerPoint = closestEnemy;
 		// x holds the target kind (0 none, 1 module, 2 unit), y the unit's owner and z the index.
 		if(closestEnemy.x > 0){
@@ -348,7 +348,7 @@ public class SolarModule : MonoBehaviour {
 			if(difference < -weaponAngleRange || difference > weaponAngleRange){return;}
 
 			if(weaponCooldownRemaining <= 0){
-				weaponCooldownRemaining = weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14]);
+				weaponCooldownRemaining = weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]);
 				weaponRecoil = weaponCooldown;
 
 				// Index 0 is Component2's own transform, since GetComponentsInChildren includes
@@ -357,7 +357,7 @@ public class SolarModule : MonoBehaviour {
 					GameObject projectile = Instantiate(game.prefabProjectile[weaponType]);
 					Projectile p = projectile.GetComponent<Projectile>();
 					// Projectiles travel 1.2 times the upgraded range.
-					p.CreateProjectile(game, player, starNumber, weapons[i].position, centerPoint, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15])*1.2f, weaponDamage*(1 + game.upgradeLevel[12,player]*game.upgradeBenefit[12]), u, splashUnits, stunDuration);
+					p.CreateProjectile(game, player, starNumber, weapons[i].position, centerPoint, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])*1.2f, weaponDamage*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), u, splashUnits, stunDuration);
 					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation);
 					launch.transform.SetParent(game.folderSFX.transform);
 				}
@@ -523,7 +523,7 @@ public class SolarModule : MonoBehaviour {
 		bool firingBeam = false;
 
 		// The 0.5 margin stops harvesting just short of full storage.
-		float maxMetal = (game.playerMetalStorage[player] * (1 + game.upgradeLevel[7,player]*game.upgradeBenefit[7])) - 0.5f;
+		float maxMetal = (game.playerMetalStorage[player] * (1 + game.upgradeLevel[(int)GameController.upgradeName.storage,player]*game.upgradeBenefit[(int)GameController.upgradeName.storage])) - 0.5f;
 		metal = game.playerMetal[player];
 
 		if(targetType == 5 && metal < maxMetal && game.debriActive[targetID]){
@@ -549,9 +549,9 @@ public class SolarModule : MonoBehaviour {
 
 			targetCoords.z = transform.position.z;
 			float distance = Vector3.Distance(transform.position, targetCoords);
-			if(distance < weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15])){
-				// The debris yield is doubled, then scaled by upgrade 6.
-				game.playerMetal[player] += game.debris[targetID].HarvestDebri(maxMetal - metal, weaponDamage)*2 * (1 + game.upgradeLevel[6,player]*game.upgradeBenefit[6]);
+			if(distance < weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])){
+				// The debris yield is doubled, then scaled by the harvest upgrade.
+				game.playerMetal[player] += game.debris[targetID].HarvestDebri(maxMetal - metal, weaponDamage)*2 * (1 + game.upgradeLevel[(int)GameController.upgradeName.harvest,player]*game.upgradeBenefit[(int)GameController.upgradeName.harvest]);
 				firingBeam = true;
 				
 				Vector3 pos = transform.position;
@@ -590,7 +590,7 @@ public class SolarModule : MonoBehaviour {
 		
 		// A new target is sought only while storage is not full.
 		if(targetType == 0 && metal < maxMetal){
-			int d = game.GetNearestDebriByAngle(starNumber, transform.position, weaponRotation, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15]));
+			int d = game.GetNearestDebriByAngle(starNumber, transform.position, weaponRotation, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]));
 			
 			if(d != -1){
 				targetType = 5;
