@@ -90,18 +90,18 @@ public class PanelModule : MonoBehaviour {
 					// Module types are encoded as base + 5*(level-1): 1-5 are level 1, 6-10 level
 					// 2, 11-15 level 3. For example, type 8 counts as base 3, level 2. Type 0
 					// lands in count[0,1], which the display loop never reads.
-					int m2 = game.modules[i].moduleType;
+					int moduleType = game.modules[i].moduleType;
 
-					if (m2<6) {
-						count[m2,1]++;
-					} else if (m2<11) {
-						count[m2-5,2]++;
-					} else if (m2<16) {
-						count[m2-10,3]++;
+					if (moduleType<6) {
+						count[moduleType,1]++;
+					} else if (moduleType<11) {
+						count[moduleType-5,2]++;
+					} else if (moduleType<16) {
+						count[moduleType-10,3]++;
 					}
 					
-					int k = game.modules[i].buildUnit;
-					if (k!=-1) buildCount[k]++;
+					int buildUnit = game.modules[i].buildUnit;
+					if (buildUnit!=-1) buildCount[buildUnit]++;
 				}
 
 			} else if (game.selectionType==2) {
@@ -113,17 +113,17 @@ public class PanelModule : MonoBehaviour {
 					// active slots are counted.
 					for (int i=sp*15;i<sp*15+15;i++) {
 						if (game.moduleActive[i]) {
-							int m3 = game.modules[i].moduleType;
-							if (m3<6) {
-								count[m3,1]++;
-							} else if (m3<11) {
-								count[m3-5,2]++;
-							} else if (m3<16) {
-								count[m3-10,3]++;
+							int moduleType = game.modules[i].moduleType;
+							if (moduleType<6) {
+								count[moduleType,1]++;
+							} else if (moduleType<11) {
+								count[moduleType-5,2]++;
+							} else if (moduleType<16) {
+								count[moduleType-10,3]++;
 							}
 							
-							int k = game.modules[i].buildUnit;
-							if (k!=-1) buildCount[k]++;
+							int buildUnit = game.modules[i].buildUnit;
+							if (buildUnit!=-1) buildCount[buildUnit]++;
 						}
 					}
 				}
@@ -214,14 +214,14 @@ public class PanelModule : MonoBehaviour {
 
 		int highlight = 0;
 		
-		Vector3 mp = Input.mousePosition;
+		Vector3 mousePos = Input.mousePosition;
 		float controlHeight = unitPanel[1].rectTransform.sizeDelta.y;
 		float controlWidth = 110f;
 		
 		for (int i=1;i<=5;i++) {
 			// The hit box is centred on the panel and shifted 13 right. Setting i to 30 stops the
 			// scan at the first panel under the mouse.
-			if (unitPanel[i].enabled && new Rect(unitPanel[i].rectTransform.position.x-controlWidth/2+13,unitPanel[i].rectTransform.position.y-controlHeight/2,controlWidth,controlHeight).Contains(mp)) {
+			if (unitPanel[i].enabled && new Rect(unitPanel[i].rectTransform.position.x-controlWidth/2+13,unitPanel[i].rectTransform.position.y-controlHeight/2,controlWidth,controlHeight).Contains(mousePos)) {
 					highlight=i;
 					i=30;
 			}
@@ -377,7 +377,7 @@ public class PanelModule : MonoBehaviour {
 				
 				oPanel.rectTransform.sizeDelta = new Vector2(panelW,panelH);
 				
-				int currently = 1;
+				int currentRow = 1;
 				bool[] active = new bool[game.units];
 				for (int i=0;i<game.units;i++) {
 					active[i] = false;
@@ -386,9 +386,9 @@ public class PanelModule : MonoBehaviour {
 				for (int i=1;i<=3;i++) {
 					if (count[3,i]>0) {
 						oNameText[i].gameObject.SetActive(true);
-						oNameText[i].localPosition = new Vector3(border,panelH-border*3-(currently-1)*controlHeight,0);
+						oNameText[i].localPosition = new Vector3(border,panelH-border*3-(currentRow-1)*controlHeight,0);
 						oPanelNone[i].gameObject.SetActive(true);
-						oPanelNone[i].rectTransform.localPosition = new Vector3(border+nameLength,panelH-border*3-(currently-1)*controlHeight-5,0);
+						oPanelNone[i].rectTransform.localPosition = new Vector3(border+nameLength,panelH-border*3-(currentRow-1)*controlHeight-5,0);
 						int currentIndex = 1;
 					
 						for (int j=0;j<5;j++) {
@@ -396,7 +396,7 @@ public class PanelModule : MonoBehaviour {
 							int unit = game.moduleBuildUnits[i*5-2,j];
 							if (unit != -1 && game.unitBuildable[game.selectionPlayer,unit]) {
 								active[unit] = true;
-								oUnitPanel[unit].rectTransform.localPosition = new Vector3(border+nameLength + currentIndex*controlWidth,panelH-border*3-(currently-1)*controlHeight-5,0);
+								oUnitPanel[unit].rectTransform.localPosition = new Vector3(border+nameLength + currentIndex*controlWidth,panelH-border*3-(currentRow-1)*controlHeight-5,0);
 								oUnitCount[unit].text = buildCount[unit].ToString();
 								// Factories already producing a unit are subtracted, so the "none"
 								// slot shows idle factories. This writes into the caller's count,
@@ -406,16 +406,16 @@ public class PanelModule : MonoBehaviour {
 							}
 						}
 						oPanelNoneCount[i].text = count[3,i].ToString();
-						currently++;
+						currentRow++;
 					} else {
 						oNameText[i].gameObject.SetActive(false);
 						oPanelNone[i].gameObject.SetActive(false);
 					}
 				}
 				
-				// currently has been incremented past the last row, so currently-2 places the
+				// currentRow has been incremented past the last row, so currentRow-2 places the
 				// rally point on the last shown row, at column 5.
-				rallyPoint.localPosition = new Vector3(border*2+nameLength+5*controlWidth,panelH-border*3-(currently-2)*controlHeight-5,0);
+				rallyPoint.localPosition = new Vector3(border*2+nameLength+5*controlWidth,panelH-border*3-(currentRow-2)*controlHeight-5,0);
 				
 				for (int i=0;i<game.units;i++) {
 					oUnitPanel[i].gameObject.SetActive(active[i]);
@@ -465,11 +465,11 @@ public class PanelModule : MonoBehaviour {
 		
 		if (game.selectionType==3) {
 			foreach (int i in game.selectionList) {
-				int m2 = game.modules[i].moduleType;
-				int k = game.modules[i].buildUnit;
+				int moduleType = game.modules[i].moduleType;
+				int buildUnit = game.modules[i].buildUnit;
 				// Only finished modules of that exact type and level that are currently on oldUnit
 				// are changed.
-				if (m2 == buildType && k == oldUnit && taskCount > 0 && game.modules[i].built) {
+				if (moduleType == buildType && buildUnit == oldUnit && taskCount > 0 && game.modules[i].built) {
 					game.modules[i].UpdateUnitProduction(newUnit);
 					taskCount--;
 				}
@@ -478,9 +478,9 @@ public class PanelModule : MonoBehaviour {
 			foreach (int sp in game.selectionList) {
 				for (int i=sp*15;i<sp*15+15;i++) {
 					if (game.moduleActive[i]) {
-						int m2 = game.modules[i].moduleType;
-						int k = game.modules[i].buildUnit;
-						if (m2 == buildType && k == oldUnit && taskCount > 0 && game.modules[i].built) {
+						int moduleType = game.modules[i].moduleType;
+						int buildUnit = game.modules[i].buildUnit;
+						if (moduleType == buildType && buildUnit == oldUnit && taskCount > 0 && game.modules[i].built) {
 							game.modules[i].UpdateUnitProduction(newUnit);
 							taskCount--;
 						}
@@ -492,13 +492,13 @@ public class PanelModule : MonoBehaviour {
 	
 	public void PauseAllFactories(int m) {
 		for (int j=0;j<5;j++) {
-			int k = game.moduleBuildUnits[m,j];
-			if (k != -1) {
+			int unit = game.moduleBuildUnits[m,j];
+			if (unit != -1) {
 				// The count is read from the displayed text, and each call idles at most one
 				// factory, or five with Shift. The text is only refreshed in Update, so the bound
 				// stays fixed during the loop.
-				for (int n=1;n<=Convert.ToInt32(oUnitCount[k].text);n++) {
-					SetBuildUnit(k,k,-1);
+				for (int n=1;n<=Convert.ToInt32(oUnitCount[unit].text);n++) {
+					SetBuildUnit(unit,unit,-1);
 				}
 			}
 		}
@@ -514,10 +514,10 @@ public class PanelModule : MonoBehaviour {
 		//clear rally point position/system
 		if (game.selectionType==3) {
 			foreach (int i in game.selectionList) {
-				int m2 = game.modules[i].moduleType;
+				int moduleType = game.modules[i].moduleType;
 				// Types 3, 8 and 13 are the factory at levels 1 to 3. A zero position and star -1
 				// mark no rally point.
-				if (m2==3 || m2==8 || m2==13) {
+				if (moduleType==3 || moduleType==8 || moduleType==13) {
 					game.modules[i].rallyPoint = Vector3.zero;
 					game.modules[i].rallyStar = -1;
 				}
@@ -526,8 +526,8 @@ public class PanelModule : MonoBehaviour {
 			foreach (int s in game.selectionList) {
 				for (int i=s*15;i<s*15+15;i++) {
 					if (game.moduleActive[i]) {
-						int m2 = game.modules[i].moduleType;
-						if (m2==3 || m2==8 || m2==13) {
+						int moduleType = game.modules[i].moduleType;
+						if (moduleType==3 || moduleType==8 || moduleType==13) {
 							game.modules[i].rallyPoint = Vector3.zero;
 							game.modules[i].rallyStar = -1;
 						}
@@ -541,15 +541,15 @@ public class PanelModule : MonoBehaviour {
 		game.PreventSelection();
 		// For a planet this set holds modules to drop. For a system it holds the matching modules
 		// to add.
-		HashSet<int> notMT = new HashSet<int>();
+		HashSet<int> toChange = new HashSet<int>();
 		if (game.selectionType==3) {
 			foreach (int i in game.selectionList) {
-				if (game.modules[i].moduleType != t && game.modules[i].moduleType != t+5 && game.modules[i].moduleType != t+10) notMT.Add(i);
+				if (game.modules[i].moduleType != t && game.modules[i].moduleType != t+5 && game.modules[i].moduleType != t+10) toChange.Add(i);
 			}
 			
 			// Removal happens after the scan so selectionList is not changed while it is being
 			// enumerated.
-			foreach (int item in notMT) {
+			foreach (int item in toChange) {
 				game.selectionList.Remove(item);
 				Destroy(game.modules[item].selectionBox);
 			}
@@ -560,17 +560,17 @@ public class PanelModule : MonoBehaviour {
 				// This loop is bounded by the planet's module count rather than all 15 slots.
 				for (int i=sp*15;i<sp*15+game.planets[sp].modules;i++) {
 					if (game.moduleActive[i]) {
-						if (game.modules[i].moduleType == t || game.modules[i].moduleType == t+5 || game.modules[i].moduleType == t+10) notMT.Add(i);
+						if (game.modules[i].moduleType == t || game.modules[i].moduleType == t+5 || game.modules[i].moduleType == t+10) toChange.Add(i);
 					}
 				}
 			}
 			
 			//select
-			int cp = game.selectionPlayer;
-			foreach (int item in notMT) {
+			int currentPlayer = game.selectionPlayer;
+			foreach (int item in toChange) {
 				// Matching modules are added to a planet-type (3) selection under the current
 				// selection player.
-				game.AddUnitToSelectionB(3,item,cp);
+				game.AddUnitToSelectionB(3,item,currentPlayer);
 			}
 		}
 	}
