@@ -408,21 +408,21 @@ public class PanelSolarModule : MonoBehaviour
             return;
         }
         game.PreventSelection();
-        int mult = 1;
+        int taskCount = 1;
         if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
         {
-            mult = 5;
+            taskCount = 5;
         }
         // Finds the first module type from 16 to 20 that lists u. It stays -1 if none does, and
         // then no module matches. Setting j and i ends both loops.
-        int moduleSlot = -1;
+        int buildType = -1;
         for (int j = 16; j <= 20; j++)
         {
             for (int i = 0; i < 5; i++)
             {
                 if (game.moduleBuildUnits[j, i] == u)
                 {
-                    moduleSlot = j;
+                    buildType = j;
                     j = 20;
                     i = 5;
                 }
@@ -434,16 +434,16 @@ public class PanelSolarModule : MonoBehaviour
             {
                 int m = game.stars[s].moduleType;
                 int unit = -1;
-                if (m == moduleSlot)
+                if (m == buildType)
                 {
                     unit = game.stars[s].solarModule.buildUnit;
-                    if (m == moduleSlot)
+                    if (m == buildType)
                     {
-                        if (unit == oldUnit && mult > 0 && game.stars[s].solarModule.built == true)
+                        if (unit == oldUnit && taskCount > 0 && game.stars[s].solarModule.built == true)
                         {
                             game.stars[s].solarModule.UpdateUnitProduction(newUnit);
-                            // mult counts the changes still allowed in this call.
-                            mult--;
+                            // taskCount counts the changes still allowed in this call.
+                            taskCount--;
                         }
                     }
                 }
