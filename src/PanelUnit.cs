@@ -181,7 +181,7 @@ public class PanelUnit : MonoBehaviour
                     oFormation[f].isOn = (f == maxFormation);
                 }
                 int col = 0;
-                int row2 = 0;
+                int abilityRow = 0;
                 float panelX = aPanel[1].rectTransform.localPosition.x;
                 float panelY = aPanel[1].rectTransform.localPosition.y;
                 // Ability 0 is never shown. The others fill a grid three wide, 34 apart, so the
@@ -191,7 +191,7 @@ public class PanelUnit : MonoBehaviour
                     if (selectedAbilityCount[a] > 0)
                     {
                         aPanel[a].gameObject.SetActive(true);
-                        aPanel[a].rectTransform.localPosition = new Vector3(panelX + (col * 34), panelY + (row2 * 34), 0);
+                        aPanel[a].rectTransform.localPosition = new Vector3(panelX + (col * 34), panelY + (abilityRow * 34), 0);
                         if (readyAbilityCount[a] > 0)
                         {
                             aBackground[a].color = new Color(0, 50 / 255f, 0, 1);
@@ -212,7 +212,7 @@ public class PanelUnit : MonoBehaviour
                         if (col > 2)
                         {
                             col -= 3;
-                            row2++;
+                            abilityRow++;
                         }
                     }
                     else
@@ -287,8 +287,8 @@ public class PanelUnit : MonoBehaviour
             return;
         }
         game.PreventSelection();
-        GameObject eventLicker = GameObject.Find("EventSystem");
-        eventLicker.GetComponent<EventSystem>().SetSelectedGameObject(null);
+        GameObject eventSystem = GameObject.Find("EventSystem");
+        eventSystem.GetComponent<EventSystem>().SetSelectedGameObject(null);
         game.settingAbility = a;
     }
 }
