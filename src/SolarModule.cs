@@ -315,18 +315,18 @@ public class SolarModule : MonoBehaviour {
 		Component2.transform.localPosition = new Vector3(-0.25f*weaponRecoil/(weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed])), 0, -0.01f);
 
 		Vector3 closestEnemy = game.GetClosestEnemyUnit(transform.position, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]), starNumber, player, "ship");
-		Vector3 centerPoint = closestEnemy;
+		Vector3 targetPosition = closestEnemy;
 		// x holds the target kind (0 none, 1 module, 2 unit), y the unit's owner and z the index.
 		if(closestEnemy.x > 0){
-			Vector2 u = Vector2.zero;
+			Vector2 targetVelocity = Vector2.zero;
 			if((int)closestEnemy.x == 1){
-				centerPoint = game.modules[(int)closestEnemy.z].transform.position;
+				targetPosition = game.modules[(int)closestEnemy.z].transform.position;
 			}
 			if((int)closestEnemy.x == 2){
-				centerPoint = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].centerPoint;
-				u = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].velocity;
+				targetPosition = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].centerPoint;
+				targetVelocity = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].velocity;
 			}
-			float targetRotation = Mathf.Atan2(centerPoint.y-transform.position.y,centerPoint.x-transform.position.x);
+			float targetRotation = Mathf.Atan2(targetPosition.y-transform.position.y,targetPosition.x-transform.position.x);
 
 			// Converting to degrees lets DeltaAngle return the shortest signed turn, which is then
 			// converted back to radians.
@@ -357,7 +357,7 @@ public class SolarModule : MonoBehaviour {
 					GameObject projectile = Instantiate(game.prefabProjectile[weaponType]);
 					Projectile p = projectile.GetComponent<Projectile>();
 					// Projectiles travel 1.2 times the upgraded range.
-					p.CreateProjectile(game, player, starNumber, weapons[i].position, centerPoint, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])*1.2f, weaponDamage*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), u, splashUnits, stunDuration);
+					p.CreateProjectile(game, player, starNumber, weapons[i].position, targetPosition, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])*1.2f, weaponDamage*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), targetVelocity, splashUnits, stunDuration);
 					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation);
 					launch.transform.SetParent(game.folderSFX.transform);
 				}
@@ -560,14 +560,14 @@ public class SolarModule : MonoBehaviour {
 				Vector3 tPos = game.debris[targetID].transform.position;
 				tPos.z = -20;
 
-				Vector3 change = (pos + tPos) / 2;
+				Vector3 centerPos = (pos + tPos) / 2;
 				
 				float distanceB = Vector3.Distance(pos,tPos);
 				// Atan gives -90..90 degrees. A beam centred on the midpoint looks the same when
 				// turned 180 degrees.
 				float angleB = (180/Mathf.PI)*Mathf.Atan((pos.y-tPos.y)/(pos.x-tPos.x));
 				
-				beam.transform.position = change + new Vector3(0,0,-20.5f);
+				beam.transform.position = centerPos + new Vector3(0,0,-20.5f);
 				beam.transform.localScale = new Vector3(distanceB,1,1);
 				beam.transform.rotation = new Quaternion();
 				beam.transform.Rotate(new Vector3(0,0,angleB));
