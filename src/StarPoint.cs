@@ -69,10 +69,10 @@ public class StarPoint : MonoBehaviour
         if (starRadius > 24) { starRadius = 24; }
         transform.localScale = new Vector3(starRadius * 2, starRadius * 2, starRadius * 2);
 
-        GameObject newStarLand = Instantiate(game.prefabStar);
-        newStarLand.transform.SetParent(gameObject.transform);
-        newStarLand.transform.position = transform.position;
-        newStarLand.transform.localScale = new Vector3(1, 1, 1);
+        GameObject newStar = Instantiate(game.prefabStar);
+        newStar.transform.SetParent(gameObject.transform);
+        newStar.transform.position = transform.position;
+        newStar.transform.localScale = new Vector3(1, 1, 1);
 
         GameObject newStarGlow = Instantiate(game.prefabGlow);
         newStarGlow.transform.SetParent(gameObject.transform);

@@ -554,8 +554,8 @@ public class Unit : MonoBehaviour {
                     Projectile boom = shotBomb.GetComponent<Projectile>();
                     boom.CreateProjectile(game, player, starNumber, transform.position, game.GetValidUnitPlacement(transform.position, 50f, starNumber), -1, 0, 0, 75 * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, abilityDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), Vector2.zero, 5, 0);
                     if (game.prefabProjectileLaunch[10] != null) {
-                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[10], transform.position, transform.rotation);
-                        itemOb.transform.SetParent(game.folderSFX.transform);
+                        GameObject launch = Instantiate(game.prefabProjectileLaunch[10], transform.position, transform.rotation);
+                        launch.transform.SetParent(game.folderSFX.transform);
                     }
                 }
                 abilityCooldownRemaining = abilityCooldown;
@@ -565,8 +565,8 @@ public class Unit : MonoBehaviour {
                 Projectile boom = shotBomb.GetComponent<Projectile>();
                 boom.CreateProjectile(game, player, starNumber, centerPoint, targetCoords, 0, 0, 0, 0, abilityDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), Vector2.zero, 999, 10);
                 if (game.prefabProjectileLaunch[9] != null) {
-                        GameObject itemOb = Instantiate(game.prefabProjectileLaunch[9], transform.position, transform.rotation);
-                        itemOb.transform.SetParent(game.folderSFX.transform);
+                        GameObject launch = Instantiate(game.prefabProjectileLaunch[9], transform.position, transform.rotation);
+                        launch.transform.SetParent(game.folderSFX.transform);
                     }
 
                 abilityCooldownRemaining = abilityCooldown;
@@ -855,8 +855,8 @@ public class Unit : MonoBehaviour {
                         shot.CreateProjectile(game, player, starNumber, weapons[i].transform.position, targetCo, (int)closest.x + 1, (int)closest.z, (int)closest.y, weaponRange * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, weaponDamage * (1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), targetPredict, splashUnits, stunDuration);
 
                         if (game.prefabProjectileLaunch[weaponType] != null) {
-                            GameObject itemOb = Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
-                            itemOb.transform.SetParent(game.folderSFX.transform);
+                            GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType], transform.position, transform.rotation);
+                            launch.transform.SetParent(game.folderSFX.transform);
                         }
 
                     }
