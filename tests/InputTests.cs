@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's input on campaign level 1 (issue 5): selection, orders, control groups, rally
+/// The player's input on campaign level 1: selection, orders, control groups, rally
 /// points, abilities, building from the panels, the star icons, the battle alert and the camera.
 /// Star 0 (at 300,500) and its planets 0 and 1 are player 1's; star 2 is player 2's.
 /// </summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Routes, placement, targets and formations (issue 4) on campaign level 1: star 0 (300,500) is
+/// Routes, placement, targets and formations on campaign level 1: star 0 (300,500) is
 /// player 1's, star 1 (700,650) neutral with a tech capsule at (700,610), star 2 (1100,500) player
 /// 2's; lanes 0-1 and 1-2. Maps of a test are that level rewritten, saved in the editor's levels
 /// folder and opened as the editor menu opens a map.

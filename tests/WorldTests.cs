@@ -43,7 +43,7 @@ public class WorldTests {
 		Assert.True(EngineHost.ExceptionCount == 0, "" + EngineHost.LastException);
 	}
 
-	// ---- issue 3: the level ----
+	// ---- the level ----
 
 	[Fact]
 	public void ACampaignLevelLoadsAndRuns(){
@@ -104,7 +104,7 @@ public class WorldTests {
 		Assert.NotSame(g, l);
 
 		// Right after loading, before the ships start: the top player's harvesters are back with
-		// their refinery (slip S7).
+		// their refinery.
 		Assert.Equal(harvesters, l.modules[46].harvesters);
 		Assert.Equal(1, l.level);
 		Assert.Equal(time, l.elapsedTime, 0.1f);
@@ -122,7 +122,7 @@ public class WorldTests {
 				Assert.Equal(g.modules[m].built, l.modules[m].built);
 			}
 		}
-		// The top player's buildable units are saved and loaded (slip S6).
+		// The top player's buildable units are saved and loaded.
 		for (int p = 0; p <= g.players; p++) {
 			for (int u = 0; u < g.units; u++) {
 				Assert.Equal(g.unitBuildable[p, u], l.unitBuildable[p, u]);
@@ -159,7 +159,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheTopPlayersFinishedModulePicksAUnitToBuild(){
-		// Slip S6: unitBuildable held players 0..players-1 only.
+		// unitBuildable holds the top player too, not only players 0..players-1.
 		GameController g = Campaign(1);
 		g.BuildModuleAI(2, 3);
 		Module factory = null;
@@ -288,7 +288,7 @@ public class WorldTests {
 		NoExceptions();
 	}
 
-	// ---- issue 6: planets and shots ----
+	// ---- planets and shots ----
 
 	[Fact]
 	public void PlanetsOrbitTheirStarAndCarryTheirModules(){
@@ -455,7 +455,7 @@ public class WorldTests {
 		NoExceptions();
 	}
 
-	// ---- issue 23 ----
+	// ---- a captured star ----
 
 	[Fact]
 	public void ACapturedNeutralStarsShieldsTakeTheNewOwnersColour(){
