@@ -109,7 +109,7 @@ public class CameraController : MonoBehaviour {
 						UpdateCameraPosition();
 					}
 
-					bool allowInput = true, allowHotkeys = true;;
+					bool allowInput = true, allowHotkeys = true;
 					Vector3 pointerPos = Input.mousePosition;
 
 					if(game.debugMode >= 0 && !game.editMode) {
@@ -265,7 +265,6 @@ public class CameraController : MonoBehaviour {
 
 	public Vector3 WorldToScreenPoint(Vector3 worldCoords) {
 		// Inverse of the pointer mapping in Update; assumes the camera is centred on the screen.
-		Vector3 screenCoordinates = new Vector3((worldCoords.x - cameraX) / gameUnitToPixel + Screen.width / 2, (worldCoords.y - cameraY) / gameUnitToPixel + Screen.height / 2, 0);
-		return screenCoordinates;
+		return new Vector3((worldCoords.x - cameraX) / gameUnitToPixel + Screen.width / 2, (worldCoords.y - cameraY) / gameUnitToPixel + Screen.height / 2, 0);
 	}
 }

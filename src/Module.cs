@@ -805,9 +805,7 @@ public class Module : MonoBehaviour {
             }
             else {
 
-                Vector3 theRallyPoint = game.GetValidUnitPlacement(rallyPoint, 15, rallyStar);
-
-                newUnitComponent.SetTarget(1, theRallyPoint, rallyStar);
+                newUnitComponent.SetTarget(1, game.GetValidUnitPlacement(rallyPoint, 15, rallyStar), rallyStar);
 
             }
 

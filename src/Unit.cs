@@ -375,8 +375,7 @@ public class Unit : MonoBehaviour {
             if (targetList.Count == 1 || !targetSpecific) { // Don't update when we have a path to follow
                 if (!inStarLane) { // Will determine new target in starlane / end of starlane
                     if (game.moduleActive[targetID]) {
-                        Module mod = game.modules[targetID];
-                        targetCoords = mod.transform.position;
+                        targetCoords = game.modules[targetID].transform.position;
                     }
                     else {
                         targetType = 0;
