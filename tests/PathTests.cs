@@ -33,9 +33,9 @@ public class PathTests {
 		Harness.Frames(2);
 		Harness.Get<MenuMain>().ShowMenu(3);
 		Harness.Frames(1);
-		MenuEditor me = Harness.Get<MenuEditor>();
-		me.levelShown = me.levelName.IndexOf("Paths");
-		me.LoadFile();
+		MenuEditor editor = Harness.Get<MenuEditor>();
+		editor.levelShown = editor.levelName.IndexOf("Paths");
+		editor.LoadFile();
 		Harness.Frames(2);
 		return Harness.Get<GameController>();
 	}

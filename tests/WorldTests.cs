@@ -100,35 +100,35 @@ public class WorldTests {
 		Assert.Equal("MySave1", menu.saveGameName.text);
 		menu.LoadFile();
 		Harness.Frames(2);
-		GameController l = Harness.Get<GameController>();
-		Assert.NotSame(g, l);
+		GameController loaded = Harness.Get<GameController>();
+		Assert.NotSame(g, loaded);
 
 		// Right after loading, before the ships start: the top player's harvesters are back with
 		// their refinery.
-		Assert.Equal(harvesters, l.modules[46].harvesters);
-		Assert.Equal(1, l.level);
-		Assert.Equal(time, l.elapsedTime, 0.1f);
-		Assert.Equal(metal1, l.playerMetal[1], 1f);
-		Assert.Equal(metal2, l.playerMetal[2], 1f);
-		Assert.Equal(units1, l.playerUnitCount[1]);
-		Assert.Equal(units2, l.playerUnitCount[2]);
-		Unit back = l.playerUnits[unit.player, unit.unitID];
+		Assert.Equal(harvesters, loaded.modules[46].harvesters);
+		Assert.Equal(1, loaded.level);
+		Assert.Equal(time, loaded.elapsedTime, 0.1f);
+		Assert.Equal(metal1, loaded.playerMetal[1], 1f);
+		Assert.Equal(metal2, loaded.playerMetal[2], 1f);
+		Assert.Equal(units1, loaded.playerUnitCount[1]);
+		Assert.Equal(units2, loaded.playerUnitCount[2]);
+		Unit back = loaded.playerUnits[unit.player, unit.unitID];
 		Assert.Equal(unit.unitType, back.unitType);
 		Assert.True(Vector2.Distance(unitAt, back.centerPoint) < 1);
 		for (int m = 0; m < g.planetCount * g.moduleMax; m++) {
-			Assert.Equal(g.moduleActive[m], l.moduleActive[m]);
+			Assert.Equal(g.moduleActive[m], loaded.moduleActive[m]);
 			if (g.moduleActive[m]) {
-				Assert.Equal(g.modules[m].moduleType, l.modules[m].moduleType);
-				Assert.Equal(g.modules[m].built, l.modules[m].built);
+				Assert.Equal(g.modules[m].moduleType, loaded.modules[m].moduleType);
+				Assert.Equal(g.modules[m].built, loaded.modules[m].built);
 			}
 		}
 		// The top player's buildable units are saved and loaded.
 		for (int p = 0; p <= g.players; p++) {
 			for (int u = 0; u < g.units; u++) {
-				Assert.Equal(g.unitBuildable[p, u], l.unitBuildable[p, u]);
+				Assert.Equal(g.unitBuildable[p, u], loaded.unitBuildable[p, u]);
 			}
 		}
-		Assert.True(l.unitBuildable[2, 1]);
+		Assert.True(loaded.unitBuildable[2, 1]);
 		Harness.Frames(30, 0.1f);
 		NoExceptions();
 	}
