@@ -77,26 +77,26 @@ public class SolarModule : MonoBehaviour {
 		// Type 17 owns a single beam object, created hidden, which ManageHarvester shows while it
 		// harvests.
 		if(moduleType == 17){
-			beam = (GameObject)Instantiate(game.prefabProjectile[weaponType]);
+			beam = Instantiate(game.prefabProjectile[weaponType]);
 			beam.SetActive(false);
 			beam.transform.SetParent(game.folderShips.transform);
 		}
 
-		healthBar = (GameObject)Instantiate(game.prefabHealthBar);
+		healthBar = Instantiate(game.prefabHealthBar);
 		healthBar.transform.SetParent(transform);
 		// The bar offset shrinks on larger stars. For example, starRadius 6 gives y = -0.5 - 0.5 =
 		// -1.
 		healthBar.transform.localPosition = new Vector3(0f,-0.5f - 3f/star.starRadius,0f);
 
-		progressBar = (GameObject)Instantiate(game.prefabProgressBar);
+		progressBar = Instantiate(game.prefabProgressBar);
 		progressBar.transform.SetParent(transform);
 		progressBar.transform.localPosition = new Vector3(0f,-0.5f - 4f/star.starRadius,0f);
 		if(shieldRadius > 0){
-			shieldBar = (GameObject)Instantiate(game.prefabShieldBar);
+			shieldBar = Instantiate(game.prefabShieldBar);
 			shieldBar.transform.SetParent(transform);
 			shieldBar.transform.localPosition = new Vector3(0f,-0.5f - 4f/star.starRadius,0f);
 
-			shield = Instantiate(game.prefabShield,transform.position,transform.rotation) as GameObject;
+			shield = Instantiate(game.prefabShield,transform.position,transform.rotation);
 			shield.SetActive(shieldActive);
 			shield.transform.SetParent(transform);
             shield.transform.localScale = new Vector3(2f*shieldRadius/transform.localScale.x/star.transform.localScale.x, 2f*shieldRadius/transform.localScale.y/star.transform.localScale.y, 1);
@@ -135,7 +135,7 @@ public class SolarModule : MonoBehaviour {
 		healthMax = game.moduleHealthMax[moduleType];
 		buildTime = game.moduleBuildTime[moduleType];
 		buildCost = game.moduleBuildCost[moduleType];
-		supplyMax = (int)((float)game.moduleSupplyMax[moduleType]);
+		supplyMax = game.moduleSupplyMax[moduleType];
 		metalStorage = game.moduleMetalStorage[moduleType];
 		researchProduction = game.moduleResearchProduction[moduleType];
 		researchStorage = game.moduleResearchStorage[moduleType];
@@ -265,7 +265,7 @@ public class SolarModule : MonoBehaviour {
 
 		if(animate){
 			game.playerModuleDestroyedCoordinate[player,moduleType] = new Vector2(transform.position.x,transform.position.y);
-			GameObject explosion = Instantiate(game.prefabExplosion[moduleLevel],transform.position,game.prefabExplosion[moduleLevel].transform.rotation) as GameObject;
+			GameObject explosion = Instantiate(game.prefabExplosion[moduleLevel],transform.position,game.prefabExplosion[moduleLevel].transform.rotation);
 			explosion.transform.SetParent(game.folderSFX.transform);
 		}
 
@@ -281,10 +281,10 @@ public class SolarModule : MonoBehaviour {
 
 	public void Damage(float amount){
         if(shieldActive){
-            GameObject shieldImpact = Instantiate(game.prefabShieldImpact[(int)shieldRadius/10],transform.position,transform.rotation) as GameObject;
+            GameObject shieldImpact = Instantiate(game.prefabShieldImpact[(int)shieldRadius/10],transform.position,transform.rotation);
             shieldImpact.transform.SetParent(transform);
-            // Upgrade 11 reduces all damage by level*benefit.
-            shieldHealth -= amount * (1 - game.upgradeLevel[11,player] * game.upgradeBenefit[11]);
+            // The armor upgrade reduces all damage by level*benefit.
+            shieldHealth -= amount * (1 - game.upgradeLevel[(int)GameController.upgradeName.armor,player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]);
             if(shieldHealth <= 0){
                 // Overflow carries into health. For example, shield 5 and a reduced hit of 8 leave
                 // health 3 lower.
@@ -294,7 +294,7 @@ public class SolarModule : MonoBehaviour {
                 shieldHealth = 0;
             }
         }else{
-            health -= amount * (1 - game.upgradeLevel[11,player] * game.upgradeBenefit[11]);
+            health -= amount * (1 - game.upgradeLevel[(int)GameController.upgradeName.armor,player] * game.upgradeBenefit[(int)GameController.upgradeName.armor]);
         }
 
         if(health <= 0f){
@@ -309,24 +309,24 @@ public class SolarModule : MonoBehaviour {
 
 		weaponCooldownRemaining -= Time.deltaTime;
 
-		weaponRecoil -= Time.deltaTime*(weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14]));
+		weaponRecoil -= Time.deltaTime*(weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]));
 		if(weaponRecoil < 0){weaponRecoil = 0;}
 
-		Component2.transform.localPosition = new Vector3(-0.25f*weaponRecoil/(weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14])), 0, -0.01f);
+		Component2.transform.localPosition = new Vector3(-0.25f*weaponRecoil/(weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed])), 0, -0.01f);
 
-		Vector3 closestEnemy = game.GetClosestEnemyUnit(transform.position, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15]), starNumber, player, "ship");
-		Vector3 centerPoint = closestEnemy;
+		Vector3 closestEnemy = game.GetClosestEnemyUnit(transform.position, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]), starNumber, player, "ship");
+		Vector3 targetPosition = closestEnemy;
 		// x holds the target kind (0 none, 1 module, 2 unit), y the unit's owner and z the index.
 		if(closestEnemy.x > 0){
-			Vector2 u = Vector2.zero;
+			Vector2 targetVelocity = Vector2.zero;
 			if((int)closestEnemy.x == 1){
-				centerPoint = game.modules[(int)closestEnemy.z].transform.position;
+				targetPosition = game.modules[(int)closestEnemy.z].transform.position;
 			}
 			if((int)closestEnemy.x == 2){
-				centerPoint = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].centerPoint;
-				u = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].velocity;
+				targetPosition = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].centerPoint;
+				targetVelocity = game.playerUnits[(int)closestEnemy.y, (int)closestEnemy.z].velocity;
 			}
-			float targetRotation = Mathf.Atan2(centerPoint.y-transform.position.y,centerPoint.x-transform.position.x);
+			float targetRotation = Mathf.Atan2(targetPosition.y-transform.position.y,targetPosition.x-transform.position.x);
 
 			// Converting to degrees lets DeltaAngle return the shortest signed turn, which is then
 			// converted back to radians.
@@ -348,17 +348,17 @@ public class SolarModule : MonoBehaviour {
 			if(difference < -weaponAngleRange || difference > weaponAngleRange){return;}
 
 			if(weaponCooldownRemaining <= 0){
-				weaponCooldownRemaining = weaponCooldown*(1 - game.upgradeLevel[14,player]*game.upgradeBenefit[14]);
+				weaponCooldownRemaining = weaponCooldown*(1 - game.upgradeLevel[(int)GameController.upgradeName.weaponrySpeed,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponrySpeed]);
 				weaponRecoil = weaponCooldown;
 
 				// Index 0 is Component2's own transform, since GetComponentsInChildren includes
 				// the object itself. Each child is a muzzle.
 				for(int i=1;i<weapons.Length;i++){
-					GameObject projectile = (GameObject)Instantiate(game.prefabProjectile[weaponType]);
+					GameObject projectile = Instantiate(game.prefabProjectile[weaponType]);
 					Projectile p = projectile.GetComponent<Projectile>();
 					// Projectiles travel 1.2 times the upgraded range.
-					p.CreateProjectile(game, player, starNumber, weapons[i].position, centerPoint, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15])*1.2f, weaponDamage*(1 + game.upgradeLevel[12,player]*game.upgradeBenefit[12]), u, splashUnits, stunDuration);
-					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation) as GameObject;
+					p.CreateProjectile(game, player, starNumber, weapons[i].position, targetPosition, (int)closestEnemy.x+1, (int)closestEnemy.z, (int)closestEnemy.y, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])*1.2f, weaponDamage*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), targetVelocity, splashUnits, stunDuration);
+					GameObject launch = Instantiate(game.prefabProjectileLaunch[weaponType],transform.position,transform.rotation);
 					launch.transform.SetParent(game.folderSFX.transform);
 				}
 			}
@@ -441,7 +441,7 @@ public class SolarModule : MonoBehaviour {
 			buildTimeRemainingUnit += game.unitBuildTime[buildUnit];
 			game.UpdateModuleResources(player,unitSupply, 0, 0, 0, 0);
 
-			GameObject unit = (GameObject)Instantiate(game.prefabUnit[buildUnit],transform.position,transform.rotation);
+			GameObject unit = Instantiate(game.prefabUnit[buildUnit],transform.position,transform.rotation);
 			Unit u = unit.GetComponent<Unit>();
 			u.game = game;
 			u.player = player;
@@ -523,7 +523,7 @@ public class SolarModule : MonoBehaviour {
 		bool firingBeam = false;
 
 		// The 0.5 margin stops harvesting just short of full storage.
-		float maxMetal = (game.playerMetalStorage[player] * (1 + game.upgradeLevel[7,player]*game.upgradeBenefit[7])) - 0.5f;
+		float maxMetal = (game.playerMetalStorage[player] * (1 + game.upgradeLevel[(int)GameController.upgradeName.storage,player]*game.upgradeBenefit[(int)GameController.upgradeName.storage])) - 0.5f;
 		metal = game.playerMetal[player];
 
 		if(targetType == 5 && metal < maxMetal && game.debriActive[targetID]){
@@ -549,9 +549,9 @@ public class SolarModule : MonoBehaviour {
 
 			targetCoords.z = transform.position.z;
 			float distance = Vector3.Distance(transform.position, targetCoords);
-			if(distance < weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15])){
-				// The debris yield is doubled, then scaled by upgrade 6.
-				game.playerMetal[player] += game.debris[targetID].HarvestDebri(maxMetal - metal, weaponDamage)*2 * (1 + game.upgradeLevel[6,player]*game.upgradeBenefit[6]);
+			if(distance < weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange])){
+				// The debris yield is doubled, then scaled by the harvest upgrade.
+				game.playerMetal[player] += game.debris[targetID].HarvestDebri(maxMetal - metal, weaponDamage)*2 * (1 + game.upgradeLevel[(int)GameController.upgradeName.harvest,player]*game.upgradeBenefit[(int)GameController.upgradeName.harvest]);
 				firingBeam = true;
 				
 				Vector3 pos = transform.position;
@@ -560,19 +560,19 @@ public class SolarModule : MonoBehaviour {
 				Vector3 tPos = game.debris[targetID].transform.position;
 				tPos.z = -20;
 
-				Vector3 change = (pos + tPos) / 2;
+				Vector3 centerPos = (pos + tPos) / 2;
 				
 				float distanceB = Vector3.Distance(pos,tPos);
 				// Atan gives -90..90 degrees. A beam centred on the midpoint looks the same when
 				// turned 180 degrees.
 				float angleB = (180/Mathf.PI)*Mathf.Atan((pos.y-tPos.y)/(pos.x-tPos.x));
 				
-				beam.transform.position = change + new Vector3(0,0,-20.5f);
+				beam.transform.position = centerPos + new Vector3(0,0,-20.5f);
 				beam.transform.localScale = new Vector3(distanceB,1,1);
 				beam.transform.rotation = new Quaternion();
 				beam.transform.Rotate(new Vector3(0,0,angleB));
 
-				GameObject impact = (GameObject)Instantiate(game.prefabProjectileHit[weaponType], tPos, transform.rotation);
+				GameObject impact = Instantiate(game.prefabProjectileHit[weaponType], tPos, transform.rotation);
 				impact.transform.SetParent(game.folderShips.transform);
 
 				// Harvesting may have used up the debris, so a new target is sought.
@@ -590,7 +590,7 @@ public class SolarModule : MonoBehaviour {
 		
 		// A new target is sought only while storage is not full.
 		if(targetType == 0 && metal < maxMetal){
-			int d = game.GetNearestDebriByAngle(starNumber, transform.position, weaponRotation, weaponRange*(1 + game.upgradeLevel[15,player]*game.upgradeBenefit[15]));
+			int d = game.GetNearestDebriByAngle(starNumber, transform.position, weaponRotation, weaponRange*(1 + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange,player]*game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]));
 			
 			if(d != -1){
 				targetType = 5;
