@@ -314,7 +314,7 @@ public class MenuTests {
 		Assert.Equal(alpha, me.gridLevel[2, 3]);
 		Assert.Equal(4, me.gridColor[2, 3]);
 
-		// The copy goes to the clicked cell and leaves the first free cell (Alpha's old one) free (S18).
+		// The copy goes to the clicked cell and leaves the first free cell (Alpha's old one) free.
 		ClickCell(me, 2, 3);
 		me.CopyMap();
 		ClickCell(me, 5, 2);

@@ -162,7 +162,7 @@ public class SharedMapsTests : IDisposable {
 		Assert.Equal(0, EngineHost.ExceptionCount);
 	}
 
-	// Issue 24: another map's popup opened while the upload is pending leaves the uploaded map the
+	// Another map's popup opened while the upload is pending leaves the uploaded map the
 	// one marked published.
 	[Fact]
 	public void TheUploadedMapIsMarkedPublishedWhenAnotherIsShown(){
@@ -236,7 +236,7 @@ public class SharedMapsTests : IDisposable {
 		Until(() => sm.verificationText.text == "Score has been submitted");
 		Assert.Equal(time, sm.levelAvgScore[sm.levelShown], 3);
 
-		// The scrollbar of the high scores is sized from their own mask (S17).
+		// The scrollbar of the high scores is sized from their own mask.
 		sm.highscoreMask.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 5);
 		sm.levelListMask.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 300);
 		sm.ShowHighScore();
