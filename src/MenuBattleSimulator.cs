@@ -80,7 +80,7 @@ public class MenuBattleSimulator : MonoBehaviour {
 		Image[,] colorBox = new Image[7,5];
 		for (int i = 0; i < 7; i++) {
 			for (int j = 0; j < 5; j++) {
-				GameObject instance = (GameObject)Instantiate(colorBoxPrefab);
+				GameObject instance = Instantiate(colorBoxPrefab);
 				instance.transform.SetParent(colorPicker.transform);
 				instance.transform.localPosition = new Vector3(3 + i * 20, -3 - j * 20, 0);
 				// Element 0 is the first Image found, starting with the instance itself; the
@@ -147,7 +147,7 @@ public class MenuBattleSimulator : MonoBehaviour {
 
 		labelStars.text = "Stars: " + persistData.stars;
 		labelSystemSize.text = "System Size: " + (int)persistData.systemSize;
-		labelPlanets.text = "Planets: " + (int)persistData.planets;
+		labelPlanets.text = "Planets: " + persistData.planets;
 		labelMapSize.text = "Map Size: " + (int)persistData.mapSize;
 		labelLanes.text = "Star Lanes: " + persistData.lanes;
 		labelEnemies.text = "Enemies: " + persistData.enemies;

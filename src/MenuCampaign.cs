@@ -100,7 +100,7 @@ public class MenuCampaign : MonoBehaviour
 
 		if (persistDatas.Length == 0)
 		{
-			persistData = Instantiate (persistDataPrefab) as PersistData;
+			persistData = Instantiate (persistDataPrefab);
 		}
 		else
 		{
@@ -288,7 +288,7 @@ public class MenuCampaign : MonoBehaviour
 			{
 				// Columns overlap by a quarter of a box, and every even-index column (offset true)
 				// is raised half a box. Example: (0,0) sits at (50, 80), (1,0) at (125, 40).
-				gridCoords[x, y] = new Vector3(boxWidth * ((float) x * 0.75f + 0.50f), boxHeight * (float) (y + 0.5f + ((offset == true) ? 0.5f : 0.0f)), objectsFolder.transform.position.z);
+				gridCoords[x, y] = new Vector3(boxWidth * (x * 0.75f + 0.50f), boxHeight * (y + 0.5f + ((offset == true) ? 0.5f : 0.0f)), objectsFolder.transform.position.z);
 				// Raised columns drop their top cell so they stay inside sizeY; with height 6,
 				// even columns have 5 tiles and odd ones 6. Inactive cells keep null in mapBox,
 				// gridColorA and gridColorB, so check gridActive before touching them.
@@ -538,7 +538,7 @@ public class MenuCampaign : MonoBehaviour
 			}
 		}
 
-		Vector2 mousePosition = (Vector2)Input.mousePosition;
+		Vector2 mousePosition = Input.mousePosition;
 
 		int mouseOverX = -1;
 		int mouseOverY = -1;
@@ -553,8 +553,8 @@ public class MenuCampaign : MonoBehaviour
 			{
 				if (gridActive [gridX, gridY])
 				{
-					Vector2 screenPos = (Vector2)Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position);
-					Vector2 screenOffset = (Vector2)Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position - new Vector3(boxWidth / 2, 0, 0));
+					Vector2 screenPos = Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position);
+					Vector2 screenOffset = Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position - new Vector3(boxWidth / 2, 0, 0));
 
 					float screenRadius = (screenPos - screenOffset).x;
 
@@ -690,7 +690,7 @@ public class MenuCampaign : MonoBehaviour
 
 		objectsFolder.transform.localPosition = new Vector3 (-cameraX, -cameraY, zoom);
 
-		screenBounds = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
+		screenBounds = new Rect (0f, 0f, Screen.width, Screen.height);
 	}
 
 	/// <summary>
@@ -700,7 +700,7 @@ public class MenuCampaign : MonoBehaviour
 	{
 		objectsFolder.transform.localPosition = new Vector3(-cameraX, -cameraY, zoom);
 
-		screenBounds = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
+		screenBounds = new Rect (0f, 0f, Screen.width, Screen.height);
 	}
 
 	/// <summary>
@@ -709,7 +709,7 @@ public class MenuCampaign : MonoBehaviour
 	/// </summary>
 	void InstantiateEffect(GameObject effect, float volume)
 	{
-		effect = Instantiate(effect) as GameObject;
+		effect = Instantiate(effect);
 		effect.GetComponent<SoundEffect> ().persistData = persistData;
 		if (volume > 0)
 		{

@@ -451,7 +451,7 @@ public class MenuSharedMaps : MonoBehaviour
 			float offsetY = (1f - levelH[i] / size) / 2;
             foreach (Vector3 star in levelStars[i])
             {
-                GameObject newStar = Instantiate(starPrefab) as GameObject;
+                GameObject newStar = Instantiate(starPrefab);
                 newStar.transform.SetParent(objectsFolder.transform);
                 newStar.transform.localPosition = new Vector3(
                     (star.x / size + offsetX) * boxWidth  - boxWidth / 2,
@@ -746,8 +746,8 @@ public class MenuSharedMaps : MonoBehaviour
             {
                 if (gridActive[x, y])
                 {
-                    Vector2 objPos = (Vector2)Camera.main.WorldToScreenPoint(gridColorA[x, y].transform.position);
-                    Vector2 objEdgePos = (Vector2)Camera.main.WorldToScreenPoint(gridColorA[x, y].transform.position - new Vector3(boxWidth / 2, 0, 0));
+                    Vector2 objPos = Camera.main.WorldToScreenPoint(gridColorA[x, y].transform.position);
+                    Vector2 objEdgePos = Camera.main.WorldToScreenPoint(gridColorA[x, y].transform.position - new Vector3(boxWidth / 2, 0, 0));
                     float objSize = (objPos - objEdgePos).x;
                     float diff = Vector2.Distance(objPos, mousePos);
                     if (diff < objSize && diff < smallestDiff && gridActive[x, y])
@@ -855,19 +855,19 @@ public class MenuSharedMaps : MonoBehaviour
         cameraX = Mathf.Clamp(cameraX, 0, sizeX);
         cameraY = Mathf.Clamp(cameraY, 0, sizeY);
         objectsFolder.transform.localPosition = new Vector3(-cameraX, -cameraY, zoom);
-        screenBounds = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+        screenBounds = new Rect(0f, 0f, Screen.width, Screen.height);
     }
 
     // Update camera zoom
     public void UpdateCameraZoom()
     {
         objectsFolder.transform.localPosition = new Vector3(-cameraX, -cameraY, zoom);
-        screenBounds = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+        screenBounds = new Rect(0f, 0f, Screen.width, Screen.height);
     }
 
     void InstantiateEffect(GameObject effect, float volume)
     {
-        effect = (GameObject)Instantiate(effect);
+        effect = Instantiate(effect);
         effect.GetComponent<SoundEffect>().persistData = persistData;
         if (volume > 0)
         {
@@ -940,29 +940,29 @@ public class MenuSharedMaps : MonoBehaviour
             // Create lanes
             foreach (Vector2 lane in levelLanes[selectedMap])
             {
-                GameObject newLane = Instantiate(mapLanePreviewPrefab) as GameObject;
+                GameObject newLane = Instantiate(mapLanePreviewPrefab);
                 RectTransform newLaneRect = newLane.GetComponent<RectTransform>();
                 newLaneRect.SetParent(levelMapRect);
 
-                Vector2 pos1 = (Vector2)levelStars[selectedMap][(int)lane.x];
+                Vector2 pos1 = levelStars[selectedMap][(int)lane.x];
                 pos1.x = pos1.x / dataSize * maxSize + offsetX;
                 pos1.y = pos1.y / dataSize * maxSize + offsetY;
-                Vector2 pos2 = (Vector2)levelStars[selectedMap][(int)lane.y];
+                Vector2 pos2 = levelStars[selectedMap][(int)lane.y];
                 pos2.x = pos2.x / dataSize * maxSize + offsetX;
                 pos2.y = pos2.y / dataSize * maxSize + offsetY;
 
-                newLaneRect.localPosition = (Vector3)((pos1 + pos2) / 2);
+                newLaneRect.localPosition = (pos1 + pos2) / 2;
                 newLaneRect.SetParent(levelPopup.GetComponent<RectTransform>());
 
                 float rotation = Mathf.Rad2Deg * Mathf.Atan((pos1.y - pos2.y) / (pos1.x - pos2.x));
-                newLaneRect.localScale = new Vector3(Vector3.Distance((Vector3)pos1, (Vector3)pos2) / 4, 4, 1);
+                newLaneRect.localScale = new Vector3(Vector3.Distance(pos1, pos2) / 4, 4, 1);
                 newLaneRect.Rotate(new Vector3(0, 0, rotation));
             }
 
             // Create stars
             foreach (Vector3 star in levelStars[selectedMap])
             {
-                GameObject newStar = Instantiate(mapStarPreviewPrefab) as GameObject;
+                GameObject newStar = Instantiate(mapStarPreviewPrefab);
                 RectTransform newStarRect = newStar.GetComponent<RectTransform>();
                 newStarRect.SetParent(levelMapRect);
                 newStarRect.localPosition = new Vector3(star.x / dataSize * maxSize + offsetX, star.y / dataSize * maxSize + offsetY, 0);

@@ -120,7 +120,7 @@ public class PanelMainMenu : MonoBehaviour
 
                     // Each row takes 17 units. The content is never shorter than the mask, e.g. 30
                     // files give 510; 10 files give 170, raised to a 300 mask.
-                    scrollContent[i].sizeDelta = new Vector2(scrollContent[i].sizeDelta.x, Mathf.Clamp((float)(files.Length * 17), scrollMask[i].sizeDelta.y, 999999));
+                    scrollContent[i].sizeDelta = new Vector2(scrollContent[i].sizeDelta.x, Mathf.Clamp(files.Length * 17, scrollMask[i].sizeDelta.y, 999999));
 
                     // A positive difference means the list overflows the mask, e.g. 510 - 300 =
                     // 210, so a scrollbar is needed.
@@ -141,7 +141,7 @@ public class PanelMainMenu : MonoBehaviour
 
                     foreach (string file in files)
                     {
-                        GameObject fileButton = (GameObject)Instantiate(fileButtonPrefab);
+                        GameObject fileButton = Instantiate(fileButtonPrefab);
                         RectTransform fileRectTransform = fileButton.GetComponent<RectTransform>();
                         fileRectTransform.SetParent(scrollContent[i]);
                         // Rows are spaced 17 apart from the top, offset by half the overflow. With
