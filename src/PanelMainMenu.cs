@@ -54,13 +54,13 @@ public class PanelMainMenu : MonoBehaviour
     void Update()
     {
         // Mouse Wheel
-        int p = navigationPage;
-        if (Input.GetAxis("Mouse ScrollWheel") != 0f && navigationScrolls[p] == true)
+        int page = navigationPage;
+        if (Input.GetAxis("Mouse ScrollWheel") != 0f && navigationScrolls[page] == true)
         {
             // The wheel delta is halved. Scrolling up gives a positive delta, which lowers the
             // value and moves towards the top.
-            scrollBars[p].value -= Input.GetAxis("Mouse ScrollWheel") / 2;
-            scrollBars[p].value = Mathf.Clamp(scrollBars[p].value, 0f, 1f);
+            scrollBars[page].value -= Input.GetAxis("Mouse ScrollWheel") / 2;
+            scrollBars[page].value = Mathf.Clamp(scrollBars[page].value, 0f, 1f);
         }
 
         if (Input.GetKeyDown(KeyCode.Escape))
@@ -137,7 +137,7 @@ public class PanelMainMenu : MonoBehaviour
                     // Create Save List
                     fileButtons = new Button[files.Length];
 
-                    int ii = 0;
+                    int index = 0;
 
                     foreach (string file in files)
                     {
@@ -146,22 +146,22 @@ public class PanelMainMenu : MonoBehaviour
                         fileRectTransform.SetParent(scrollContent[i]);
                         // Rows are spaced 17 apart from the top, offset by half the overflow. With
                         // content 510 and dif 210, row 0 sits at 397 and row 1 at 380.
-                        fileRectTransform.localPosition = new Vector3(-15, scrollContent[i].sizeDelta.y - 8 - (17 * ii) - dif / 2f, 0);
+                        fileRectTransform.localPosition = new Vector3(-15, scrollContent[i].sizeDelta.y - 8 - (17 * index) - dif / 2f, 0);
 
                         Text fileButtonText = fileButton.GetComponentInChildren<Text>();
                         fileButtonText.text = Path.GetFileNameWithoutExtension(file);
 
-                        fileButtons[ii] = fileButton.GetComponent<Button>();
+                        fileButtons[index] = fileButton.GetComponent<Button>();
 
-                        FileButton c = fileButton.GetComponent<FileButton>();
+                        FileButton fileButtonScript = fileButton.GetComponent<FileButton>();
 
-                        c.index = ii;
-                        c.type = 2;
-                        c.panelMainMenu = this;
+                        fileButtonScript.index = index;
+                        fileButtonScript.type = 2;
+                        fileButtonScript.panelMainMenu = this;
 
-                        c.textTime.text = System.IO.File.GetLastWriteTime(file).ToString();
+                        fileButtonScript.textTime.text = System.IO.File.GetLastWriteTime(file).ToString();
 
-                        ii++;
+                        index++;
                     }
 
                     // Indices refer to the rebuilt list, so any earlier selection is cleared.
@@ -190,33 +190,33 @@ public class PanelMainMenu : MonoBehaviour
 
                     screenResolutions.ClearOptions();
 
-                    int cr = -1;
+                    int currentResolution = -1;
 
-                    List<string> os = new List<string>();
+                    List<string> options = new List<string>();
                     foreach (var resolution in resolutions)
                     {
                         string option = resolution.width + " x " + resolution.height;
-                        os.Add(option);
+                        options.Add(option);
 
                         if (Screen.width == resolution.width && Screen.height == resolution.height)
                         {
                             // If several entries share the current width and height, for example
                             // at different refresh rates, the last one wins.
-                            cr = os.Count - 1;
+                            currentResolution = options.Count - 1;
                         }
                     }
                     // A blank entry is always appended last. It is selected when the current
                     // screen size matches no listed resolution.
-                    os.Add(string.Empty);
+                    options.Add(string.Empty);
 
-                    if (cr == -1)
+                    if (currentResolution == -1)
                     {
-                        cr = os.Count - 1;
+                        currentResolution = options.Count - 1;
                     }
 
-                    screenResolutions.AddOptions(os);
+                    screenResolutions.AddOptions(options);
 
-                    SetDropdownValue(screenResolutions, cr);
+                    SetDropdownValue(screenResolutions, currentResolution);
 
                     fullScreen.isOn = Screen.fullScreen;
                 }
@@ -225,12 +225,12 @@ public class PanelMainMenu : MonoBehaviour
                 if (navigationScrolls[i] == true)
                 {
                     scrollBars[i].value = 0f;
-                    float mh = scrollMask[i].sizeDelta.y;
-                    float ch = scrollContent[i].sizeDelta.y;
+                    float maskHeight = scrollMask[i].sizeDelta.y;
+                    float contentHeight = scrollContent[i].sizeDelta.y;
                     // The handle size is the visible fraction, e.g. 300 / 510 ≈ 0.59.
-                    scrollBars[i].size = Mathf.Clamp(mh / ch, 0f, 1f);
+                    scrollBars[i].size = Mathf.Clamp(maskHeight / contentHeight, 0f, 1f);
                     // Same position that UpdateScroll gives for value 0.
-                    scrollContent[i].localPosition = new Vector3(0, -ch / 2f, 0);
+                    scrollContent[i].localPosition = new Vector3(0, -contentHeight / 2f, 0);
                 }
             }
         }
@@ -252,18 +252,18 @@ public class PanelMainMenu : MonoBehaviour
         Screen.fullScreen = !Screen.fullScreen;
     }
 
-    public void SelectFile(int f)
+    public void SelectFile(int file)
     {
         for (int i = 0; i < files.Length; i++)
         {
             fileButtons[i].interactable = true;
         }
 
-        // The selected button is marked by making it non-interactable. f must be a valid index
+        // The selected button is marked by making it non-interactable. file must be a valid index
         // into fileButtons.
-        fileButtons[f].interactable = false;
+        fileButtons[file].interactable = false;
 
-        selectedFile = f;
+        selectedFile = file;
     }
 
     public void LoadFile()
@@ -301,16 +301,17 @@ public class PanelMainMenu : MonoBehaviour
 
     public void UpdateScroll()
     {
-        int p = navigationPage;
-        if (navigationScrolls[p] == true)
+        int page = navigationPage;
+        if (navigationScrolls[page] == true)
         {
-            float mh = scrollMask[p].sizeDelta.y;
-            float ch = scrollContent[p].sizeDelta.y;
-            if (ch > mh)
+            float maskHeight = scrollMask[page].sizeDelta.y;
+            float contentHeight = scrollContent[page].sizeDelta.y;
+            if (contentHeight > maskHeight)
             {
-                // Value 0 gives -ch/2 (top) and value 1 moves the content up by ch - mh. E.g. ch
-                // 510, mh 300, value 0.5 gives -255 + 105 = -150.
-                scrollContent[p].localPosition = new Vector3(0, -ch / 2f - (mh - ch) * scrollBars[p].value, 0);
+                // Value 0 gives -contentHeight/2 (top) and value 1 moves the content up by
+                // contentHeight - maskHeight. E.g. contentHeight 510, maskHeight 300, value 0.5
+                // gives -255 + 105 = -150.
+                scrollContent[page].localPosition = new Vector3(0, -contentHeight / 2f - (maskHeight - contentHeight) * scrollBars[page].value, 0);
             }
         }
     }
