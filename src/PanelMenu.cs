@@ -255,9 +255,9 @@ public class PanelMenu : MonoBehaviour
 
             if (i == 1 && navigationPage == 1)
             {
-                foreach (Toggle button in objectiveToggles)
+                foreach (Toggle toggle in objectiveToggles)
                 {
-                    DestroyImmediate(button.gameObject);
+                    DestroyImmediate(toggle.gameObject);
                 }
 
                 // A first pass counts triggers to size the content and the toggle array before the
@@ -301,11 +301,11 @@ public class PanelMenu : MonoBehaviour
                         if (game.eventsScript.CheckTriggerCompletion(element))
                         {
                             objectiveToggles[count].isOn = true;
-                            ColorBlock cb = objectiveToggles[count].colors;
+                            ColorBlock colors = objectiveToggles[count].colors;
                             // The green shows only if the toggle is not interactable, since Unity
                             // applies disabledColor only then.
-                            cb.disabledColor = new Color(0f, 1f, 0f, 1f);
-                            objectiveToggles[count].colors = cb;
+                            colors.disabledColor = new Color(0f, 1f, 0f, 1f);
+                            objectiveToggles[count].colors = colors;
                         }
 
                         count++;
@@ -341,18 +341,18 @@ public class PanelMenu : MonoBehaviour
         }
     }
 
-    public void SelectFile(int f)
+    public void SelectFile(int file)
     {
-        for (int x = 0; x < files.Length; x++)
+        for (int i = 0; i < files.Length; i++)
         {
             // The selected button is marked by making it non-interactable; all others are
-            // re-enabled first. f must be below files.Length.
-            fileButtons[x].interactable = true;
+            // re-enabled first. file must be below files.Length.
+            fileButtons[i].interactable = true;
         }
 
-        fileButtons[f].interactable = false;
-        selectedFile = f;
-        saveGameName.text = Path.GetFileNameWithoutExtension(files[f]);
+        fileButtons[file].interactable = false;
+        selectedFile = file;
+        saveGameName.text = Path.GetFileNameWithoutExtension(files[file]);
     }
 
     public void LoadFile()
