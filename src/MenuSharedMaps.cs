@@ -150,10 +150,10 @@ public class MenuSharedMaps : MonoBehaviour
             persistData = persistDataObject[0].GetComponent<PersistData>();
         }
 
-        Transform[] rootObjects = objectsFolder.GetComponentsInChildren<Transform>();
-        for (int i = 1; i < rootObjects.Length; i++)
+        Transform[] children = objectsFolder.GetComponentsInChildren<Transform>();
+        for (int i = 1; i < children.Length; i++)
         {
-            Destroy(rootObjects[i].gameObject);
+            Destroy(children[i].gameObject);
         }
         levelPopup.gameObject.SetActive(false);
         verificationPanel.SetActive(false);
@@ -293,10 +293,10 @@ public class MenuSharedMaps : MonoBehaviour
             }
 
             levelObj.Add(new List<string>());
-            XmlNodeList objs = map.SelectNodes("O");
-            foreach (XmlNode ob in objs)
+            XmlNodeList objectives = map.SelectNodes("O");
+            foreach (XmlNode objective in objectives)
             {
-                levelObj[levelObj.Count - 1].Add(ob.Attributes["D"].Value);
+                levelObj[levelObj.Count - 1].Add(objective.Attributes["D"].Value);
             }
         }
         width += 2;
@@ -316,11 +316,11 @@ public class MenuSharedMaps : MonoBehaviour
             width = height;
         }
         string[] files = Directory.GetFiles(FileManager.GetFolderSharedLevels());
-        foreach (string fileIndex in files)
+        foreach (string filePath in files)
         {
-            if (fileIndex.Substring(fileIndex.Length - 5, 5) == ".bfo2")
+            if (filePath.Substring(filePath.Length - 5, 5) == ".bfo2")
             {
-                string name = Path.GetFileNameWithoutExtension(fileIndex);
+                string name = Path.GetFileNameWithoutExtension(filePath);
                 int index = levelFile.IndexOf(name);
                 if (index != -1)
                 {
@@ -799,7 +799,7 @@ public class MenuSharedMaps : MonoBehaviour
 
         // Get mouse position and find objects that may be at the location, resolve to the nearest one
         Vector3 worldPoint = Input.mousePosition;
-        worldPoint.z = objectsFolder.transform.localPosition.z; ;		//the distance the *object* is from the camera
+        worldPoint.z = objectsFolder.transform.localPosition.z;		//the distance the *object* is from the camera
 
         // Rightclick - begin drag
         if (Input.GetMouseButtonDown(1))
@@ -1057,15 +1057,15 @@ public class MenuSharedMaps : MonoBehaviour
     public void UpdateLevelList()
     {
         levelListPanel.SetActive(true);
-        Transform[] rootObjects = levelListContainer.GetComponentsInChildren<Transform>();
-        foreach (Transform child in rootObjects)
+        Transform[] children = levelListContainer.GetComponentsInChildren<Transform>();
+        foreach (Transform child in children)
         {
             if (child.gameObject.name != "ContentContainer")
             {
                 Destroy(child.gameObject);
             }
         }
-        List<string> sortedName = new List<string>(); ;
+        List<string> sortedName = new List<string>();
         for (int i = 0; i < levelName.Count; i++)
         {
             if (levelListSearch.text == string.Empty)
@@ -1086,9 +1086,9 @@ public class MenuSharedMaps : MonoBehaviour
             GameObject newLevelSelect = Instantiate(levelButtonPrefab);
             newLevelSelect.transform.SetParent(levelListContainer.transform);
             newLevelSelect.transform.localPosition = new Vector3(-3, -i * 17, 0);
-            LevelButton levelInfo = newLevelSelect.GetComponent<LevelButton>();
-            levelInfo.menuSharedMaps = this;
-            levelInfo.textName.text = sortedName[i];
+            LevelButton levelButton = newLevelSelect.GetComponent<LevelButton>();
+            levelButton.menuSharedMaps = this;
+            levelButton.textName.text = sortedName[i];
         }
 
         // Scrollbar setup
@@ -1107,8 +1107,8 @@ public class MenuSharedMaps : MonoBehaviour
     // Show on map
     public void ShowFile(string name)
     {
-        int fileID = levelName.IndexOf(name);
-        SetCameraTarget(gridColorA[levelX[fileID], levelY[fileID]].transform.localPosition.x, gridColorA[levelX[fileID], levelY[fileID]].transform.localPosition.y, 300f, 0.5f);
+        int index = levelName.IndexOf(name);
+        SetCameraTarget(gridColorA[levelX[index], levelY[index]].transform.localPosition.x, gridColorA[levelX[index], levelY[index]].transform.localPosition.y, 300f, 0.5f);
     }
 
     // Camera target
@@ -1225,11 +1225,11 @@ public class MenuSharedMaps : MonoBehaviour
 		}
 		else
 		{
-            float score2 = -1f;
-            float.TryParse(w.text.Replace("Success: ", string.Empty), out score2);
-            if (score2 > 0f)
+            float averageScore = -1f;
+            float.TryParse(w.text.Replace("Success: ", string.Empty), out averageScore);
+            if (averageScore > 0f)
             {
-                levelAvgScore[level] = score2;
+                levelAvgScore[level] = averageScore;
                 levelAvgTimeText.text = levelAvgScore[level] > 0 ? persistData.GetTimeDisplay(levelAvgScore[level], "Small") : string.Empty;
             }
 			CloseVictory();
@@ -1249,18 +1249,18 @@ public class MenuSharedMaps : MonoBehaviour
 
         string empty = string.Empty;
 
-        XmlElement element1 = doc.CreateElement(empty, "Data", empty);
-        doc.AppendChild(element1);
+        XmlElement elementData = doc.CreateElement(empty, "Data", empty);
+        doc.AppendChild(elementData);
 
         for (int i = 0; i < levelName.Count; i++ )
         {
             if (levelBestTime[i] > 0 || levelRating[i] > 0)
             {
-                XmlElement element2 = doc.CreateElement("Level");
-                element2.SetAttribute("Name", levelName[i].ToString());
-                element2.SetAttribute("BestTime", levelBestTime[i].ToString());
-                element2.SetAttribute("Rating", levelRating[i].ToString());
-                element1.AppendChild(element2);
+                XmlElement elementLevel = doc.CreateElement("Level");
+                elementLevel.SetAttribute("Name", levelName[i].ToString());
+                elementLevel.SetAttribute("BestTime", levelBestTime[i].ToString());
+                elementLevel.SetAttribute("Rating", levelRating[i].ToString());
+                elementData.AppendChild(elementLevel);
             }
         }
 
@@ -1308,11 +1308,11 @@ public class MenuSharedMaps : MonoBehaviour
 		}
 		else
 		{
-            float score = -1f;
-            float.TryParse(w.text.Replace("Success: ", string.Empty), out score);
-            if (score > -1f)
+            float averageRating = -1f;
+            float.TryParse(w.text.Replace("Success: ", string.Empty), out averageRating);
+            if (averageRating > -1f)
             {
-                levelAvgRating[level] = score;
+                levelAvgRating[level] = averageRating;
                 levelAvgRatingText.text = levelAvgRating[level] > 0 ? (Mathf.Round(levelAvgRating[level] * 10) / 10).ToString() : string.Empty;
 			}
 			verificationPanel.SetActive(false);
