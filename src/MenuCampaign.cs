@@ -256,7 +256,7 @@ public class MenuCampaign : MonoBehaviour
 			// External DTDs and entities are not fetched while the progress file loads.
 			docData.XmlResolver = null;
 			docData.Load (docProgress);
-			levelNodes = docData.SelectNodes ("/Data/Level");;
+			levelNodes = docData.SelectNodes ("/Data/Level");
 
 			foreach (XmlNode node in levelNodes)
 			{
@@ -728,10 +728,10 @@ public class MenuCampaign : MonoBehaviour
 		var fileName = FileManager.GetFileData();
 
 		XmlDocument doc = new XmlDocument();
-		var newChild  = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
+		var declaration  = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
 		var docElement  = doc.DocumentElement;
 		// The document has no root yet, so the declaration goes in first.
-		doc.InsertBefore(newChild, docElement);
+		doc.InsertBefore(declaration, docElement);
 
 		string ns = string.Empty;
 
@@ -797,12 +797,12 @@ public class MenuCampaign : MonoBehaviour
 					// listed from both ends appears once.
 					if (int.Parse(node.Attributes ["Index1"].InnerText) < int.Parse(node.InnerText))
 					{
-						XmlElement star = doc.CreateElement ("Lane");
+						XmlElement lane = doc.CreateElement ("Lane");
 
-						star.SetAttribute ("S1", node.Attributes ["Index1"].InnerText);
-						star.SetAttribute ("S2", node.InnerText);
+						lane.SetAttribute ("S1", node.Attributes ["Index1"].InnerText);
+						lane.SetAttribute ("S2", node.InnerText);
 
-						elementLevel.AppendChild (star);
+						elementLevel.AppendChild (lane);
 					}
 				}
 
@@ -885,18 +885,18 @@ public class MenuCampaign : MonoBehaviour
 
 			// Destroy is deferred to the end of the frame, so the old preview objects linger
 			// alongside the new ones for this frame.
-			var children = GameObject.FindGameObjectsWithTag ("StarMapPreview");
+			var previews = GameObject.FindGameObjectsWithTag ("StarMapPreview");
 
-			foreach (GameObject child in children)
+			foreach (GameObject preview in previews)
 			{
-				Destroy (child);
+				Destroy (preview);
 			}
 
-			var children2 = GameObject.FindGameObjectsWithTag ("ObjectiveToggle");
+			var toggles = GameObject.FindGameObjectsWithTag ("ObjectiveToggle");
 
-			foreach (GameObject child in children2)
+			foreach (GameObject toggle in toggles)
 			{
-				Destroy (child);
+				Destroy (toggle);
 			}				
 
 			var folderRect = levelMap.GetComponent<RectTransform> ();
@@ -962,11 +962,11 @@ public class MenuCampaign : MonoBehaviour
 				instance.GetComponent<Image> ().color = levelColor[currentLevel] [(int)pos.z];
 			}
 
-			int yy = 0;
+			int row = 0;
 
-			foreach (string pos in levelObj[currentLevel])
+			foreach (string objective in levelObj[currentLevel])
 			{
-				if (string.Compare(pos, "#Description not available#") != 0)
+				if (string.Compare(objective, "#Description not available#") != 0)
 				{
 					var instance = Instantiate (objectiveTogglePrefab);
 
@@ -976,13 +976,13 @@ public class MenuCampaign : MonoBehaviour
 
 					// Objectives stack downward 25 units apart from the top of the panel. Example:
 					// sizeDelta.y 100 gives 100, 75, 50.
-					instanceRect.localPosition = new Vector3 (0f, levelObjectives.sizeDelta.y - 25 * yy, 0f);
+					instanceRect.localPosition = new Vector3 (0f, levelObjectives.sizeDelta.y - 25 * row, 0f);
 
 					var instanceText = instance.GetComponentInChildren<Text>();
 
-					instanceText.text = pos;
+					instanceText.text = objective;
 
-					yy++;
+					row++;
 				}
 			}
 		}
