@@ -247,15 +247,15 @@ public class MenuCampaign : MonoBehaviour
 		}
 
 		// Without a progress file no level is complete, so only level 1 is open.
-		string docProgress = FileManager.GetFileProgress ();
+		string fileProgress = FileManager.GetFileProgress ();
 
-		if (!File.Exists (docProgress)) {
+		if (!File.Exists (fileProgress)) {
 			Debug.Log ("Progress file not found");
 		} else {
 			docData = new XmlDocument ();
 			// External DTDs and entities are not fetched while the progress file loads.
 			docData.XmlResolver = null;
-			docData.Load (docProgress);
+			docData.Load (fileProgress);
 			levelNodes = docData.SelectNodes ("/Data/Level");
 
 			foreach (XmlNode node in levelNodes)
