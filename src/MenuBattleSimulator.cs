@@ -271,16 +271,16 @@ public class MenuBattleSimulator : MonoBehaviour {
 		}
 		SetSettings();
 	}
-	public void ShowColorPicker(int p) {
+	public void ShowColorPicker(int player) {
 		colorPicker.SetActive(true);
-		colorPickerPlayer = p;
+		colorPickerPlayer = player;
 		// Places the picker next to the player's swatch, shifted by the swatch's size.
-		colorPicker.GetComponent<RectTransform>().position = playerColor[p].rectTransform.position + new Vector3(-2, -2, 0) + (Vector3)playerColor[p].rectTransform.sizeDelta;
+		colorPicker.GetComponent<RectTransform>().position = playerColor[player].rectTransform.position + new Vector3(-2, -2, 0) + (Vector3)playerColor[player].rectTransform.sizeDelta;
 	}
-	public void SetPlayerColor(Color c) {
+	public void SetPlayerColor(Color color) {
 		// Writes persistData directly without saving; LoadSettings then redraws every control from
 		// it and hides the picker.
-		persistData.playerColor[colorPickerPlayer] = c;
+		persistData.playerColor[colorPickerPlayer] = color;
 		LoadSettings();
 	}
 }
