@@ -100,7 +100,7 @@ public class MenuCampaign : MonoBehaviour
 
 		if (persistDatas.Length == 0)
 		{
-			persistData = Instantiate (persistDataPrefab) as PersistData;
+			persistData = Instantiate (persistDataPrefab);
 		}
 		else
 		{
@@ -247,16 +247,16 @@ public class MenuCampaign : MonoBehaviour
 		}
 
 		// Without a progress file no level is complete, so only level 1 is open.
-		string docProgress = FileManager.GetFileProgress ();
+		string fileProgress = FileManager.GetFileProgress ();
 
-		if (!File.Exists (docProgress)) {
+		if (!File.Exists (fileProgress)) {
 			Debug.Log ("Progress file not found");
 		} else {
 			docData = new XmlDocument ();
 			// External DTDs and entities are not fetched while the progress file loads.
 			docData.XmlResolver = null;
-			docData.Load (docProgress);
-			levelNodes = docData.SelectNodes ("/Data/Level");;
+			docData.Load (fileProgress);
+			levelNodes = docData.SelectNodes ("/Data/Level");
 
 			foreach (XmlNode node in levelNodes)
 			{
@@ -288,7 +288,7 @@ public class MenuCampaign : MonoBehaviour
 			{
 				// Columns overlap by a quarter of a box, and every even-index column (offset true)
 				// is raised half a box. Example: (0,0) sits at (50, 80), (1,0) at (125, 40).
-				gridCoords[x, y] = new Vector3(boxWidth * ((float) x * 0.75f + 0.50f), boxHeight * (float) (y + 0.5f + ((offset == true) ? 0.5f : 0.0f)), objectsFolder.transform.position.z);
+				gridCoords[x, y] = new Vector3(boxWidth * (x * 0.75f + 0.50f), boxHeight * (y + 0.5f + ((offset == true) ? 0.5f : 0.0f)), objectsFolder.transform.position.z);
 				// Raised columns drop their top cell so they stay inside sizeY; with height 6,
 				// even columns have 5 tiles and odd ones 6. Inactive cells keep null in mapBox,
 				// gridColorA and gridColorB, so check gridActive before touching them.
@@ -538,7 +538,7 @@ public class MenuCampaign : MonoBehaviour
 			}
 		}
 
-		Vector2 mousePosition = (Vector2)Input.mousePosition;
+		Vector2 mousePosition = Input.mousePosition;
 
 		int mouseOverX = -1;
 		int mouseOverY = -1;
@@ -553,8 +553,8 @@ public class MenuCampaign : MonoBehaviour
 			{
 				if (gridActive [gridX, gridY])
 				{
-					Vector2 screenPos = (Vector2)Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position);
-					Vector2 screenOffset = (Vector2)Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position - new Vector3(boxWidth / 2, 0, 0));
+					Vector2 screenPos = Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position);
+					Vector2 screenOffset = Camera.main.WorldToScreenPoint (gridColorA [gridX, gridY].transform.position - new Vector3(boxWidth / 2, 0, 0));
 
 					float screenRadius = (screenPos - screenOffset).x;
 
@@ -690,7 +690,7 @@ public class MenuCampaign : MonoBehaviour
 
 		objectsFolder.transform.localPosition = new Vector3 (-cameraX, -cameraY, zoom);
 
-		screenBounds = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
+		screenBounds = new Rect (0f, 0f, Screen.width, Screen.height);
 	}
 
 	/// <summary>
@@ -700,7 +700,7 @@ public class MenuCampaign : MonoBehaviour
 	{
 		objectsFolder.transform.localPosition = new Vector3(-cameraX, -cameraY, zoom);
 
-		screenBounds = new Rect (0f, 0f, (float)Screen.width, (float)Screen.height);
+		screenBounds = new Rect (0f, 0f, Screen.width, Screen.height);
 	}
 
 	/// <summary>
@@ -709,7 +709,7 @@ public class MenuCampaign : MonoBehaviour
 	/// </summary>
 	void InstantiateEffect(GameObject effect, float volume)
 	{
-		effect = Instantiate(effect) as GameObject;
+		effect = Instantiate(effect);
 		effect.GetComponent<SoundEffect> ().persistData = persistData;
 		if (volume > 0)
 		{
@@ -728,10 +728,10 @@ public class MenuCampaign : MonoBehaviour
 		var fileName = FileManager.GetFileData();
 
 		XmlDocument doc = new XmlDocument();
-		var newChild  = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
+		var declaration  = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
 		var docElement  = doc.DocumentElement;
 		// The document has no root yet, so the declaration goes in first.
-		doc.InsertBefore(newChild, docElement);
+		doc.InsertBefore(declaration, docElement);
 
 		string ns = string.Empty;
 
@@ -797,12 +797,12 @@ public class MenuCampaign : MonoBehaviour
 					// listed from both ends appears once.
 					if (int.Parse(node.Attributes ["Index1"].InnerText) < int.Parse(node.InnerText))
 					{
-						XmlElement star = doc.CreateElement ("Lane");
+						XmlElement lane = doc.CreateElement ("Lane");
 
-						star.SetAttribute ("S1", node.Attributes ["Index1"].InnerText);
-						star.SetAttribute ("S2", node.InnerText);
+						lane.SetAttribute ("S1", node.Attributes ["Index1"].InnerText);
+						lane.SetAttribute ("S2", node.InnerText);
 
-						elementLevel.AppendChild (star);
+						elementLevel.AppendChild (lane);
 					}
 				}
 
@@ -885,18 +885,18 @@ public class MenuCampaign : MonoBehaviour
 
 			// Destroy is deferred to the end of the frame, so the old preview objects linger
 			// alongside the new ones for this frame.
-			var children = GameObject.FindGameObjectsWithTag ("StarMapPreview");
+			var previews = GameObject.FindGameObjectsWithTag ("StarMapPreview");
 
-			foreach (GameObject child in children)
+			foreach (GameObject preview in previews)
 			{
-				Destroy (child);
+				Destroy (preview);
 			}
 
-			var children2 = GameObject.FindGameObjectsWithTag ("ObjectiveToggle");
+			var toggles = GameObject.FindGameObjectsWithTag ("ObjectiveToggle");
 
-			foreach (GameObject child in children2)
+			foreach (GameObject toggle in toggles)
 			{
-				Destroy (child);
+				Destroy (toggle);
 			}				
 
 			var folderRect = levelMap.GetComponent<RectTransform> ();
@@ -962,11 +962,11 @@ public class MenuCampaign : MonoBehaviour
 				instance.GetComponent<Image> ().color = levelColor[currentLevel] [(int)pos.z];
 			}
 
-			int yy = 0;
+			int row = 0;
 
-			foreach (string pos in levelObj[currentLevel])
+			foreach (string objective in levelObj[currentLevel])
 			{
-				if (string.Compare(pos, "#Description not available#") != 0)
+				if (string.Compare(objective, "#Description not available#") != 0)
 				{
 					var instance = Instantiate (objectiveTogglePrefab);
 
@@ -976,13 +976,13 @@ public class MenuCampaign : MonoBehaviour
 
 					// Objectives stack downward 25 units apart from the top of the panel. Example:
 					// sizeDelta.y 100 gives 100, 75, 50.
-					instanceRect.localPosition = new Vector3 (0f, levelObjectives.sizeDelta.y - 25 * yy, 0f);
+					instanceRect.localPosition = new Vector3 (0f, levelObjectives.sizeDelta.y - 25 * row, 0f);
 
 					var instanceText = instance.GetComponentInChildren<Text>();
 
-					instanceText.text = pos;
+					instanceText.text = objective;
 
-					yy++;
+					row++;
 				}
 			}
 		}
