@@ -468,12 +468,12 @@ public partial class PanelEditor : MonoBehaviour
             // hint instead.
             if (placingStarLaneStart != placingStarLaneEnd)
             {
-                int starLane1 = placingStarLaneStart;
-                int starLane2 = placingStarLaneEnd;
+                int star1 = placingStarLaneStart;
+                int star2 = placingStarLaneEnd;
                 bool exists = false;
                 for (int i = 0; i < 10; i++)
                 {
-                    if (game.starLanePaths[starLane1, i] == starLane2)
+                    if (game.starLanePaths[star1, i] == star2)
                     {
                         exists = true;
                     }
@@ -485,63 +485,63 @@ public partial class PanelEditor : MonoBehaviour
                     // alone shows whether the row is full.
                     for (int i = 0; i < 10; i++)
                     {
-                        if (game.starLanePaths[starLane1, i] == starLane2)
+                        if (game.starLanePaths[star1, i] == star2)
                         {
                             for (int j = i; j < 9; j++)
                             {
-                                game.starLanePaths[starLane1, j] = game.starLanePaths[starLane1, j + 1];
+                                game.starLanePaths[star1, j] = game.starLanePaths[star1, j + 1];
                             }
-                            game.starLanePaths[starLane1, 9] = -1;
+                            game.starLanePaths[star1, 9] = -1;
                         }
-                        if (game.starLanePaths[starLane2, i] == starLane1)
+                        if (game.starLanePaths[star2, i] == star1)
                         {
                             for (int j = i; j < 9; j++)
                             {
-                                game.starLanePaths[starLane2, j] = game.starLanePaths[starLane2, j + 1];
+                                game.starLanePaths[star2, j] = game.starLanePaths[star2, j + 1];
                             }
-                            game.starLanePaths[starLane2, 9] = -1;
+                            game.starLanePaths[star2, 9] = -1;
                         }
                     }
                     // A star whose target was the removed neighbour is left with no target, -1.
-                    if (game.starTarget[starLane1] == starLane2)
+                    if (game.starTarget[star1] == star2)
                     {
-                        game.starTarget[starLane1] = -1;
+                        game.starTarget[star1] = -1;
                     }
-                    if (game.starTarget[starLane2] == starLane1)
+                    if (game.starTarget[star2] == star1)
                     {
-                        game.starTarget[starLane2] = -1;
+                        game.starTarget[star2] = -1;
                     }
                     // Every lane object joining the two stars, in either direction, is destroyed
                     // along with its two wormholes.
                     GameObject[] starLaneObjects = GameObject.FindGameObjectsWithTag("StarLane");
                     foreach (GameObject x in starLaneObjects)
                     {
-                        StarLane h = x.GetComponent<StarLane>();
-                        if (h.star1 == starLane1 && h.star2 == starLane2 || h.star1 == starLane2 && h.star2 == starLane1)
+                        StarLane lane = x.GetComponent<StarLane>();
+                        if (lane.star1 == star1 && lane.star2 == star2 || lane.star1 == star2 && lane.star2 == star1)
                         {
-                            Destroy(h.wormhole1);
-                            Destroy(h.wormhole2);
+                            Destroy(lane.wormhole1);
+                            Destroy(lane.wormhole2);
                             Destroy(x);
                         }
                     }
                     game.mapFinalizer.Finalizer();
                     AddMessage("Star lane removed between " + game.stars[placingStarLaneStart].starName + " and " + game.stars[placingStarLaneEnd].starName);
                 }
-                else if (game.starLanePaths[starLane1, 9] != -1)
+                else if (game.starLanePaths[star1, 9] != -1)
                 {
-                    AddMessage("Star system " + game.stars[starLane1].starName + " cannot have more than 10 star lanes connected");
+                    AddMessage("Star system " + game.stars[star1].starName + " cannot have more than 10 star lanes connected");
                 }
-                else if (game.starLanePaths[starLane2, 9] != -1)
+                else if (game.starLanePaths[star2, 9] != -1)
                 {
-                    AddMessage("Star system " + game.stars[starLane2].starName + " cannot have more than 10 star lanes connected");
+                    AddMessage("Star system " + game.stars[star2].starName + " cannot have more than 10 star lanes connected");
                 }
-                else if (!game.mapGenerator.StarsCanConnect(starLane1, starLane2, false))
+                else if (!game.mapGenerator.StarsCanConnect(star1, star2, false))
                 {
                     AddMessage("Placing a star lane here would overlap another star system");
                 }
                 else
                 {
-                    game.mapGenerator.AddStarLane(starLane1, starLane2);
+                    game.mapGenerator.AddStarLane(star1, star2);
                     game.mapFinalizer.Finalizer();
                     game.cameraController.zoomChanged = true;
                     AddMessage("Star lane added between " + game.stars[placingStarLaneStart].starName + " and " + game.stars[placingStarLaneEnd].starName);
@@ -648,50 +648,50 @@ public partial class PanelEditor : MonoBehaviour
                     {
                         if (game.elementVarType[currentElementID][i] == focusType && game.elementVarIndex[currentElementID][i] == focusIndex)
                         {
-                            int i2 = -1;
+                            int next = -1;
                             if (!shift)
                             {
                                 if (i == game.elementVarType[currentElementID].Count - 1)
                                 {
-                                    i2 = 0;
+                                    next = 0;
                                 }
                                 else
                                 {
-                                    i2 = i + 1;
+                                    next = i + 1;
                                 }
                             }
                             else
                             {
                                 if (i == 0)
                                 {
-                                    i2 = game.elementVarType[currentElementID].Count - 1;
+                                    next = game.elementVarType[currentElementID].Count - 1;
                                 }
                                 else
                                 {
-                                    i2 = i - 1;
+                                    next = i - 1;
                                 }
                             }
-                            if (game.elementVarType[currentElementID][i2] == "I")
+                            if (game.elementVarType[currentElementID][next] == "I")
                             {
-                                varInt[game.elementVarIndex[currentElementID][i2]].ActivateInputField();
+                                varInt[game.elementVarIndex[currentElementID][next]].ActivateInputField();
                             }
-                            else if (game.elementVarType[currentElementID][i2] == "F")
+                            else if (game.elementVarType[currentElementID][next] == "F")
                             {
-                                varFloat[game.elementVarIndex[currentElementID][i2]].ActivateInputField();
+                                varFloat[game.elementVarIndex[currentElementID][next]].ActivateInputField();
                             }
-                            else if (game.elementVarType[currentElementID][i2] == "S")
+                            else if (game.elementVarType[currentElementID][next] == "S")
                             {
-                                varString[game.elementVarIndex[currentElementID][i2]].ActivateInputField();
+                                varString[game.elementVarIndex[currentElementID][next]].ActivateInputField();
                             }
-                            else if (game.elementVarType[currentElementID][i2] == "V" && !shift)
+                            else if (game.elementVarType[currentElementID][next] == "V" && !shift)
                             {
                                 // Moving forward lands on a vector's X field, and moving backward
                                 // lands on its Y field.
-                                varVector2X[game.elementVarIndex[currentElementID][i2]].ActivateInputField();
+                                varVector2X[game.elementVarIndex[currentElementID][next]].ActivateInputField();
                             }
-                            else if (game.elementVarType[currentElementID][i2] == "V" && shift)
+                            else if (game.elementVarType[currentElementID][next] == "V" && shift)
                             {
-                                varVector2Y[game.elementVarIndex[currentElementID][i2]].ActivateInputField();
+                                varVector2Y[game.elementVarIndex[currentElementID][next]].ActivateInputField();
                             }
                         }
                     }
@@ -840,7 +840,7 @@ public partial class PanelEditor : MonoBehaviour
     public void UpdateStar()
     {
         errorTimer = 0;
-        bool failbackUpdate = false;
+        bool rollBack = false;
         StarPoint s = game.stars[i];
         string oldStarName = s.starName;
         int oldPlayer = s.player;
@@ -873,13 +873,13 @@ public partial class PanelEditor : MonoBehaviour
                 if (s.player != 0)
                 {
                     AddMessage("Cannot change ownership setting unless the star is neutral");
-                    failbackUpdate = true;
+                    rollBack = true;
                 }
             }
         }
         // A non-empty CheckValidity() result or a refused ownership edit rolls back every star
         // field, including the derived diameter and magnitude.
-        if (CheckValidity() != string.Empty || failbackUpdate == true)
+        if (CheckValidity() != string.Empty || rollBack == true)
         {
             s.starName = oldStarName;
             s.player = oldPlayer;
