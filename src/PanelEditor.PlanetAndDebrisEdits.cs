@@ -9,7 +9,7 @@ public partial class PanelEditor : MonoBehaviour {
 		errorTimer = 0;
 		
 		// this.i is saved because the DestroyModule and DestroyDebris calls below take their
-		// target from this.i. It is set back at 136 and 372 so the panel still points at this
+		// target from this.i. It is set back after those calls so the panel still points at this
 		// planet.
 		int iTemp = this.i;
 		PlanetPoint pTemp = this.game.planets[this.i];
@@ -20,7 +20,7 @@ public partial class PanelEditor : MonoBehaviour {
 		bool destroyedPrevious = pTemp.destroyed;
 		
 		// The stored bonus is turned into slider units so it can be compared with the slider.
-		// Supply is x5 and the others x10, e.g. bonusMetal 0.3 gives 3. The divisions at 282-307
+		// Supply is x5 and the others x10, e.g. bonusMetal 0.3 gives 3. The divisions further down
 		// reverse this.
 		int bonusTypePrevious = pTemp.bonusType;
 		float bonusAmountPrevious = 0;
@@ -122,7 +122,7 @@ public partial class PanelEditor : MonoBehaviour {
 			}
 			
 			// Modules and connectors are moved to folderPlanets before the planet is rescaled, so
-			// the scale change does not stretch them. They are parented again at 150-165 once they
+			// the scale change does not stretch them. They are parented again below once they
 			// are placed.
 			for (int iModule = pTemp.moduleIndexStart; iModule <= pTemp.moduleIndexEnd; iModule++) {
 				
@@ -198,7 +198,7 @@ public partial class PanelEditor : MonoBehaviour {
 		}
 		
 		// Module contributions to player totals are taken off here using the old bonus, and put
-		// back at 311 after UpdateStats, so the totals follow the new bonus. Both loops must cover
+		// back below after UpdateStats, so the totals follow the new bonus. Both loops must cover
 		// the same cases, or the totals drift on every bonus edit.
 		if (bonusTypePrevious != this.planetBonusType.value || bonusAmountPrevious != this.planetBonusAmount.value) {
 			
@@ -725,8 +725,8 @@ public partial class PanelEditor : MonoBehaviour {
 		
 		errorTimer = 0;
 		
-		int firstIndex = -1;
-		int ringMod = 0;
+		int lastDebriID = -1;
+		int ring = 0;
 		int objectType = 0;
 		int objectID = 0;
 		
@@ -746,8 +746,8 @@ public partial class PanelEditor : MonoBehaviour {
 			
 			// These are overwritten on every pass, so they come from the last selected debris.
 			// With an empty selection count stays 0 and metalAverage becomes NaN.
-			firstIndex = dTemp.debriID;
-			ringMod = dTemp.ring;
+			lastDebriID = dTemp.debriID;
+			ring = dTemp.ring;
 			objectType = dTemp.orbitType;
 			objectID = dTemp.orbitObjectID;
 			
@@ -819,7 +819,7 @@ public partial class PanelEditor : MonoBehaviour {
 			
 		} else if (this.ringAsteroids.value < count) {
 			
-			int level = count - (int)this.ringAsteroids.value;
+			int asteroidsToRemove = count - (int)this.ringAsteroids.value;
 			List <int> debriList = new List<int>();
 			
 			foreach (int debriIndex in this.game.selectionList) {
@@ -827,14 +827,14 @@ public partial class PanelEditor : MonoBehaviour {
 				debriList.Add( debriIndex);
 			}
 			
-			while (level > 0) {
+			while (asteroidsToRemove > 0) {
 				
 				int debriIndex = Random.Range( 0, debriList.Count);
 				
 				this.game.debris[debriList[debriIndex]].DestroyDebri();
 				debriList.RemoveAt( debriIndex);
 				 
-				level --;
+				asteroidsToRemove --;
 			}
 			
 			// A surviving asteroid is selected again so the panel reflects the smaller ring.
@@ -843,10 +843,10 @@ public partial class PanelEditor : MonoBehaviour {
 			
 		} else if (this.ringAsteroids.value > count) {
 			
-			int level = (int)this.ringAsteroids.value - count;
+			int asteroidsToAdd = (int)this.ringAsteroids.value - count;
 			int innerLoops = 0;
 			
-			while (level > 0 && innerLoops < 10000) {
+			while (asteroidsToAdd > 0 && innerLoops < 10000) {
 				
 				innerLoops ++;
 				
@@ -856,7 +856,7 @@ public partial class PanelEditor : MonoBehaviour {
 					
 					// A planet ring takes its star from the planet. Metal is drawn from 0.25 to 1
 					// times the largest metal in the ring.
-					this.CreateDebri( 0, this.game.planets[objectID].starNumber, 2, objectID, orbitDistance, Random.Range( -this.ringOrbitSpeed.value, this.ringOrbitSpeed.value), Random.Range( 0, 2 * Mathf.PI), Random.Range( -this.ringRotationSpeed.value, this.ringRotationSpeed.value), Random.Range( metalMax * 0.25f, metalMax), ringMod);
+					this.CreateDebri( 0, this.game.planets[objectID].starNumber, 2, objectID, orbitDistance, Random.Range( -this.ringOrbitSpeed.value, this.ringOrbitSpeed.value), Random.Range( 0, 2 * Mathf.PI), Random.Range( -this.ringRotationSpeed.value, this.ringRotationSpeed.value), Random.Range( metalMax * 0.25f, metalMax), ring);
 					count --;
 				}
 				
@@ -864,14 +864,14 @@ public partial class PanelEditor : MonoBehaviour {
 					
 					float orbitDistance = Random.Range( orbitDistanceMin, orbitDistanceMax);
 					
-					this.CreateDebri( 0, objectID, 1, objectID, orbitDistance, Random.Range( -this.ringOrbitSpeed.value, this.ringOrbitSpeed.value), Random.Range( 0, 2 * Mathf.PI), Random.Range( -this.ringRotationSpeed.value, this.ringRotationSpeed.value), Random.Range( metalMax * 0.25f, metalMax), ringMod);
+					this.CreateDebri( 0, objectID, 1, objectID, orbitDistance, Random.Range( -this.ringOrbitSpeed.value, this.ringOrbitSpeed.value), Random.Range( 0, 2 * Mathf.PI), Random.Range( -this.ringRotationSpeed.value, this.ringRotationSpeed.value), Random.Range( metalMax * 0.25f, metalMax), ring);
 					count --;
 				}
 				
-				level --;
+				asteroidsToAdd --;
 			}
 			
-			this.i = firstIndex;
+			this.i = lastDebriID;
 			this.SelectAsteroidRing();
 			
 		} else if (thickness != this.ringThickness.value) {
