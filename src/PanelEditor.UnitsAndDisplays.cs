@@ -7,19 +7,19 @@ public partial class PanelEditor : MonoBehaviour
     {
         // Each aggregate uses -1 for "no selected unit contributed" and -2 for "selected units
         // disagree"; only values above -1 are real.
-        int unitType2 = -1, player = game.selectionPlayer;
+        int type = -1, player = game.selectionPlayer;
         float health = -1, shield = -1, rotation = -1;
         int behavior = -1, formation = -1;
         float abilityCooldown = -1;
-        foreach (int num in game.selectionList)
+        foreach (int unitID in game.selectionList)
         {
-            Unit unit = game.playerUnits[player, num];
+            Unit unit = game.playerUnits[player, unitID];
             // Entries of type 0 are skipped by every aggregate, and the type dropdown below has no
             // entry for type 0.
             if (unit.unitType != 0)
             {
-                if (unitType2 == -1) { unitType2 = unit.unitType; }
-                else if (unitType2 > -1 && unitType2 != unit.unitType) { unitType2 = -2; }
+                if (type == -1) { type = unit.unitType; }
+                else if (type > -1 && type != unit.unitType) { type = -2; }
                 // Health is kept as a whole percent, e.g. 45 of 60 gives 75, so units count as
                 // equal when their floored percents match.
                 if (health == -1) { health = Mathf.FloorToInt(100 * unit.health / unit.healthMax); }
@@ -56,7 +56,7 @@ public partial class PanelEditor : MonoBehaviour
         for (int i = 1; i < game.unitName.Length; i++) { options.Add(game.unitName[i]); }
         unitType.AddOptions(options);
         unitType.Hide();
-        SetDropdownValue(unitType, unitType2 > -1 ? unitType2 - 1 : 0);
+        SetDropdownValue(unitType, type > -1 ? type - 1 : 0);
         SetDropdownValue(unitPlayer, player);
         unitPlayer.Hide();
         unitLabelHealth.text = "Health: " + (health > -1 ? Mathf.FloorToInt(health).ToString() + "%" : "--");
@@ -80,17 +80,17 @@ public partial class PanelEditor : MonoBehaviour
     {
         // Rebuilds the same aggregates as UpdateUnitDisplay so each widget can be compared with
         // the value it was last set to.
-        int unitType2 = -1, player = game.selectionPlayer;
+        int type = -1, player = game.selectionPlayer;
         float health = -1, shield = -1, rotation = -1;
         int behavior = -1, formation = -1;
         float abilityCooldown = -1;
-        foreach (int num in game.selectionList)
+        foreach (int unitID in game.selectionList)
         {
-            Unit unit = game.playerUnits[player, num];
+            Unit unit = game.playerUnits[player, unitID];
             if (unit.unitType != 0)
             {
-                if (unitType2 == -1) { unitType2 = unit.unitType; }
-                else if (unitType2 > -1 && unitType2 != unit.unitType) { unitType2 = -2; }
+                if (type == -1) { type = unit.unitType; }
+                else if (type > -1 && type != unit.unitType) { type = -2; }
                 if (health == -1) { health = Mathf.FloorToInt(100 * unit.health / unit.healthMax); }
                 else if (health > -1 && Mathf.FloorToInt(health) != Mathf.FloorToInt(100 * unit.health / unit.healthMax)) { health = -2; }
                 if (unit.shieldRadius > 0)
@@ -116,30 +116,30 @@ public partial class PanelEditor : MonoBehaviour
         }
         // The else-if chain applies only the first control found to differ. A mixed type compares
         // as 1, which matches the index 0 the display set, so no change is seen.
-        if ((unitType2 > -1 ? unitType2 : 1) != unitType.value + 1)
+        if ((type > -1 ? type : 1) != unitType.value + 1)
         {
             // Iterating a copy keeps the loop independent of selectionList while units are
             // destroyed and recreated; duplicates also drop out.
             HashSet<int> changedUnits = new HashSet<int> { };
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                changedUnits.Add(num);
+                changedUnits.Add(unitID);
             }
-            foreach (int num in changedUnits)
+            foreach (int unitID in changedUnits)
             {
                 // All state is captured before DestroyUnit, since the new unit is built from these
                 // copies.
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 Vector3 centerPoint = unit.transform.position;
-                Quaternion rotation2 = unit.transform.rotation;
+                Quaternion oldRotation = unit.transform.rotation;
                 int starNum = unit.starNumber;
                 int unitNum = unit.unitID;
                 bool isInStarLane = unit.inStarLane;
                 Vector3 centerPoint2 = unit.centerPoint;
-                float rotation3 = unit.rotation;
+                float oldHeading = unit.rotation;
                 // Health is carried as a fraction so the new type keeps the same proportion, e.g.
                 // 30/60 = 0.5 becomes 100 with a max of 200.
-                float health2 = unit.health / unit.healthMax;
+                float healthFraction = unit.health / unit.healthMax;
                 float weaponCooldown = unit.weaponCooldownRemaining;
                 int targetType = unit.targetType;
                 int targetUnit = unit.targetID;
@@ -149,60 +149,60 @@ public partial class PanelEditor : MonoBehaviour
                 float targetProximity = unit.targetProximity;
                 bool targetSpecific = unit.targetSpecific;
                 int refineryNumber = unit.refineryID;
-                float metal2 = unit.metal;
+                float oldMetal = unit.metal;
                 bool shieldActive = unit.shieldActive;
                 Vector2 velocity = unit.velocity;
                 float stunTime = unit.stunTime;
-                int behavior2 = unit.behavior;
-                int formation2 = unit.formation;
+                int oldBehavior = unit.behavior;
+                int oldFormation = unit.formation;
                 float abilityCooldownRemaining = unit.abilityCooldownRemaining;
                 List<Vector3> moveTargets = new List<Vector3> { };
-                foreach (Vector3 vector3 in unit.targetList)
+                foreach (Vector3 target in unit.targetList)
                 {
-                    moveTargets.Add(vector3);
+                    moveTargets.Add(target);
                 }
                 unit.DestroyUnit(false, false);
                 // Prefab index is dropdown index + 1, the same offset as the options list.
-                GameObject clone = Instantiate(game.prefabUnit[unitType.value + 1], centerPoint, rotation2) as GameObject;
-                Unit cloneNav = clone.GetComponent<Unit>();
-                cloneNav.game = game;
-                cloneNav.player = player;
-                cloneNav.starNumber = starNum;
-                cloneNav.unitID = unitNum;
-                cloneNav.alive = true;
-                cloneNav.centerPoint = centerPoint2;
-                cloneNav.rotation = rotation3;
-                cloneNav.health = health2 * game.unitHealthMax[unitType.value + 1];
-                cloneNav.weaponCooldownRemaining = weaponCooldown;
-                cloneNav.targetType = targetType;
-                cloneNav.targetID = targetUnit;
-                cloneNav.targetPlayer = targetOwner;
-                cloneNav.targetCoords = targetCoords;
-                cloneNav.targetCoordsLastMove = lastTargetPosition;
-                cloneNav.inStarLane = isInStarLane;
-                cloneNav.targetProximity = targetProximity;
-                cloneNav.targetSpecific = targetSpecific;
-                cloneNav.refineryID = refineryNumber;
-                cloneNav.metal = metal2;
-                cloneNav.shieldActive = shieldActive;
-                cloneNav.shieldHealth = game.unitShieldHealthMax[unitType.value + 1];
-                cloneNav.velocity = velocity;
-                cloneNav.stunTime = stunTime;
-                foreach (Vector3 vector3 in moveTargets)
+                GameObject clone = Instantiate(game.prefabUnit[unitType.value + 1], centerPoint, oldRotation) as GameObject;
+                Unit newUnit = clone.GetComponent<Unit>();
+                newUnit.game = game;
+                newUnit.player = player;
+                newUnit.starNumber = starNum;
+                newUnit.unitID = unitNum;
+                newUnit.alive = true;
+                newUnit.centerPoint = centerPoint2;
+                newUnit.rotation = oldHeading;
+                newUnit.health = healthFraction * game.unitHealthMax[unitType.value + 1];
+                newUnit.weaponCooldownRemaining = weaponCooldown;
+                newUnit.targetType = targetType;
+                newUnit.targetID = targetUnit;
+                newUnit.targetPlayer = targetOwner;
+                newUnit.targetCoords = targetCoords;
+                newUnit.targetCoordsLastMove = lastTargetPosition;
+                newUnit.inStarLane = isInStarLane;
+                newUnit.targetProximity = targetProximity;
+                newUnit.targetSpecific = targetSpecific;
+                newUnit.refineryID = refineryNumber;
+                newUnit.metal = oldMetal;
+                newUnit.shieldActive = shieldActive;
+                newUnit.shieldHealth = game.unitShieldHealthMax[unitType.value + 1];
+                newUnit.velocity = velocity;
+                newUnit.stunTime = stunTime;
+                foreach (Vector3 target in moveTargets)
                 {
-                    cloneNav.targetList.Add(vector3);
+                    newUnit.targetList.Add(target);
                 }
-                cloneNav.transform.position = cloneNav.centerPoint;
+                newUnit.transform.position = newUnit.centerPoint;
                 // 57.29578 is 180/π. The -90 undoes the +90 added when heading is read back from
                 // the transform: a heading of π/2 gives z = 0.
-                cloneNav.transform.eulerAngles = new Vector3(0, 0, (cloneNav.rotation * 57.29578f) - 90);
-                cloneNav.behavior = behavior2;
-                cloneNav.formation = formation2;
-                cloneNav.abilityCooldownRemaining = abilityCooldownRemaining;
+                newUnit.transform.eulerAngles = new Vector3(0, 0, (newUnit.rotation * 57.29578f) - 90);
+                newUnit.behavior = oldBehavior;
+                newUnit.formation = oldFormation;
+                newUnit.abilityCooldownRemaining = abilityCooldownRemaining;
                 // The new unit takes the old slot and unitID, so lookups by player and ID reach
                 // it.
                 game.playerUnitActive[player, unitNum] = true;
-                game.playerUnits[player, unitNum] = cloneNav;
+                game.playerUnits[player, unitNum] = newUnit;
                 game.playerUnitCount[player]++;
                 // Units in a lane are listed as inbound to their star; others are listed as
                 // present.
@@ -223,13 +223,13 @@ public partial class PanelEditor : MonoBehaviour
                 }
                 // Command supply is counted only for units inside a system, not for those in a
                 // lane.
-                if (!isInStarLane) { game.starPlayerCommand[starNum, player] += game.unitSupply[cloneNav.unitType]; }
+                if (!isInStarLane) { game.starPlayerCommand[starNum, player] += game.unitSupply[newUnit.unitType]; }
                 // The slot now holds the new unit, so these calls act on it, not on the destroyed
                 // one.
-                unit = game.playerUnits[player, num];
+                unit = game.playerUnits[player, unitID];
                 unit.AddSelectionBox();
                 unit.UpdateStats();
-                unit.unitSupply = game.unitSupply[cloneNav.unitType];
+                unit.unitSupply = game.unitSupply[newUnit.unitType];
             }
             // AI stats are refreshed once, after all replacements.
             game.gameAI.UpdateStats();
@@ -237,9 +237,9 @@ public partial class PanelEditor : MonoBehaviour
         else if (player != unitPlayer.value)
         {
             HashSet<int> changedUnits = new HashSet<int> { };
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 if (unit.unitType != 0)
                 {
                     // The selection is moved to the new owner because selectionList is read
@@ -253,15 +253,15 @@ public partial class PanelEditor : MonoBehaviour
             {
                 game.selectionPlayer = unitPlayer.value;
                 game.selectionList.Clear();
-                foreach (int num in changedUnits) { game.selectionList.Add(num); }
+                foreach (int unitID in changedUnits) { game.selectionList.Add(unitID); }
             }
 
         }
         else if ((health > -1 ? health : 1) != unitHealth.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 if (unit.unitType != 0)
                 {
                     // The slider is a percent 0..100: 40 with a max of 250 gives 100.
@@ -279,9 +279,9 @@ public partial class PanelEditor : MonoBehaviour
         }
         else if ((shield > -1 ? shield : 0) != unitShield.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 // Only units with a shield radius are touched, the same filter the display uses.
                 if (unit.shieldRadius > 0)
                 {
@@ -292,9 +292,9 @@ public partial class PanelEditor : MonoBehaviour
         }
         else if ((rotation > -1 ? rotation : 0) != unitRotation.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 if (unit.unitType != 0)
                 {
                     if (unit.inStarLane)
@@ -317,25 +317,25 @@ public partial class PanelEditor : MonoBehaviour
         }
         else if ((behavior > -1 ? behavior : 0) != unitBehavior.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 if (unit.unitType != 0) { unit.behavior = unitBehavior.value; }
             }
         }
         else if ((formation > -1 ? formation : 0) != unitFormation.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 if (unit.unitType != 0) { unit.formation = unitFormation.value; }
             }
         }
         else if ((abilityCooldown > -1 ? 1 - abilityCooldown : 0) != unitAbilityCooldown.value)
         {
-            foreach (int num in game.selectionList)
+            foreach (int unitID in game.selectionList)
             {
-                Unit unit = game.playerUnits[player, num];
+                Unit unit = game.playerUnits[player, unitID];
                 // The slider is readiness, so remaining = (1 - value) × cooldown: 0.75 with a
                 // cooldown of 12 leaves 3.
                 if (unit.unitType != 0 && unit.ability > 0) { unit.abilityCooldownRemaining = (1 - unitAbilityCooldown.value) * unit.abilityCooldown; }
@@ -387,9 +387,9 @@ public partial class PanelEditor : MonoBehaviour
         int asteroids = 0;
         // Starts far above any orbit distance so the first asteroid sets the minimum.
         float distanceMin = 100000000000, distanceMax = 0;
-        foreach (int num in game.selectionList)
+        foreach (int debriIndex in game.selectionList)
         {
-            Debris asteroid = game.debris[num];
+            Debris asteroid = game.debris[debriIndex];
             ring = asteroid.ring;
             orbitType = asteroid.orbitType;
             starNumber = asteroid.starNumber;
@@ -407,16 +407,16 @@ public partial class PanelEditor : MonoBehaviour
         orbitDistance = (distanceMax + distanceMin) / 2;
         // Metal is the average per asteroid, so at least one asteroid must be selected.
         metal /= asteroids;
-        float thickness2 = 0;
-        if (orbitDistance - distanceMin > thickness2) { thickness2 = orbitDistance - distanceMin; }
-        if (distanceMax - orbitDistance > thickness2) { thickness2 = distanceMax - orbitDistance; }
+        float thickness = 0;
+        if (orbitDistance - distanceMin > thickness) { thickness = orbitDistance - distanceMin; }
+        if (distanceMax - orbitDistance > thickness) { thickness = distanceMax - orbitDistance; }
         ringLabelID.text = "Ring ID: " + ring;
         ringLabelOrbitDistance.text = "Orbit Distance: " + orbitDistance;
         ringLabelOrbitSpeed.text = "Orbit Speed: " + orbitSpeed;
         ringLabelRotationSpeed.text = "Rotation Speed: " + rotationSpeed;
         ringLabelMetal.text = "Metal: " + Mathf.RoundToInt(metal);
         ringLabelAsteroids.text = "Asteroids: " + asteroids;
-        ringLabelThickness.text = "Thickness: " + thickness2;
+        ringLabelThickness.text = "Thickness: " + thickness;
         // Orbit type 1 is limited by the star's system size; other types are limited to 40.
         ringOrbitDistance.maxValue = orbitType == 1 ? game.stars[starNumber].systemSize : 40;
         ringOrbitDistance.value = orbitDistance;
@@ -427,7 +427,7 @@ public partial class PanelEditor : MonoBehaviour
         ringMetal.value = metal;
         ringAsteroids.maxValue = orbitType == 1 ? 1000 : 200;
         ringAsteroids.value = asteroids;
-        ringThickness.value = thickness2;
+        ringThickness.value = thickness;
     }
     public void UpdateDebrisDisplay()
     {
@@ -547,10 +547,10 @@ public partial class PanelEditor : MonoBehaviour
             for (int j = 0; j < 10; j++)
             {
                 // Each star has up to 10 lane slots; -1 is empty, and links to itself are ignored.
-                int num = game.starLanePaths[i, j];
-                if (num != -1 && i != num)
+                int targetStar = game.starLanePaths[i, j];
+                if (targetStar != -1 && i != targetStar)
                 {
-                    if (!game.mapGenerator.StarsCanConnect(i, num, true))
+                    if (!game.mapGenerator.StarsCanConnect(i, targetStar, true))
                     {
                         message = "Changing Star system would cause a star lane to go through a star system";
                     }
