@@ -675,10 +675,10 @@ public partial class PanelEditor : MonoBehaviour {
 			return;
 		}
 		foreach(int p in game.starPlanetsList[nearestStarSystem.starNumber]){
-			float j = Vector2.Distance(position2,game.planets[p].centerPoint2);
+			float planetDistance = Vector2.Distance(position2,game.planets[p].centerPoint2);
 			// Planets need twice planetSpacing between surfaces. p != c skips the slot being
 			// created.
-			if(j - planetSize - game.planets[p].planetRadius < planetSpacing * 2 && p != c){
+			if(planetDistance - planetSize - game.planets[p].planetRadius < planetSpacing * 2 && p != c){
 				AddMessage ("Planet would be too close to another planet");
 				i = o;
 				return;

@@ -12,9 +12,9 @@ public partial class PanelEditor : MonoBehaviour
         {
             // The target is read from i when the action is confirmed, not when it is asked for, so
             // i must still point at the same module until the player answers.
-            int starChosen = i;
-            if (game.moduleActive[starChosen])
-                game.modules[starChosen].DestroyModule(true, false);
+            int moduleChosen = i;
+            if (game.moduleActive[moduleChosen])
+                game.modules[moduleChosen].DestroyModule(true, false);
             game.gameAI.UpdateStats();
             game.UpdateResourceDisplay();
             game.UpdateDisplay();
@@ -817,7 +817,7 @@ public partial class PanelEditor : MonoBehaviour
     /// </summary>
     public void UpdateUnitPosition(Vector3 position3)
     {
-        int id = 0;
+        int unitCount = 0;
         Vector2 unitCenterPoint2 = Vector2.zero;
         int s = -1;
 
@@ -838,9 +838,9 @@ public partial class PanelEditor : MonoBehaviour
                 return;
             }
             unitCenterPoint2 += unit.centerPoint2;
-            id++;
+            unitCount++;
         }
-        unitCenterPoint2 /= id;
+        unitCenterPoint2 /= unitCount;
 
         Vector2 position2 = new Vector2(position3.x, position3.y);
         Vector2 diff = position2 - unitCenterPoint2;
