@@ -238,7 +238,7 @@ public partial class PanelEditor : MonoBehaviour
             {
                 // There are up to ten labels, but each label j points through elementVarIndex at
                 // one of five slots per value type. So varInt and the other fields are indexed by
-                // y2, not by j.
+                // slot, not by j.
                 if (j < game.elementVarName[currentElementID].Count)
                 {
                     elementVariableLabel[j].gameObject.SetActive(true);
@@ -247,67 +247,67 @@ public partial class PanelEditor : MonoBehaviour
                     // below the label's y.
                     y -= 20f;
                     elementVariableLabel[j].rectTransform.localPosition = new Vector3(elementVariableLabel[j].rectTransform.anchoredPosition.x, y, 0);
-                    var y2 = game.elementVarIndex[currentElementID][j];
-                    var s = game.elementVarType[currentElementID][j];
+                    var slot = game.elementVarIndex[currentElementID][j];
+                    var varType = game.elementVarType[currentElementID][j];
                     var element = game.events[currentEvent].elements[currentElement];
-                    if (s == "I")
+                    if (varType == "I")
                     {
-                        if (!varInt[y2].gameObject.activeSelf)
+                        if (!varInt[slot].gameObject.activeSelf)
                         {
-                            varInt[y2].gameObject.SetActive(true);
+                            varInt[slot].gameObject.SetActive(true);
                         }
-                        varInt[y2].GetComponent<RectTransform>().localPosition = new Vector3(varInt[y2].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
-                        varInt[y2].text = element.vInt[y2].ToString();
+                        varInt[slot].GetComponent<RectTransform>().localPosition = new Vector3(varInt[slot].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
+                        varInt[slot].text = element.vInt[slot].ToString();
                     }
-                    else if (s == "F")
+                    else if (varType == "F")
                     {
-                        if (!varFloat[y2].gameObject.activeSelf)
+                        if (!varFloat[slot].gameObject.activeSelf)
                         {
-                            varFloat[y2].gameObject.SetActive(true);
+                            varFloat[slot].gameObject.SetActive(true);
                         }
-                        varFloat[y2].GetComponent<RectTransform>().localPosition = new Vector3(varFloat[y2].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
-                        varFloat[y2].text = element.vFloat[y2].ToString();
+                        varFloat[slot].GetComponent<RectTransform>().localPosition = new Vector3(varFloat[slot].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
+                        varFloat[slot].text = element.vFloat[slot].ToString();
                     }
-                    else if (s == "S")
+                    else if (varType == "S")
                     {
-                        if (!varString[y2].gameObject.activeSelf)
+                        if (!varString[slot].gameObject.activeSelf)
                         {
-                            varString[y2].gameObject.SetActive(true);
+                            varString[slot].gameObject.SetActive(true);
                         }
-                        varString[y2].GetComponent<RectTransform>().localPosition = new Vector3(varString[y2].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
-                        varString[y2].text = element.vString[y2];
+                        varString[slot].GetComponent<RectTransform>().localPosition = new Vector3(varString[slot].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
+                        varString[slot].text = element.vString[slot];
                         if (elementVariableLabel[j].text.Equals("Message")) // For a message, make the textarea a lot bigger than normal
                         {
-                            varString[y2].GetComponent<RectTransform>().sizeDelta = new Vector2(575f, 260f);
-                            varString[y2].textComponent.GetComponent<RectTransform>().sizeDelta = new Vector2(1090f, 520f);
+                            varString[slot].GetComponent<RectTransform>().sizeDelta = new Vector2(575f, 260f);
+                            varString[slot].textComponent.GetComponent<RectTransform>().sizeDelta = new Vector2(1090f, 520f);
                             // The taller message box pushes every following label down by an extra
                             // 110.
                             y -= 110f;
                         }
                         else // Otherwise just put it back to normal
                         {
-                            varString[y2].GetComponent<RectTransform>().sizeDelta = new Vector2(315f, 54f);
-                            varString[y2].textComponent.GetComponent<RectTransform>().sizeDelta = new Vector2(560f, 100f);
+                            varString[slot].GetComponent<RectTransform>().sizeDelta = new Vector2(315f, 54f);
+                            varString[slot].textComponent.GetComponent<RectTransform>().sizeDelta = new Vector2(560f, 100f);
                         }
                     }
-                    else if (s == "V")
+                    else if (varType == "V")
                     {
-                        if (!varVector2[y2].gameObject.activeSelf)
+                        if (!varVector2[slot].gameObject.activeSelf)
                         {
-                            varVector2[y2].gameObject.SetActive(true);
+                            varVector2[slot].gameObject.SetActive(true);
                         }
-                        varVector2[y2].GetComponent<RectTransform>().localPosition = new Vector3(varVector2[y2].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
-                        varVector2X[y2].text = element.vVector2[y2].x.ToString();
-                        varVector2Y[y2].text = element.vVector2[y2].y.ToString();
+                        varVector2[slot].GetComponent<RectTransform>().localPosition = new Vector3(varVector2[slot].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
+                        varVector2X[slot].text = element.vVector2[slot].x.ToString();
+                        varVector2Y[slot].text = element.vVector2[slot].y.ToString();
                     }
-                    else if (s == "B")
+                    else if (varType == "B")
                     {
-                        if (!varBool[y2].gameObject.activeSelf)
+                        if (!varBool[slot].gameObject.activeSelf)
                         {
-                            varBool[y2].gameObject.SetActive(true);
+                            varBool[slot].gameObject.SetActive(true);
                         }
-                        varBool[y2].GetComponent<RectTransform>().localPosition = new Vector3(varBool[y2].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
-                        varBool[y2].isOn = element.vBool[y2];
+                        varBool[slot].GetComponent<RectTransform>().localPosition = new Vector3(varBool[slot].GetComponent<RectTransform>().localPosition.x, y - 0.6f, 0);
+                        varBool[slot].isOn = element.vBool[slot];
                     }
                 }
                 else
@@ -341,7 +341,7 @@ public partial class PanelEditor : MonoBehaviour
     {
         for (var j = 0; j < game.elementVarName[currentElementID].Count; j++)
         {
-            var var = game.elementVarIndex[currentElementID][j];
+            var slot = game.elementVarIndex[currentElementID][j];
             var type = game.elementVarType[currentElementID][j];
             var element = game.events[currentEvent].elements[currentElement];
             if (type == "I")
@@ -349,9 +349,9 @@ public partial class PanelEditor : MonoBehaviour
                 // Only fields whose text differs from the stored value are parsed, so untouched
                 // fields keep their exact value. A failed TryParse still writes 0 into the slot,
                 // and the rebuild below then shows that 0.
-                if (varInt[var].text != element.vInt[var].ToString()) // If value has changed
+                if (varInt[slot].text != element.vInt[slot].ToString()) // If value has changed
                 {
-                    if (!int.TryParse(varInt[var].text, out element.vInt[var]))
+                    if (!int.TryParse(varInt[slot].text, out element.vInt[slot]))
                     {
                         AddMessage("Invalid number: must be an integer");
                     }
@@ -359,9 +359,9 @@ public partial class PanelEditor : MonoBehaviour
             }
             else if (type == "F")
             {
-                if (varFloat[var].text != element.vFloat[var].ToString()) // If value has changed
+                if (varFloat[slot].text != element.vFloat[slot].ToString()) // If value has changed
                 {
-                    if (!float.TryParse(varFloat[var].text, out element.vFloat[var]))
+                    if (!float.TryParse(varFloat[slot].text, out element.vFloat[slot]))
                     {
                         AddMessage("Invalid number: must be a number");
                     }
@@ -369,21 +369,21 @@ public partial class PanelEditor : MonoBehaviour
             }
             else if (type == "S")
             {
-                if (varString[var].text != element.vString[var])
+                if (varString[slot].text != element.vString[slot])
                 {
-                    element.vString[var] = varString[var].text;
+                    element.vString[slot] = varString[slot].text;
                 }
             }
             else if (type == "V")
             {
                 // If either component changed, both are reparsed.
-                if (varVector2X[var].text != element.vVector2[var].x.ToString() || varVector2Y[var].text != element.vVector2[var].y.ToString())
+                if (varVector2X[slot].text != element.vVector2[slot].x.ToString() || varVector2Y[slot].text != element.vVector2[slot].y.ToString())
                 {
-                    if (!float.TryParse(varVector2X[var].text, out element.vVector2[var].x))
+                    if (!float.TryParse(varVector2X[slot].text, out element.vVector2[slot].x))
                     {
                         AddMessage("Invalid number: must be an number");
                     }
-                    if (!float.TryParse(varVector2Y[var].text, out element.vVector2[var].y))
+                    if (!float.TryParse(varVector2Y[slot].text, out element.vVector2[slot].y))
                     {
                         AddMessage("Invalid number: must be an number");
                     }
@@ -391,9 +391,9 @@ public partial class PanelEditor : MonoBehaviour
             }
             else if (type == "B")
             {
-                if (varBool[var].isOn != element.vBool[var])
+                if (varBool[slot].isOn != element.vBool[slot])
                 {
-                    element.vBool[var] = varBool[var].isOn;
+                    element.vBool[slot] = varBool[slot].isOn;
                 }
             }
         }
@@ -553,9 +553,9 @@ public partial class PanelEditor : MonoBehaviour
         if (verified)
         {
             // Only completion flags change; names and elements stay as they are.
-            foreach (var eventz in game.events)
+            foreach (var e in game.events)
             {
-                eventz.complete = false;
+                e.complete = false;
             }
         }
         else
@@ -718,47 +718,47 @@ public partial class PanelEditor : MonoBehaviour
         position.z = -50f;
         var position2 = new Vector2(position.x, position.y);
         var star = game.stars[0];
-        var num = 9999999f;
+        var nearestDistance = 9999999f;
         // Picks the star whose system edge is nearest, not the nearest centre. A star 100 away
         // with size 80 (edge 20) beats one 60 away with size 30 (edge 30).
         for (var i = 0; i < game.starCount; i++)
         {
-            var num2 = Vector3.Distance(position, game.stars[i].centerPoint) - game.stars[i].systemSize;
-            if (num2 < num)
+            var distance = Vector3.Distance(position, game.stars[i].centerPoint) - game.stars[i].systemSize;
+            if (distance < nearestDistance)
             {
                 star = game.stars[i];
-                num = num2;
+                nearestDistance = distance;
             }
         }
         // The final check uses 2D distance, so the z of -50 set above does not count against the
         // radius.
-        var num3 = Vector2.Distance(position2, star.centerPoint2);
-        if (star.systemSize - num3 < 0f)
+        var starDistance = Vector2.Distance(position2, star.centerPoint2);
+        if (star.systemSize - starDistance < 0f)
         {
             AddMessage("Tech capsule would be outside of a star system");
         }
         else
         {
-            var item = Instantiate(game.prefabTechCapsule);
-            var component = item.GetComponent<TechCapsule>();
-            game.techCapsules.Add(component);
-            component.transform.position = position;
-            component.collected = false;
-            component.centerPoint = position;
-            component.centerPoint2 = position2;
-            component.techType = 1;
-            component.game = game;
-            component.starNumber = star.starNumber;
+            var capsuleObject = Instantiate(game.prefabTechCapsule);
+            var capsule = capsuleObject.GetComponent<TechCapsule>();
+            game.techCapsules.Add(capsule);
+            capsule.transform.position = position;
+            capsule.collected = false;
+            capsule.centerPoint = position;
+            capsule.centerPoint2 = position2;
+            capsule.techType = 1;
+            capsule.game = game;
+            capsule.starNumber = star.starNumber;
             // techID is the capsule's index in techCapsules.
-            component.techID = game.techCapsules.Count - 1;
+            capsule.techID = game.techCapsules.Count - 1;
         }
     }
 
     public void UpdateTechDisplay()
     {
-        var element = game.techCapsules[i];
+        var capsule = game.techCapsules[i];
         techLabelTechID.text = "ID: " + i;
-        techCollected.isOn = element.collected;
+        techCollected.isOn = capsule.collected;
         techTechType.ClearOptions();
         var list = new List<string>();
         // Options 0 to 14 are upgrades 1 to 15, and units follow from option 15 on. A positive
@@ -774,85 +774,85 @@ public partial class PanelEditor : MonoBehaviour
         }
         techTechType.AddOptions(list);
         techTechType.Hide();
-        SetDropdownValue(techTechType, element.techType > 0 ? element.techType - 1 : -element.techType + 15);
+        SetDropdownValue(techTechType, capsule.techType > 0 ? capsule.techType - 1 : -capsule.techType + 15);
     }
 
     public void UpdateTech()
     {
-        var element = game.techCapsules[i];
-        element.collected = techCollected.isOn;
+        var capsule = game.techCapsules[i];
+        capsule.collected = techCollected.isOn;
         // Reverses the display mapping: option 3 stores 4, and option 17 stores -2.
-        element.techType = (techTechType.value < 15) ? techTechType.value + 1 : -(techTechType.value - 15);
+        capsule.techType = (techTechType.value < 15) ? techTechType.value + 1 : -(techTechType.value - 15);
         UpdateTechDisplay();
     }
 
     public void UpdateTechPosition(Vector3 position3)
     {
-        var element = game.techCapsules[i];
-        var num = element.starNumber;
-        var num2 = element.centerPoint2;
-        var position = new Vector2(position3.x, position3.y);
+        var capsule = game.techCapsules[i];
+        var starNumber = capsule.starNumber;
+        var oldCenterPoint2 = capsule.centerPoint2;
+        var position2 = new Vector2(position3.x, position3.y);
         // The move is the difference between the target and the capsule's current centre. It is
         // rejected if the new centre would leave its own star's radius.
-        var position2 = position - num2;
-        var position4 = new Vector3(position2.x, position2.y);
-        var centerPoint = game.stars[num].centerPoint2;
-        var systemSize = game.stars[num].systemSize;
-        if (systemSize < Vector2.Distance(centerPoint, element.centerPoint2 + position2))
+        var offset2 = position2 - oldCenterPoint2;
+        var offset3 = new Vector3(offset2.x, offset2.y);
+        var starCenterPoint2 = game.stars[starNumber].centerPoint2;
+        var systemSize = game.stars[starNumber].systemSize;
+        if (systemSize < Vector2.Distance(starCenterPoint2, capsule.centerPoint2 + offset2))
         {
             AddMessage("Cannot move tech capsule because it would be moved outside the star system");
         }
         else
         {
             // All three positions shift by the same offset so they stay in step.
-            element.transform.position += position4;
-            element.centerPoint += position4;
-            element.centerPoint2 += position2;
+            capsule.transform.position += offset3;
+            capsule.centerPoint += offset3;
+            capsule.centerPoint2 += offset2;
         }
     }
 
     public void CreateDebri(int type, int star, int orbittype, int orbitobjectid, float orbitdistance, float orbitspeed, float orbitrotation, float rotationspeed, float metal, int ring)
     {
-        var num = 0;
+        var probes = 0;
         // Searches the debris slots as a ring, starting at lastDebriAdded and wrapping at
-        // maxDebris. num counts probes, and the search gives up after maxDebris + 1 of them. For
+        // maxDebris. probes counts tries, and the search gives up after maxDebris + 1 of them. For
         // example, with maxDebris 4, slot 3 taken and slot 0 free, a search from 3 lands on 0.
-        while (num <= game.maxDebris && game.debriActive[lastDebriAdded])
+        while (probes <= game.maxDebris && game.debriActive[lastDebriAdded])
         {
             lastDebriAdded++;
-            num++;
+            probes++;
             if (lastDebriAdded == game.maxDebris)
             {
                 lastDebriAdded = 0;
             }
         }
-        if (num > game.maxDebris)
+        if (probes > game.maxDebris)
         {
             AddMessage("Cannot exceed debris limit of " + game.maxDebris);
         }
         else
         {
-            var num2 = lastDebriAdded;
-            var item = Instantiate(game.prefabDebris[type]);
-            item.transform.SetParent(game.folderDebris.transform);
-            game.debris[num2] = item.GetComponent<Debris>();
-            game.debris[num2].debriID = num2;
-            game.debris[num2].starNumber = star;
-            game.debris[num2].debriType = type;
-            game.debris[num2].orbitType = orbittype;
-            game.debris[num2].orbitObjectID = orbitobjectid;
-            game.debris[num2].orbitDistance = orbitdistance;
-            game.debris[num2].orbitSpeed = orbitspeed;
-            game.debris[num2].orbitRotation = orbitrotation;
-            game.debris[num2].rotationSpeed = rotationspeed;
-            game.debris[num2].metal = metal;
-            game.debris[num2].game = game;
-            game.debris[num2].ring = ring;
+            var slot = lastDebriAdded;
+            var debriObject = Instantiate(game.prefabDebris[type]);
+            debriObject.transform.SetParent(game.folderDebris.transform);
+            game.debris[slot] = debriObject.GetComponent<Debris>();
+            game.debris[slot].debriID = slot;
+            game.debris[slot].starNumber = star;
+            game.debris[slot].debriType = type;
+            game.debris[slot].orbitType = orbittype;
+            game.debris[slot].orbitObjectID = orbitobjectid;
+            game.debris[slot].orbitDistance = orbitdistance;
+            game.debris[slot].orbitSpeed = orbitspeed;
+            game.debris[slot].orbitRotation = orbitrotation;
+            game.debris[slot].rotationSpeed = rotationspeed;
+            game.debris[slot].metal = metal;
+            game.debris[slot].game = game;
+            game.debris[slot].ring = ring;
             // Each channel is drawn separately between 0.4 and 0.6, giving muted tints near grey.
-            game.debris[num2].color = new Color(UnityEngine.Random.Range(0.4f, 0.6f), UnityEngine.Random.Range(0.4f, 0.6f), UnityEngine.Random.Range(0.4f, 0.6f));
-            game.debriActive[num2] = true;
+            game.debris[slot].color = new Color(UnityEngine.Random.Range(0.4f, 0.6f), UnityEngine.Random.Range(0.4f, 0.6f), UnityEngine.Random.Range(0.4f, 0.6f));
+            game.debriActive[slot] = true;
             // Registers the slot with its star.
-            game.starDebri[star].Add(num2);
+            game.starDebri[star].Add(slot);
             // Moves past the slot just used so the next search starts on a fresh slot. In the
             // example above, the next search starts at 1.
             lastDebriAdded++;
@@ -870,29 +870,29 @@ public partial class PanelEditor : MonoBehaviour
         position.z = -50f;
         var position2 = new Vector2(position.x, position.y);
         var star = game.stars[0];
-        var num = 9999999f;
+        var nearestDistance = 9999999f;
         for (var i = 0; i < game.starCount; i++)
         {
-            var num2 = Vector3.Distance(position, game.stars[i].centerPoint) - game.stars[i].systemSize;
-            if (num2 < num)
+            var distance = Vector3.Distance(position, game.stars[i].centerPoint) - game.stars[i].systemSize;
+            if (distance < nearestDistance)
             {
                 star = game.stars[i];
-                num = num2;
+                nearestDistance = distance;
             }
         }
-        var num3 = Vector2.Distance(position2, star.centerPoint2);
-        if (star.systemSize - num3 < 0f)
+        var starDistance = Vector2.Distance(position2, star.centerPoint2);
+        if (star.systemSize - starDistance < 0f)
         {
             AddMessage("Mine would be outside of a star system");
         }
         else
         {
-            var item = Instantiate(game.prefabProjectile[10]);
-            var component = item.GetComponent<Projectile>();
+            var mineObject = Instantiate(game.prefabProjectile[10]);
+            var mine = mineObject.GetComponent<Projectile>();
             // The mine belongs to the star's owner, and both scaled values grow with that owner's
             // upgrade levels. Upgrade level 2 with benefit 0.1 gives 75 * 1.2 * 1.2 = 108 for the
             // first.
-            component.CreateProjectile(game, star.player, star.starNumber, position, position, -1, 0, 0, 75f * (1f + game.upgradeLevel[15, star.player] * game.upgradeBenefit[15]) * 1.2f, game.unitAbilityDamage[12] * (1f + game.upgradeLevel[12, star.player] * game.upgradeBenefit[12]), Vector2.zero, 5f, 0f);
+            mine.CreateProjectile(game, star.player, star.starNumber, position, position, -1, 0, 0, 75f * (1f + game.upgradeLevel[15, star.player] * game.upgradeBenefit[15]) * 1.2f, game.unitAbilityDamage[12] * (1f + game.upgradeLevel[12, star.player] * game.upgradeBenefit[12]), Vector2.zero, 5f, 0f);
         }
     }
 
@@ -900,15 +900,15 @@ public partial class PanelEditor : MonoBehaviour
     {
         if (verified)
         {
-            var gameObjects = GameObject.FindGameObjectsWithTag("Projectile");
-            foreach (var gameObject in gameObjects)
+            var projectileObjects = GameObject.FindGameObjectsWithTag("Projectile");
+            foreach (var projectileObject in projectileObjects)
             {
-                var component = gameObject.GetComponent<Projectile>();
+                var projectile = projectileObject.GetComponent<Projectile>();
                 // Only weapon type 10 projectiles whose starNumber equals i are removed; all other
                 // projectiles stay.
-                if (component.starNumber == i && component.weaponType == 10)
+                if (projectile.starNumber == i && projectile.weaponType == 10)
                 {
-                    component.DestroyProjectile(false);
+                    projectile.DestroyProjectile(false);
                 }
             }
         }
