@@ -135,7 +135,7 @@ public class MenuEditor : MonoBehaviour
 		GameObject[] checkPersistData = GameObject.FindGameObjectsWithTag("PersistData");
 		if (checkPersistData.Length == 0)
 		{
-			persistData = (PersistData)Instantiate(persistDataPrefab);
+			persistData = Instantiate(persistDataPrefab);
 		}
 		else
 		{
@@ -367,16 +367,16 @@ public class MenuEditor : MonoBehaviour
 			{
 				if (gridActive[gx, gy])
 				{
-					gridColorA[gx, gy] = (GameObject)Instantiate(mapBoxColor[gridColor[gx, gy]]);
+					gridColorA[gx, gy] = Instantiate(mapBoxColor[gridColor[gx, gy]]);
 					gridColorA[gx, gy].transform.SetParent(objectsFolder.transform);
 					gridColorA[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					// B is a hidden copy used as the hover/selection highlight, and A stays
 					// visible.
-					gridColorB[gx, gy] = (GameObject)Instantiate(mapBoxColor[gridColor[gx, gy]]);
+					gridColorB[gx, gy] = Instantiate(mapBoxColor[gridColor[gx, gy]]);
 					gridColorB[gx, gy].transform.SetParent(objectsFolder.transform);
 					gridColorB[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					gridColorB[gx, gy].SetActive(false);
-					mapBox[gx, gy] = (GameObject)Instantiate(mapBoxPrefab);
+					mapBox[gx, gy] = Instantiate(mapBoxPrefab);
 					mapBox[gx, gy].transform.SetParent(objectsFolder.transform);
 					mapBox[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					
@@ -399,7 +399,7 @@ public class MenuEditor : MonoBehaviour
 				foreach (Vector3 star in levelStars[level])
 				{
 				
-					GameObject newStar = (GameObject)Instantiate(starPrefab);
+					GameObject newStar = Instantiate(starPrefab);
 					newStar.transform.SetParent(objectsFolder.transform);
 					// The normalized position is shifted by half a box to center it, scaled by 0.7
 					// to stay inside the cell, and placed at z -10 in front of it.
@@ -776,7 +776,7 @@ public class MenuEditor : MonoBehaviour
 							int levelToModify = levelStars.Count-1;
 							foreach (GameObject star in gridStars[levelShownX, levelShownY])
 							{
-								GameObject newStar = (GameObject)Instantiate(starPrefab);
+								GameObject newStar = Instantiate(starPrefab);
 								newStar.transform.position = star.transform.position + moveStars;
 								gridStars[mX,mY].Add(newStar);
 								newStar.transform.SetParent(objectsFolder.transform);
@@ -877,7 +877,7 @@ public class MenuEditor : MonoBehaviour
 
     void InstantiateEffect(GameObject effect, float volume)
     {
-        effect = (GameObject)Instantiate(effect);
+        effect = Instantiate(effect);
         effect.GetComponent<SoundEffect>().persistData = persistData;
         if (volume > 0)
         {
@@ -1030,7 +1030,7 @@ public class MenuEditor : MonoBehaviour
 			// Render lanes
 			foreach (Vector2 lanes in levelLanes[level])
 			{
-				GameObject lanePreview = (GameObject)Instantiate(mapLanePreviewPrefab);
+				GameObject lanePreview = Instantiate(mapLanePreviewPrefab);
 				RectTransform lanePreviewSize = lanePreview.GetComponent<RectTransform>();
 				lanePreviewSize.SetParent(mapSize);
 
@@ -1059,7 +1059,7 @@ public class MenuEditor : MonoBehaviour
 			// Render stars
 			foreach (Vector3 stars in levelStars[level])
 			{
-				GameObject starPreview = (GameObject)Instantiate(mapStarPreviewPrefab);
+				GameObject starPreview = Instantiate(mapStarPreviewPrefab);
 				RectTransform starPreviewSize = starPreview.GetComponent<RectTransform>();
 				starPreviewSize.SetParent(mapSize);
 				starPreviewSize.localPosition = new Vector3(stars.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX, stars.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY, 0);
@@ -1075,7 +1075,7 @@ public class MenuEditor : MonoBehaviour
 			{
 				if (string.Compare(objectives, "#Description not available#") != 0)
 				{
-					GameObject objectiveToggle = (GameObject)Instantiate(objectiveTogglePrefab);
+					GameObject objectiveToggle = Instantiate(objectiveTogglePrefab);
 					RectTransform objectiveToggleSize = objectiveToggle.GetComponent<RectTransform>();
 					objectiveToggleSize.SetParent(levelObjectives.transform);
 					// The toggles stack downward from the top of the container, 25 units apart.
@@ -1443,10 +1443,10 @@ public class MenuEditor : MonoBehaviour
 			Destroy(gridColorB[x, y]);
 		}
 		
-		gridColorA[x, y] = (GameObject)Instantiate(mapBoxColor[gridColor[x, y]]);
+		gridColorA[x, y] = Instantiate(mapBoxColor[gridColor[x, y]]);
 		gridColorA[x, y].transform.SetParent(objectsFolder.transform);
 		gridColorA[x, y].transform.localPosition = gridCoords[x, y];
-		gridColorB[x, y] = (GameObject)Instantiate(mapBoxColor[gridColor[x, y]]);
+		gridColorB[x, y] = Instantiate(mapBoxColor[gridColor[x, y]]);
 		gridColorB[x, y].transform.SetParent(objectsFolder.transform);
 		gridColorB[x, y].transform.localPosition = gridCoords[x, y];
 		gridColorB[x, y].SetActive(false);
@@ -1585,7 +1585,7 @@ public class MenuEditor : MonoBehaviour
 
 		for (int level = 0; level < currentLevelNames.Count; level++)
 		{
-			GameObject newObject = (GameObject)Instantiate(levelButtonPrefab);
+			GameObject newObject = Instantiate(levelButtonPrefab);
 			newObject.transform.SetParent(levelListContainer.transform);
 			newObject.transform.localPosition = new Vector3(-3, -level*17, 0);
 

@@ -783,7 +783,7 @@ public partial class PanelEditor : MonoBehaviour {
 
 		game.UpdateModuleResources (p, game.unitSupply [game.editorNewUnitType], 0, 0, 0, 0);
 
-		GameObject newUnit = Instantiate (game.prefabUnit[game.editorNewUnitType], position, transform.rotation) as GameObject;
+		GameObject newUnit = Instantiate (game.prefabUnit[game.editorNewUnitType], position, transform.rotation);
 		Unit newUnitC = newUnit.GetComponent<Unit> ();
 		newUnitC.game = game;
 		newUnitC.player = p;

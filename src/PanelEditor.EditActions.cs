@@ -731,7 +731,7 @@ public partial class PanelEditor : MonoBehaviour
             // Each harvester added charges the module's unitSupply to its player.
             game.UpdateModuleResources(module.player, module.unitSupply, 0, 0f, 0f, 0f);
 
-            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360)))) as GameObject;
+            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
             Unit u = unit.GetComponent<Unit>();
             u.game = module.game;
             u.player = module.player;
@@ -752,7 +752,7 @@ public partial class PanelEditor : MonoBehaviour
             Module module = game.modules[i];
             game.UpdateModuleResources(module.player, module.unitSupply, 0, 0f, 0f, 0f);
 
-            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360)))) as GameObject;
+            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
             Unit u = unit.GetComponent<Unit>();
             u.game = module.game;
             u.player = module.player;

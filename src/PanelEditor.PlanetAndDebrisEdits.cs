@@ -63,7 +63,7 @@ public partial class PanelEditor : MonoBehaviour {
 			pTemp.planetType = typeNew;
 			
 			GameObject oldPlanet = pTemp.planet;
-			pTemp.planet = Instantiate( this.game.prefabPlanet[pTemp.planetType]) as GameObject;
+			pTemp.planet = Instantiate( this.game.prefabPlanet[pTemp.planetType]);
 			pTemp.planetTransform = pTemp.planet.transform;
 			pTemp.planetTransform.SetParent( pTemp.gameObject.transform);
 			pTemp.planetTransform.position = pTemp.transform.position;

@@ -25,7 +25,7 @@ public partial class PanelEditor : MonoBehaviour
 			game.playerResearchStorageStart[player] = researchStorageStart;
 		}
 		game.playerResearch[player] = this.playerResearch.value;
-		if (this.playerBaseCommand.value != (float)game.playerSupplyMaxStart[player])
+		if (this.playerBaseCommand.value != game.playerSupplyMaxStart[player])
 		{
 			// Same delta rule as storage. The slider is compared as a float and truncated to int
 			// when applied.
@@ -438,14 +438,14 @@ public partial class PanelEditor : MonoBehaviour
 				// star number, not a depth, so only points tagged with this star are shifted. This
 				// is checked for every unit, including units in other systems that target this
 				// one.
-				if (unit.targetCoordsLastMove.z == (float)this.i)
+				if (unit.targetCoordsLastMove.z == this.i)
 				{
 					unit.targetCoordsLastMove += offset3;
 				}
 				for (int target = 0; target < unit.targetList.Count; target++)
 				{
 					Vector3 targetPoint = unit.targetList[target];
-					if (targetPoint.z == (float)this.i)
+					if (targetPoint.z == this.i)
 					{
 						unit.targetList[target] += offset3;
 					}
@@ -760,7 +760,7 @@ public partial class PanelEditor : MonoBehaviour
 		this.planetRotationSpeed.value = planetPoint.rotationSpeed;
 		this.SetDropdownValue(this.planetBonusType, planetPoint.bonusType);
 		this.planetBonusType.Hide();
-		this.planetBonusAmount.maxValue = (float)bonusMax;
+		this.planetBonusAmount.maxValue = bonusMax;
 		this.planetBonusAmount.value = bonusValue;
 		this.planetDestroyed.isOn = planetPoint.destroyed;
 	}
@@ -790,7 +790,7 @@ public partial class PanelEditor : MonoBehaviour
 		this.moduleType.AddOptions(options);
 		this.moduleType.Hide();
 		this.SetDropdownValue(this.moduleType, module.moduleType - (module.moduleLevel - 1) * 5 - 1);
-		this.moduleLevel.value = (float)module.moduleLevel;
+		this.moduleLevel.value = module.moduleLevel;
 		this.moduleHealth.value = module.health / module.healthMax;
 		if (module.shieldRadius > 0f)
 		{

@@ -163,7 +163,7 @@ public partial class PanelEditor : MonoBehaviour
                 }
                 unit.DestroyUnit(false, false);
                 // Prefab index is dropdown index + 1, the same offset as the options list.
-                GameObject clone = Instantiate(game.prefabUnit[unitType.value + 1], centerPoint, oldRotation) as GameObject;
+                GameObject clone = Instantiate(game.prefabUnit[unitType.value + 1], centerPoint, oldRotation);
                 Unit newUnit = clone.GetComponent<Unit>();
                 newUnit.game = game;
                 newUnit.player = player;

@@ -387,7 +387,7 @@ public partial class PanelEditor : MonoBehaviour
                     placingStarLane = true;
                     // On the first frame targetStar equals placingStarLaneStart, so both ends of
                     // the temporary lane name the start star.
-                    GameObject clone = (GameObject)Instantiate(game.prefabStarLane);
+                    GameObject clone = Instantiate(game.prefabStarLane);
                     placingStarLaneObject = clone.GetComponent<StarLane>();
                     placingStarLaneObject.star1 = targetStar;
                     placingStarLaneObject.star2 = targetStar;
