@@ -892,7 +892,7 @@ public partial class PanelEditor : MonoBehaviour
             // The mine belongs to the star's owner, and both scaled values grow with that owner's
             // upgrade levels. Upgrade level 2 with benefit 0.1 gives 75 * 1.2 * 1.2 = 108 for the
             // first.
-            mine.CreateProjectile(game, star.player, star.starNumber, position, position, -1, 0, 0, 75f * (1f + game.upgradeLevel[15, star.player] * game.upgradeBenefit[15]) * 1.2f, game.unitAbilityDamage[12] * (1f + game.upgradeLevel[12, star.player] * game.upgradeBenefit[12]), Vector2.zero, 5f, 0f);
+            mine.CreateProjectile(game, star.player, star.starNumber, position, position, -1, 0, 0, 75f * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryRange, star.player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryRange]) * 1.2f, game.unitAbilityDamage[12] * (1f + game.upgradeLevel[(int)GameController.upgradeName.weaponryDamage, star.player] * game.upgradeBenefit[(int)GameController.upgradeName.weaponryDamage]), Vector2.zero, 5f, 0f);
         }
     }
 

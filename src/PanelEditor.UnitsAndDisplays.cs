@@ -470,7 +470,7 @@ public partial class PanelEditor : MonoBehaviour
         playerBaseMetalStorage.value = game.playerMetalStorageStart[playerSelect] / 500;
         // The cap grows with upgrade 7: 1000 × (1 + 2 × 0.1) = 1200. Each cap is set before its
         // value, so the value is not clamped to the last player's cap.
-        playerMetal.maxValue = game.playerMetalStorage[playerSelect] * (1 + game.upgradeLevel[7, playerSelect] * game.upgradeBenefit[7]);
+        playerMetal.maxValue = game.playerMetalStorage[playerSelect] * (1 + game.upgradeLevel[(int)GameController.upgradeName.storage, playerSelect] * game.upgradeBenefit[(int)GameController.upgradeName.storage]);
         playerMetal.value = game.playerMetal[playerSelect];
         // Research storage slider works in steps of 25.
         playerBaseResearchStorage.value = game.playerResearchStorageStart[playerSelect] / 25;
