@@ -521,7 +521,7 @@ public class EditorTests {
 		NoExceptions();
 	}
 
-	// Slip S14: the research slider's cap grows with the research storage upgrade (9), not 7.
+	// The research slider's cap grows with the research storage upgrade (9), not 7.
 	[Fact]
 	public void TheResearchCapFollowsTheResearchStorageUpgrade(){
 		GameController game = StarWithPlanet(1);
@@ -700,7 +700,7 @@ public class EditorTests {
 		NoExceptions();
 	}
 
-	// Slip S8: the last tech option (unit 0, the harvester) is stored as tech type 0.
+	// The last tech option (unit 0, the harvester) is stored as tech type 0.
 	[Fact]
 	public void TheLastTechOptionStoresUnitZero(){
 		GameController game = StarWithPlanet(1);
@@ -714,7 +714,7 @@ public class EditorTests {
 		Assert.Equal(15, e.techTechType.value);
 	}
 
-	// Slip S9: on a full planet the search for a free slot ends.
+	// On a full planet the search for a free slot ends.
 	[Fact]
 	public void MovingAModuleOnAFullPlanetEnds(){
 		GameController game = StarWithPlanet(1);
@@ -729,7 +729,7 @@ public class EditorTests {
 		Assert.Equal(0, game.modules[0].moduleNumber);
 	}
 
-	// Slip S10: at the unit cap no harvester is added, and filling a refinery ends.
+	// At the unit cap no harvester is added, and filling a refinery ends.
 	[Fact]
 	public void HarvestersAtTheUnitCapAreNotAdded(){
 		GameController game = StarWithPlanet(1);
@@ -749,7 +749,7 @@ public class EditorTests {
 		Assert.Empty(game.modules[0].harvesters);
 	}
 
-	// Slip S11: moving a star moves only the tech capsules in it.
+	// Moving a star moves only the tech capsules in it.
 	[Fact]
 	public void MovingAStarMovesOnlyItsCapsules(){
 		GameController game = PlainMap();
@@ -766,7 +766,7 @@ public class EditorTests {
 		Assert.True(Vector2.Distance(new Vector2(1450, 1400), game.techCapsules[1].centerPoint2) < 0.01f);
 	}
 
-	// Slip S12: an asteroid orbiting a star is measured from that star, not from a planet.
+	// An asteroid orbiting a star is measured from that star, not from a planet.
 	[Fact]
 	public void AnAsteroidOrbitingAStarIsCheckedAgainstTheStar(){
 		GameController game = StarWithPlanet(1);
@@ -783,7 +783,7 @@ public class EditorTests {
 		Assert.Equal("Asteroid would be too close to the star", e.errorText.text);
 	}
 
-	// Slip S13: leaving edit mode keeps a planet that is not destroyed selected.
+	// Leaving edit mode keeps a planet that is not destroyed selected.
 	[Fact]
 	public void LeavingEditModeKeepsASelectedPlanet(){
 		GameController game = StarWithPlanet(1);
@@ -796,7 +796,7 @@ public class EditorTests {
 		NoExceptions();
 	}
 
-	// Slip S16: thinning a ring can remove the last listed asteroid too.
+	// Thinning a ring can remove the last listed asteroid too.
 	[Fact]
 	public void ThinningARingCanRemoveItsLastAsteroid(){
 		GameController game = StarWithPlanet(1);
@@ -906,7 +906,7 @@ public class EditorTests {
 		Assert.Equal(3, game.planets[0].modules);
 	}
 
-	// Issue 24: a star ring shown after a planet ring keeps its asteroid count above 200 and its
+	// A star ring shown after a planet ring keeps its asteroid count above 200 and its
 	// metal above 5000, and an untouched update leaves the ring as it is.
 	[Fact]
 	public void AStarRingShownAfterAPlanetRingKeepsItsValues(){
@@ -940,7 +940,7 @@ public class EditorTests {
 		NoExceptions();
 	}
 
-	// Issue 24: a player's metal, research and AI time are shown in full after a player with
+	// A player's metal, research and AI time are shown in full after a player with
 	// smaller maxima was shown.
 	[Fact]
 	public void APlayerShownAfterAnotherKeepsItsMetalResearchAndAITime(){
@@ -971,7 +971,7 @@ public class EditorTests {
 		NoExceptions();
 	}
 
-	// Issue 24: more maps in the folder than the editor grid has cells (49). The one left over
+	// More maps in the folder than the editor grid has cells (49). The one left over
 	// gets no cell and is kept out of the grid and the list; the others show.
 	[Fact]
 	public void MapsBeyondTheGridsCellsAreLeftOut(){
