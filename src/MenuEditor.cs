@@ -280,22 +280,22 @@ public class MenuEditor : MonoBehaviour
 				string name = Path.GetFileNameWithoutExtension(fileInLevelFolder);
 				// The file name without extension is the key to an entry, so map names must be
 				// unique.
-				int lastLevel = levelName.IndexOf(name);
-				if (lastLevel == -1)
+				int level = levelName.IndexOf(name);
+				if (level == -1)
 				{
 					// gotta add a new one in here
-					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), lastLevel);
+					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), level);
 					dataFileModified = true;
 				}
-				else if (levelLastUpdate[lastLevel] != File.GetLastWriteTime(fileInLevelFolder).ToString())
+				else if (levelLastUpdate[level] != File.GetLastWriteTime(fileInLevelFolder).ToString())
 				{
 					// file has changed
-					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), lastLevel);
+					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), level);
 					dataFileModified = true;
 				}
 				else
 				{
-					levelValid[lastLevel] = true;
+					levelValid[level] = true;
 				}
 
 			}
@@ -410,14 +410,14 @@ public class MenuEditor : MonoBehaviour
 		}
 
 		// Check for beat map
-		int checkName = levelName.IndexOf(persistData.saveName);
-		if (checkName != -1)
+		int playedLevel = levelName.IndexOf(persistData.saveName);
+		if (playedLevel != -1)
 		{
 			if ((persistData.editorBestTime != -1) && (persistData.editorBestTime != -1))
 			{
-				if ((levelBestTime[checkName] == -1) || (levelBestTime[checkName] > persistData.editorBestTime))
+				if ((levelBestTime[playedLevel] == -1) || (levelBestTime[playedLevel] > persistData.editorBestTime))
 				{
-					levelBestTime[checkName] = persistData.editorBestTime;
+					levelBestTime[playedLevel] = persistData.editorBestTime;
 					dataFileModified = true;
 				}
 			}
@@ -450,8 +450,8 @@ public class MenuEditor : MonoBehaviour
 			Vector2 popupSize = levelPopup.gameObject.GetComponent<RectTransform>().sizeDelta;
 			// The popup is assumed centered on screen. While the mouse is inside it, grid hover
 			// and clicks are skipped.
-			Rect rectQuestionPopup = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				if (((lastX >= 0 && lastX < width) && (lastY >= 0 && lastY < height)) || ((skipBoxCheck) && (lastX != -1 && lastY != -1)))
@@ -463,8 +463,8 @@ public class MenuEditor : MonoBehaviour
 		else if (newMapPanel.activeSelf)
 		{
 			Vector2 popupSize = newMapPanel.gameObject.GetComponent<RectTransform>().sizeDelta;
-			Rect rectQuestionPopup = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				if (((lastX >= 0 && lastX < width) && (lastY >= 0 && lastY < height)) || ((skipBoxCheck) && (lastX != -1 && lastY != -1)))
@@ -477,8 +477,8 @@ public class MenuEditor : MonoBehaviour
 		{
 			Vector2 popupSize = levelListPanel.gameObject.GetComponent<RectTransform>().sizeDelta;
 			// The list panel is anchored to the left edge, with a 5 pixel margin.
-			Rect rectQuestionPopup = new Rect(0, (Screen.height-popupSize.y)/2f, popupSize.x + 5f, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect(0, (Screen.height-popupSize.y)/2f, popupSize.x + 5f, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				overList = true;
@@ -1329,11 +1329,11 @@ public class MenuEditor : MonoBehaviour
 		if (verified == true)
 		{
 			// This holds the typed name, which is put back into the input when asking again.
-			string oldName = verificationInput.text;
+			string typedName = verificationInput.text;
 
 			if (levelName.IndexOf(verificationInput.text) != -1)
 			{
-				ShowVerification("Rename Map", "A map with that name already exists", "Rename", "Cancel", oldName);
+				ShowVerification("Rename Map", "A map with that name already exists", "Rename", "Cancel", typedName);
 			}
 			else
 			{
