@@ -731,8 +731,8 @@ public partial class PanelEditor : MonoBehaviour
             // Each harvester added charges the module's unitSupply to its player.
             game.UpdateModuleResources(module.player, module.unitSupply, 0, 0f, 0f, 0f);
 
-            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
-            Unit u = unit.GetComponent<Unit>();
+            GameObject unitObject = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
+            Unit u = unitObject.GetComponent<Unit>();
             u.game = module.game;
             u.player = module.player;
             u.starNumber = module.starNumber;
@@ -752,8 +752,8 @@ public partial class PanelEditor : MonoBehaviour
             Module module = game.modules[i];
             game.UpdateModuleResources(module.player, module.unitSupply, 0, 0f, 0f, 0f);
 
-            GameObject unit = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
-            Unit u = unit.GetComponent<Unit>();
+            GameObject unitObject = Instantiate(game.prefabUnit[0], module.transform.position + new Vector3(UnityEngine.Random.insideUnitCircle.x, UnityEngine.Random.insideUnitCircle.y, -1) * 10, Quaternion.Euler(new Vector3(0, 0, UnityEngine.Random.Range(0, 360))));
+            Unit u = unitObject.GetComponent<Unit>();
             u.game = module.game;
             u.player = module.player;
             u.starNumber = module.starNumber;
@@ -769,21 +769,21 @@ public partial class PanelEditor : MonoBehaviour
     public void AddModule()
     {
         PlanetPoint planet = game.planets[i];
-        int module = -1;
+        int slot = -1;
         // Takes the first empty slot, where moduleType is 0. Setting g to planet.modules ends the
         // loop.
         for (int g = 0; g < planet.modules; g++)
             if (planet.moduleType[g] == 0)
             {
-                module = g;
+                slot = g;
                 g = planet.modules;
             }
-        if (module != -1)
+        if (slot != -1)
         {
-            planet.AddModule(1, module, true);
-            game.UpdateModule(i, module, true, planet.module[module].GetComponent<Module>(), false);
+            planet.AddModule(1, slot, true);
+            game.UpdateModule(i, slot, true, planet.module[slot].GetComponent<Module>(), false);
             // Global module index is planetNumber * moduleMax + slot.
-            Module m = game.modules[planet.planetNumber * game.moduleMax + module];
+            Module m = game.modules[planet.planetNumber * game.moduleMax + slot];
             // module update start
             m.StartBuilding();
             m.UpdateStats();
