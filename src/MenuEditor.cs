@@ -1028,18 +1028,18 @@ public class MenuEditor : MonoBehaviour
 			float levelMapOffsetY = (1f-levelDiameterY/levelDiameterLongest)/2f*mapDiameterX;
 
 			// Render lanes
-			foreach (Vector2 lanes in levelLanes[level])
+			foreach (Vector2 lane in levelLanes[level])
 			{
 				GameObject lanePreview = Instantiate(mapLanePreviewPrefab);
 				RectTransform lanePreviewSize = lanePreview.GetComponent<RectTransform>();
 				lanePreviewSize.SetParent(mapSize);
 
 				// A lane holds the indices of its two stars in levelStars.
-				Vector2 starPos1 = (Vector2)levelStars[level][(int)lanes.x];
+				Vector2 starPos1 = (Vector2)levelStars[level][(int)lane.x];
 				starPos1.x = starPos1.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX;
 				starPos1.y = starPos1.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY;
 
-				Vector2 starPos2 = (Vector2)levelStars[level][(int)lanes.y];
+				Vector2 starPos2 = (Vector2)levelStars[level][(int)lane.y];
 				starPos2.x = starPos2.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX;
 				starPos2.y = starPos2.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY;
 
@@ -1057,23 +1057,23 @@ public class MenuEditor : MonoBehaviour
 			}
 
 			// Render stars
-			foreach (Vector3 stars in levelStars[level])
+			foreach (Vector3 star in levelStars[level])
 			{
 				GameObject starPreview = Instantiate(mapStarPreviewPrefab);
 				RectTransform starPreviewSize = starPreview.GetComponent<RectTransform>();
 				starPreviewSize.SetParent(mapSize);
-				starPreviewSize.localPosition = new Vector3(stars.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX, stars.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY, 0);
+				starPreviewSize.localPosition = new Vector3(star.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX, star.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY, 0);
 				starPreviewSize.SetParent(levelPopup.GetComponent<RectTransform>());
 
 				// A star's z is the player index into levelColor.
-				starPreview.GetComponent<Image>().color = levelColor[level][(int)stars.z];
+				starPreview.GetComponent<Image>().color = levelColor[level][(int)star.z];
 			}
 
 			// Create objectives
 			int currentObjective = 0;
-			foreach (string objectives in levelObj[level])
+			foreach (string objective in levelObj[level])
 			{
-				if (string.Compare(objectives, "#Description not available#") != 0)
+				if (string.Compare(objective, "#Description not available#") != 0)
 				{
 					GameObject objectiveToggle = Instantiate(objectiveTogglePrefab);
 					RectTransform objectiveToggleSize = objectiveToggle.GetComponent<RectTransform>();
@@ -1081,7 +1081,7 @@ public class MenuEditor : MonoBehaviour
 					// The toggles stack downward from the top of the container, 25 units apart.
 					objectiveToggleSize.localPosition = new Vector3(0, levelObjectives.sizeDelta.y - 25*currentObjective, 0);
 					Text objectiveToggleText = objectiveToggle.gameObject.GetComponentInChildren<Text>();
-					objectiveToggleText.text = objectives;
+					objectiveToggleText.text = objective;
 
 					currentObjective++;	
 				}
