@@ -135,7 +135,7 @@ public class MenuEditor : MonoBehaviour
 		GameObject[] checkPersistData = GameObject.FindGameObjectsWithTag("PersistData");
 		if (checkPersistData.Length == 0)
 		{
-			persistData = (PersistData)Instantiate(persistDataPrefab);
+			persistData = Instantiate(persistDataPrefab);
 		}
 		else
 		{
@@ -280,22 +280,22 @@ public class MenuEditor : MonoBehaviour
 				string name = Path.GetFileNameWithoutExtension(fileInLevelFolder);
 				// The file name without extension is the key to an entry, so map names must be
 				// unique.
-				int lastLevel = levelName.IndexOf(name);
-				if (lastLevel == -1)
+				int level = levelName.IndexOf(name);
+				if (level == -1)
 				{
 					// gotta add a new one in here
-					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), lastLevel);
+					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), level);
 					dataFileModified = true;
 				}
-				else if (levelLastUpdate[lastLevel] != File.GetLastWriteTime(fileInLevelFolder).ToString())
+				else if (levelLastUpdate[level] != File.GetLastWriteTime(fileInLevelFolder).ToString())
 				{
 					// file has changed
-					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), lastLevel);
+					UpdateLevelInfo(fileInLevelFolder, name, File.GetLastWriteTime(fileInLevelFolder).ToString(), level);
 					dataFileModified = true;
 				}
 				else
 				{
-					levelValid[lastLevel] = true;
+					levelValid[level] = true;
 				}
 
 			}
@@ -367,16 +367,16 @@ public class MenuEditor : MonoBehaviour
 			{
 				if (gridActive[gx, gy])
 				{
-					gridColorA[gx, gy] = (GameObject)Instantiate(mapBoxColor[gridColor[gx, gy]]);
+					gridColorA[gx, gy] = Instantiate(mapBoxColor[gridColor[gx, gy]]);
 					gridColorA[gx, gy].transform.SetParent(objectsFolder.transform);
 					gridColorA[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					// B is a hidden copy used as the hover/selection highlight, and A stays
 					// visible.
-					gridColorB[gx, gy] = (GameObject)Instantiate(mapBoxColor[gridColor[gx, gy]]);
+					gridColorB[gx, gy] = Instantiate(mapBoxColor[gridColor[gx, gy]]);
 					gridColorB[gx, gy].transform.SetParent(objectsFolder.transform);
 					gridColorB[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					gridColorB[gx, gy].SetActive(false);
-					mapBox[gx, gy] = (GameObject)Instantiate(mapBoxPrefab);
+					mapBox[gx, gy] = Instantiate(mapBoxPrefab);
 					mapBox[gx, gy].transform.SetParent(objectsFolder.transform);
 					mapBox[gx, gy].transform.localPosition = gridCoords[gx, gy];
 					
@@ -399,7 +399,7 @@ public class MenuEditor : MonoBehaviour
 				foreach (Vector3 star in levelStars[level])
 				{
 				
-					GameObject newStar = (GameObject)Instantiate(starPrefab);
+					GameObject newStar = Instantiate(starPrefab);
 					newStar.transform.SetParent(objectsFolder.transform);
 					// The normalized position is shifted by half a box to center it, scaled by 0.7
 					// to stay inside the cell, and placed at z -10 in front of it.
@@ -410,14 +410,14 @@ public class MenuEditor : MonoBehaviour
 		}
 
 		// Check for beat map
-		int checkName = levelName.IndexOf(persistData.saveName);
-		if (checkName != -1)
+		int playedLevel = levelName.IndexOf(persistData.saveName);
+		if (playedLevel != -1)
 		{
 			if ((persistData.editorBestTime != -1) && (persistData.editorBestTime != -1))
 			{
-				if ((levelBestTime[checkName] == -1) || (levelBestTime[checkName] > persistData.editorBestTime))
+				if ((levelBestTime[playedLevel] == -1) || (levelBestTime[playedLevel] > persistData.editorBestTime))
 				{
-					levelBestTime[checkName] = persistData.editorBestTime;
+					levelBestTime[playedLevel] = persistData.editorBestTime;
 					dataFileModified = true;
 				}
 			}
@@ -450,8 +450,8 @@ public class MenuEditor : MonoBehaviour
 			Vector2 popupSize = levelPopup.gameObject.GetComponent<RectTransform>().sizeDelta;
 			// The popup is assumed centered on screen. While the mouse is inside it, grid hover
 			// and clicks are skipped.
-			Rect rectQuestionPopup = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				if (((lastX >= 0 && lastX < width) && (lastY >= 0 && lastY < height)) || ((skipBoxCheck) && (lastX != -1 && lastY != -1)))
@@ -463,8 +463,8 @@ public class MenuEditor : MonoBehaviour
 		else if (newMapPanel.activeSelf)
 		{
 			Vector2 popupSize = newMapPanel.gameObject.GetComponent<RectTransform>().sizeDelta;
-			Rect rectQuestionPopup = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect((Screen.width-popupSize.x)/2f, (Screen.height-popupSize.y)/2f, popupSize.x, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				if (((lastX >= 0 && lastX < width) && (lastY >= 0 && lastY < height)) || ((skipBoxCheck) && (lastX != -1 && lastY != -1)))
@@ -477,8 +477,8 @@ public class MenuEditor : MonoBehaviour
 		{
 			Vector2 popupSize = levelListPanel.gameObject.GetComponent<RectTransform>().sizeDelta;
 			// The list panel is anchored to the left edge, with a 5 pixel margin.
-			Rect rectQuestionPopup = new Rect(0, (Screen.height-popupSize.y)/2f, popupSize.x + 5f, popupSize.y);
-			if (rectQuestionPopup.Contains(mousePos))
+			Rect popupRect = new Rect(0, (Screen.height-popupSize.y)/2f, popupSize.x + 5f, popupSize.y);
+			if (popupRect.Contains(mousePos))
 			{
 				skipBoxCheck = true;
 				overList = true;
@@ -776,7 +776,7 @@ public class MenuEditor : MonoBehaviour
 							int levelToModify = levelStars.Count-1;
 							foreach (GameObject star in gridStars[levelShownX, levelShownY])
 							{
-								GameObject newStar = (GameObject)Instantiate(starPrefab);
+								GameObject newStar = Instantiate(starPrefab);
 								newStar.transform.position = star.transform.position + moveStars;
 								gridStars[mX,mY].Add(newStar);
 								newStar.transform.SetParent(objectsFolder.transform);
@@ -877,7 +877,7 @@ public class MenuEditor : MonoBehaviour
 
     void InstantiateEffect(GameObject effect, float volume)
     {
-        effect = (GameObject)Instantiate(effect);
+        effect = Instantiate(effect);
         effect.GetComponent<SoundEffect>().persistData = persistData;
         if (volume > 0)
         {
@@ -1028,18 +1028,18 @@ public class MenuEditor : MonoBehaviour
 			float levelMapOffsetY = (1f-levelDiameterY/levelDiameterLongest)/2f*mapDiameterX;
 
 			// Render lanes
-			foreach (Vector2 lanes in levelLanes[level])
+			foreach (Vector2 lane in levelLanes[level])
 			{
-				GameObject lanePreview = (GameObject)Instantiate(mapLanePreviewPrefab);
+				GameObject lanePreview = Instantiate(mapLanePreviewPrefab);
 				RectTransform lanePreviewSize = lanePreview.GetComponent<RectTransform>();
 				lanePreviewSize.SetParent(mapSize);
 
 				// A lane holds the indices of its two stars in levelStars.
-				Vector2 starPos1 = (Vector2)levelStars[level][(int)lanes.x];
+				Vector2 starPos1 = (Vector2)levelStars[level][(int)lane.x];
 				starPos1.x = starPos1.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX;
 				starPos1.y = starPos1.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY;
 
-				Vector2 starPos2 = (Vector2)levelStars[level][(int)lanes.y];
+				Vector2 starPos2 = (Vector2)levelStars[level][(int)lane.y];
 				starPos2.x = starPos2.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX;
 				starPos2.y = starPos2.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY;
 
@@ -1057,31 +1057,31 @@ public class MenuEditor : MonoBehaviour
 			}
 
 			// Render stars
-			foreach (Vector3 stars in levelStars[level])
+			foreach (Vector3 star in levelStars[level])
 			{
-				GameObject starPreview = (GameObject)Instantiate(mapStarPreviewPrefab);
+				GameObject starPreview = Instantiate(mapStarPreviewPrefab);
 				RectTransform starPreviewSize = starPreview.GetComponent<RectTransform>();
 				starPreviewSize.SetParent(mapSize);
-				starPreviewSize.localPosition = new Vector3(stars.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX, stars.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY, 0);
+				starPreviewSize.localPosition = new Vector3(star.x/levelDiameterLongest * mapDiameterX + levelMapOffsetX, star.y/levelDiameterLongest * mapDiameterX + levelMapOffsetY, 0);
 				starPreviewSize.SetParent(levelPopup.GetComponent<RectTransform>());
 
 				// A star's z is the player index into levelColor.
-				starPreview.GetComponent<Image>().color = levelColor[level][(int)stars.z];
+				starPreview.GetComponent<Image>().color = levelColor[level][(int)star.z];
 			}
 
 			// Create objectives
 			int currentObjective = 0;
-			foreach (string objectives in levelObj[level])
+			foreach (string objective in levelObj[level])
 			{
-				if (string.Compare(objectives, "#Description not available#") != 0)
+				if (string.Compare(objective, "#Description not available#") != 0)
 				{
-					GameObject objectiveToggle = (GameObject)Instantiate(objectiveTogglePrefab);
+					GameObject objectiveToggle = Instantiate(objectiveTogglePrefab);
 					RectTransform objectiveToggleSize = objectiveToggle.GetComponent<RectTransform>();
 					objectiveToggleSize.SetParent(levelObjectives.transform);
 					// The toggles stack downward from the top of the container, 25 units apart.
 					objectiveToggleSize.localPosition = new Vector3(0, levelObjectives.sizeDelta.y - 25*currentObjective, 0);
 					Text objectiveToggleText = objectiveToggle.gameObject.GetComponentInChildren<Text>();
-					objectiveToggleText.text = objectives;
+					objectiveToggleText.text = objective;
 
 					currentObjective++;	
 				}
@@ -1329,11 +1329,11 @@ public class MenuEditor : MonoBehaviour
 		if (verified == true)
 		{
 			// This holds the typed name, which is put back into the input when asking again.
-			string oldName = verificationInput.text;
+			string typedName = verificationInput.text;
 
 			if (levelName.IndexOf(verificationInput.text) != -1)
 			{
-				ShowVerification("Rename Map", "A map with that name already exists", "Rename", "Cancel", oldName);
+				ShowVerification("Rename Map", "A map with that name already exists", "Rename", "Cancel", typedName);
 			}
 			else
 			{
@@ -1443,10 +1443,10 @@ public class MenuEditor : MonoBehaviour
 			Destroy(gridColorB[x, y]);
 		}
 		
-		gridColorA[x, y] = (GameObject)Instantiate(mapBoxColor[gridColor[x, y]]);
+		gridColorA[x, y] = Instantiate(mapBoxColor[gridColor[x, y]]);
 		gridColorA[x, y].transform.SetParent(objectsFolder.transform);
 		gridColorA[x, y].transform.localPosition = gridCoords[x, y];
-		gridColorB[x, y] = (GameObject)Instantiate(mapBoxColor[gridColor[x, y]]);
+		gridColorB[x, y] = Instantiate(mapBoxColor[gridColor[x, y]]);
 		gridColorB[x, y].transform.SetParent(objectsFolder.transform);
 		gridColorB[x, y].transform.localPosition = gridCoords[x, y];
 		gridColorB[x, y].SetActive(false);
@@ -1585,7 +1585,7 @@ public class MenuEditor : MonoBehaviour
 
 		for (int level = 0; level < currentLevelNames.Count; level++)
 		{
-			GameObject newObject = (GameObject)Instantiate(levelButtonPrefab);
+			GameObject newObject = Instantiate(levelButtonPrefab);
 			newObject.transform.SetParent(levelListContainer.transform);
 			newObject.transform.localPosition = new Vector3(-3, -level*17, 0);
 
