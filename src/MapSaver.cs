@@ -445,9 +445,9 @@ public class MapSaver : MonoBehaviour
 		// Unity returns only active objects with this tag, in no stated order. Every object tagged
 		// Projectile must carry a Projectile component, since GetComponent returns null otherwise.
 		GameObject[] projectileObjects = GameObject.FindGameObjectsWithTag("Projectile");
-		foreach (GameObject item in projectileObjects)
+		foreach (GameObject projectileObject in projectileObjects)
 		{
-			Projectile p = item.GetComponent<Projectile>();
+			Projectile p = projectileObject.GetComponent<Projectile>();
 			XmlElement newNode = doc.CreateElement("Projectile");
 			newNode.SetAttribute("WeaponType", p.weaponType.ToString());
 			newNode.SetAttribute("Player", p.player.ToString());
@@ -570,15 +570,15 @@ public class MapSaver : MonoBehaviour
 		node = doc.CreateElement(ns, "TechCapsules", ns);
 		dataNode.AppendChild(node);
 		// Capsules that are already collected are still written, with Collected set.
-		foreach (TechCapsule item in game.techCapsules)
+		foreach (TechCapsule tech in game.techCapsules)
 		{
 			XmlElement newNode = doc.CreateElement("TechCapsule");
-			newNode.SetAttribute("StarNumber", item.starNumber.ToString());
-			newNode.SetAttribute("CurrentCoordsX", item.transform.position.x.ToString());
-			newNode.SetAttribute("CurrentCoordsY", item.transform.position.y.ToString());
-			newNode.SetAttribute("CurrentCoordsZ", item.transform.position.z.ToString());
-			newNode.SetAttribute("Collected", item.collected.ToString());
-			newNode.SetAttribute("TechType", item.techType.ToString());
+			newNode.SetAttribute("StarNumber", tech.starNumber.ToString());
+			newNode.SetAttribute("CurrentCoordsX", tech.transform.position.x.ToString());
+			newNode.SetAttribute("CurrentCoordsY", tech.transform.position.y.ToString());
+			newNode.SetAttribute("CurrentCoordsZ", tech.transform.position.z.ToString());
+			newNode.SetAttribute("Collected", tech.collected.ToString());
+			newNode.SetAttribute("TechType", tech.techType.ToString());
 			node.AppendChild(newNode);
 		}
 

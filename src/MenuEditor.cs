@@ -921,20 +921,20 @@ public class MenuEditor : MonoBehaviour
 				xmlLevel.SetAttribute("W", levelW[level].ToString());
 				xmlLevel.SetAttribute("H", levelH[level].ToString());
 
-				foreach (Vector3 vector in levelStars[level])
+				foreach (Vector3 star in levelStars[level])
 				{
 					XmlElement xmlStar = xmlDoc.CreateElement("Star");
-					xmlStar.SetAttribute("X", vector.x.ToString());
-					xmlStar.SetAttribute("Y", vector.y.ToString());
-					xmlStar.SetAttribute("P", vector.z.ToString());
+					xmlStar.SetAttribute("X", star.x.ToString());
+					xmlStar.SetAttribute("Y", star.y.ToString());
+					xmlStar.SetAttribute("P", star.z.ToString());
 					xmlLevel.AppendChild(xmlStar);
 				}
 
-				foreach (Vector2 vector in levelLanes[level])
+				foreach (Vector2 lane in levelLanes[level])
 				{
 					XmlElement xmlLane = xmlDoc.CreateElement("Lane");
-					xmlLane.SetAttribute("S1", vector.x.ToString());
-					xmlLane.SetAttribute("S2", vector.y.ToString());
+					xmlLane.SetAttribute("S1", lane.x.ToString());
+					xmlLane.SetAttribute("S2", lane.y.ToString());
 					xmlLevel.AppendChild(xmlLane);
 				}
 
@@ -1555,11 +1555,11 @@ public class MenuEditor : MonoBehaviour
     public void UpdateLevelList()
 	{
 		Transform[] allObjects = levelListContainer.GetComponentsInChildren<Transform>();
-		foreach (Transform obj in allObjects)
+		foreach (Transform child in allObjects)
 		{
-			if (obj.gameObject.name != "ContentContainer")
+			if (child.gameObject.name != "ContentContainer")
 			{
-				Destroy(obj.gameObject);
+				Destroy(child.gameObject);
 			}
 		}
 

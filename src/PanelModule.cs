@@ -549,9 +549,9 @@ public class PanelModule : MonoBehaviour {
 			
 			// Removal happens after the scan so selectionList is not changed while it is being
 			// enumerated.
-			foreach (int item in toChange) {
-				game.selectionList.Remove(item);
-				Destroy(game.modules[item].selectionBox);
+			foreach (int module in toChange) {
+				game.selectionList.Remove(module);
+				Destroy(game.modules[module].selectionBox);
 			}
 		}
 
@@ -567,10 +567,10 @@ public class PanelModule : MonoBehaviour {
 			
 			//select
 			int currentPlayer = game.selectionPlayer;
-			foreach (int item in toChange) {
+			foreach (int module in toChange) {
 				// Matching modules are added to a planet-type (3) selection under the current
 				// selection player.
-				game.AddUnitToSelectionB(3,item,currentPlayer);
+				game.AddUnitToSelectionB(3,module,currentPlayer);
 			}
 		}
 	}
